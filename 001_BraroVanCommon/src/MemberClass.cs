@@ -1,0 +1,6 @@
+namespace BraroVan.Common
+{
+    class MemberClass
+    {
+    }
+}

@@ -1,0 +1,60 @@
+using System.Globalization;
+using System.Reflection;
+using System.Resources;
+
+namespace BraroVan.Document.Editor.Properties;
+
+/// <summary>
+/// 编辑器插件字符串访问器
+/// </summary>
+internal static class Strings
+{
+    /// <summary>
+    /// The base name must match the embedded resource's full name in this assembly, or every lookup
+    /// falls back to the key.
+    /// </summary>
+    private static readonly ResourceManager _rm = new(
+        "BraroVan.Document.Editor.Properties.Strings", typeof(Strings).Assembly);
+
+    /// <summary>
+    /// Each property reads the current UI culture at call time, so changing it later changes the
+    /// text returned.
+    /// </summary>
+    public static string Get(string key)
+    {
+        // Any lookup failure, whether an exception from the resource manager or a null for a
+        // missing name, returns the key itself, so callers always get a non-null string and an
+        // untranslated entry shows its key on screen.
+        try { return _rm.GetString(key, CultureInfo.CurrentUICulture) ?? key; }
+        catch { return key; }
+    }
+
+    // Flash
+    public static string Flash_FileNotFound_Message => Get("Flash_FileNotFound_Message");
+    public static string Flash_FileNotFound_Title => Get("Flash_FileNotFound_Title");
+
+    // 标签页
+    public static string Tab_CloseCurrent => Get("Tab_CloseCurrent");
+    public static string Tab_CloseAll => Get("Tab_CloseAll");
+    public static string Tab_Loading => Get("Tab_Loading");
+
+    // Office
+    public static string Office_OpenInApp => Get("Office_OpenInApp");
+    public static string Office_OpenInApp_Tooltip => Get("Office_OpenInApp_Tooltip");
+    public static string Office_NotInstalled_Message => Get("Office_NotInstalled_Message");
+    public static string Office_ReadOnlyPreview => Get("Office_ReadOnlyPreview");
+    public static string Office_LegacyFormat_Message => Get("Office_LegacyFormat_Message");
+    public static string Office_LegacyFormat_Status => Get("Office_LegacyFormat_Status");
+    public static string Office_UnsupportedFormat_Message => Get("Office_UnsupportedFormat_Message");
+    public static string Office_UnsupportedFormat_Status => Get("Office_UnsupportedFormat_Status");
+    /// <summary>
+    /// Names ending in _Format are meant as string.Format patterns; the caller supplies the
+    /// arguments.
+    /// </summary>
+    public static string Office_PreviewError_Format => Get("Office_PreviewError_Format");
+    public static string Office_PreviewError_Status => Get("Office_PreviewError_Status");
+    public static string Office_FileNotFound => Get("Office_FileNotFound");
+    public static string Office_EmptyDocument => Get("Office_EmptyDocument");
+    public static string Office_PreviewTitle => Get("Office_PreviewTitle");
+    public static string Office_Slide_Format => Get("Office_Slide_Format");
+}
