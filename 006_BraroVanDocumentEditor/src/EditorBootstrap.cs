@@ -31,13 +31,6 @@ namespace BraroVan.Document.Editor
         int ApplyBootstrap(int projectId, int parentId, string folderName,
                            string folderDesc, JsonElement aiResult);
 
-        /// <summary>
-        /// Default interface method: an implementer that does not override it treats every AI
-        /// result as having parsed content.
-        /// </summary>
-        bool HasParsedContent(JsonElement aiResult)
-        {
-            return true;
-        }
+        bool HasParsedContent(JsonElement aiResult);
     }
 }

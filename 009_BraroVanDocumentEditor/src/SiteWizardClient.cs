@@ -75,7 +75,7 @@ namespace BraroVan.Document.Editor
             {
                 if (resp.IsSuccessStatusCode)
                 {
-                    JsonElement root = JsonDocument.Parse(await resp.Content.ReadAsStringAsync(ct)).RootElement;
+                    JsonElement root = JsonDocument.Parse(await resp.Content.ReadAsStringAsync()).RootElement;
                     if (root.ValueKind == JsonValueKind.Array && root.GetArrayLength() > 0 &&
                         root[0].TryGetProperty("id", out JsonElement idEl) && idEl.ValueKind == JsonValueKind.Number &&
                         idEl.TryGetInt32(out int id))
@@ -88,7 +88,7 @@ namespace BraroVan.Document.Editor
             {
                 if (!resp.IsSuccessStatusCode)
                 {
-                    string err = await resp.Content.ReadAsStringAsync(ct);
+                    string err = await resp.Content.ReadAsStringAsync();
                     throw new InvalidOperationException(FriendlyHttpError(resp, err, path: "/api/projects"));
                 }
                 return (int)GetLong(await ReadJsonAsync(resp, ct), "id");
@@ -117,7 +117,7 @@ namespace BraroVan.Document.Editor
             // GenerateResult carrying the server's "error" text instead of an exception.
             using (HttpResponseMessage resp = await _http.PostAsync(_base + $"/api/sites/{siteId}/layout/generate", JsonContent(body), ct))
             {
-                string body2 = await resp.Content.ReadAsStringAsync(ct);
+                string body2 = await resp.Content.ReadAsStringAsync();
                 JsonElement root;
                 // A body that is not JSON becomes a failed result with the HTTP message. Clone
                 // keeps Raw usable apart from the parsed document.
@@ -162,7 +162,7 @@ namespace BraroVan.Document.Editor
             var body = new { siteId, domain };
             using (HttpResponseMessage resp = await _http.PostAsync(_base + "/api/domains/fulfill", JsonContent(body), ct))
             {
-                string text = await resp.Content.ReadAsStringAsync(ct);
+                string text = await resp.Content.ReadAsStringAsync();
                 string status = "";
                 string message = "";
                 try
@@ -192,7 +192,7 @@ namespace BraroVan.Document.Editor
             {
                 if (!resp.IsSuccessStatusCode)
                 {
-                    string err = await resp.Content.ReadAsStringAsync(ct);
+                    string err = await resp.Content.ReadAsStringAsync();
                     throw new InvalidOperationException(FriendlyHttpError(resp, err, path: "/api/domains/check-availability"));
                 }
                 JsonElement root = await ReadJsonAsync(resp, ct);
@@ -223,7 +223,7 @@ namespace BraroVan.Document.Editor
             HttpResponseMessage resp = await _http.PostAsync(_base + path, JsonContent(body), ct);
             if (!resp.IsSuccessStatusCode)
             {
-                string err = await resp.Content.ReadAsStringAsync(ct);
+                string err = await resp.Content.ReadAsStringAsync();
                 resp.Dispose();
                 // No response is passed, so the message carries the path but no status code.
                 throw new InvalidOperationException(FriendlyHttpError(null, err, path: path));
@@ -239,7 +239,7 @@ namespace BraroVan.Document.Editor
         /// document.
         /// </summary>
         private static async Task<JsonElement> ReadJsonAsync(HttpResponseMessage resp, CancellationToken ct) =>
-            JsonDocument.Parse(await resp.Content.ReadAsStringAsync(ct)).RootElement.Clone();
+            JsonDocument.Parse(await resp.Content.ReadAsStringAsync()).RootElement.Clone();
 
         /// <summary>
         /// Throws when the property is missing, not a number or outside Int64.

@@ -3,7 +3,7 @@ using System.Resources;
 
 namespace BraroVan.Document.Editor.Properties;
 
-internal static class Strings
+internal static partial class Strings
 {
     private static readonly ResourceManager _rm = new(
         "BraroVan.Document.Editor.Properties.Strings",

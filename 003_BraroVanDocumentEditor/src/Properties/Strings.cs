@@ -6,45 +6,14 @@ namespace BraroVan.Document.Editor.Properties;
 /// 自研多语言字符串访问器：
 /// 直接通过 ResourceManager 在 CurrentUICulture 下读取 Strings.{culture}.resx。
 /// </summary>
-internal static class Strings
+internal static partial class Strings
 {
-    /// <summary>
-    /// The base name must match the namespace-qualified name of the embedded Strings resources; if
-    /// it drifts, every lookup misses and each property returns its own key.
-    /// </summary>
-    private static readonly System.Resources.ResourceManager _rm
-        = new System.Resources.ResourceManager(
-            "BraroVan.Document.Editor.Properties.Strings",
-            typeof(Strings).GetTypeInfo().Assembly);
-
-    /// <summary>按键名从当前 CultureInfo.CurrentUICulture 获取本地化字符串。</summary>
-    public static string Get(string key)
-    {
-        // Any lookup failure, such as a missing resource set or a value that is not a string, is
-        // swallowed, so callers always get a non-null string and never an exception.
-        try
-        {
-            // Looks up the current UI culture on every call, so switching
-            // CultureInfo.CurrentUICulture at runtime changes the next read. Missing keys fall
-            // back through parent cultures to the neutral resources; if none has the key, the key
-            // itself is returned.
-            return _rm.GetString(key, System.Globalization.CultureInfo.CurrentUICulture) ?? key;
-        }
-        catch
-        {
-            // The key doubles as the visible fallback text, which makes untranslated entries easy
-            // to spot in the interface.
-            return key;
-        }
-    }
 
     /// <summary>
     /// Each property re-reads the resource on access instead of caching, so it always follows the
     /// current UI culture. Property name and key string must stay identical; a typo here shows the
     /// key on screen with no error.
     /// </summary>
-    public static string Delete_Branch_Format => Get("Delete_Branch_Format");
-    public static string Confirm_Title => Get("Confirm_Title");
     public static string Add_Branch_Title => Get("Add_Branch_Title");
     public static string Update_Branch_Title => Get("Update_Branch_Title");
     public static string Insert_BranchEmpty_Message => Get("Insert_BranchEmpty_Message");

@@ -8,45 +8,17 @@ namespace BraroVan.Document.Editor.Properties;
 /// 读取 Document.Editor.Favorite/Properties/Strings.resx 的本地化字符串。本插件仍走旧式资源 API。
 /// 字符串使用时放到方法区(body)里调用,不要用 static readonly 字段值。
 /// </summary>
-internal static class Strings
+internal static partial class Strings
 {
-    /// <summary>
-    /// The base name must match the embedded resource's manifest name; if it does not, every lookup
-    /// fails and Get falls back to the key.
-    /// </summary>
-    private static readonly ResourceManager _rm =
-        new ResourceManager(
-            "BraroVan.Document.Editor.Properties.Strings",
-            typeof(Strings).GetTypeInfo().Assembly);
-
-    /// <summary>
-    /// Never returns null. A missing entry or a throwing lookup yields the key itself, so the
-    /// interface shows the key name instead of failing.
-    /// </summary>
-    public static string Get(string key)
-    {
-        try
-        {
-            // CurrentUICulture is read on each call, so a culture change after startup takes
-            // effect on the next access.
-            return _rm.GetString(key, CultureInfo.CurrentUICulture) ?? key;
-        }
-        catch
-        {
-            return key;
-        }
-    }
 
     /// <summary>
     /// These are getters, so every read looks the text up again in the current culture.
     /// </summary>
     public static string Delete_Favorite_FromList_Format => Get(nameof(Delete_Favorite_FromList_Format));
     public static string Delete_Favorite_FromSystem_Format => Get(nameof(Delete_Favorite_FromSystem_Format));
-    public static string Confirm_Title => Get(nameof(Confirm_Title));
     public static string Empty_DocTitle_Message => Get(nameof(Empty_DocTitle_Message));
     public static string Empty_FileName_Message => Get(nameof(Empty_FileName_Message));
     public static string Empty_Url_Message => Get(nameof(Empty_Url_Message));
-    public static string Warning_Title => Get(nameof(Warning_Title));
     public static string Bookmark_ImportTitle => Get(nameof(Bookmark_ImportTitle));
     public static string Bookmark_SourceLabel => Get(nameof(Bookmark_SourceLabel));
     public static string Bookmark_BrowseButton => Get(nameof(Bookmark_BrowseButton));

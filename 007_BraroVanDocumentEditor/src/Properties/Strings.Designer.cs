@@ -3,18 +3,8 @@ namespace BraroVan.Document.Editor.Properties
     using System.Globalization;
     using System.Resources;
 
-    internal static class Strings
+    internal static partial class Strings
     {
-        private static readonly ResourceManager _rm =
-            new ResourceManager(
-                "BraroVan.Document.Editor.Properties.Strings",
-                typeof(Strings).Assembly);
-
-        public static string Get(string key)
-        {
-            try { return _rm.GetString(key, CultureInfo.CurrentUICulture) ?? key; }
-            catch { return key; }
-        }
 
         public static string MediaPlayer_NotInstalled => Get("MediaPlayer_NotInstalled");
         public static string MediaPlayer_LoadError_Format => Get("MediaPlayer_LoadError_Format");

@@ -6,33 +6,8 @@ namespace BraroVan.Document.Editor.Properties;
 /// Localized interface text for the photo-album plugin. Every label is a thin wrapper over Get, so
 /// a missing or broken resource shows its key on screen instead of throwing.
 /// </summary>
-internal static class Strings
+internal static partial class Strings
 {
-    /// <summary>
-    /// The base name must match the manifest name of the embedded Strings resource exactly. If it
-    /// drifts, every lookup fails and each label shows its raw key. Resources are searched in the
-    /// assembly that holds this class. The ResourceManager falls back from the specific culture to
-    /// the neutral resources, for example from "de-DE" to "de" to the invariant set.
-    /// </summary>
-    private static readonly System.Resources.ResourceManager _rm = new(
-        "BraroVan.Document.Editor.Properties.Strings",
-        typeof(Strings).GetTypeInfo().Assembly);
-
-    /// <summary>
-    /// Never throws. Returns the translated text for the current interface language, or the key
-    /// when lookup fails. Callers can use it directly for keys that have no property below.
-    /// </summary>
-    public static string Get(string key)
-    {
-        // CurrentUICulture is read on every call rather than captured once, so a change of
-        // interface language applies to the next read of any property. A key absent from every
-        // culture gives null, and that null is replaced by the key itself. The catch returns the
-        // key for any exception as well, for example when the resource set named below cannot be
-        // found. A null key ends up here too and comes back as null, so only a non-null key is
-        // sure to give a non-null result.
-        try { return _rm.GetString(key, System.Globalization.CultureInfo.CurrentUICulture) ?? key; }
-        catch { return key; }
-    }
 
     /// <summary>
     /// Each property uses the same string as both its name and its resource key, and it looks the

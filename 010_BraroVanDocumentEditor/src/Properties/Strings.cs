@@ -7,27 +7,8 @@ namespace BraroVan.Document.Editor.Properties;
 /// <summary>
 /// 编辑器插件字符串访问器
 /// </summary>
-internal static class Strings
+internal static partial class Strings
 {
-    /// <summary>
-    /// The base name must match the embedded resource's full name in this assembly, or every lookup
-    /// falls back to the key.
-    /// </summary>
-    private static readonly ResourceManager _rm = new(
-        "BraroVan.Document.Editor.Properties.Strings", typeof(Strings).Assembly);
-
-    /// <summary>
-    /// Each property reads the current UI culture at call time, so changing it later changes the
-    /// text returned.
-    /// </summary>
-    public static string Get(string key)
-    {
-        // Any lookup failure, whether an exception from the resource manager or a null for a
-        // missing name, returns the key itself, so callers always get a non-null string and an
-        // untranslated entry shows its key on screen.
-        try { return _rm.GetString(key, CultureInfo.CurrentUICulture) ?? key; }
-        catch { return key; }
-    }
 
     // Flash
     public static string Flash_FileNotFound_Message => Get("Flash_FileNotFound_Message");

@@ -4,19 +4,8 @@ using System.Resources;
 
 namespace BraroVan.Document.Editor.Properties
 {
-    internal static class Strings
+    internal static partial class Strings
     {
-        /// <summary>
-        /// The base name must match the embedded resource name, or every lookup falls back to the
-        /// key.
-        /// </summary>
-        private static readonly ResourceManager _rm = new ResourceManager("BraroVan.Document.Editor.Properties.Strings", typeof(Strings).GetTypeInfo().Assembly);
-        public static string Get(string key)
-        {
-            // A missing resource or a lookup error returns the key itself, so callers never get
-            // null.
-            try { return _rm.GetString(key, CultureInfo.CurrentUICulture) ?? key; } catch { return key; }
-        }
         /// <summary>
         /// Each property looks up its text again on every read, so a culture change shows at once.
         /// </summary>
