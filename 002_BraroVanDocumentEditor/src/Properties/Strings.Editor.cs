@@ -22,4 +22,10 @@ internal static partial class Strings
     public static string NewsPage_NewsTitleLabel => Get("NewsPage_NewsTitleLabel");
     public static string NewsPage_PosTagLabel => Get("NewsPage_PosTagLabel");
     public static string NewsPage_PosTempLabel => Get("NewsPage_PosTempLabel");
+    public static string Chart_AddUnder => Get("Chart_AddUnder");
+    public static string Chart_AddAbove => Get("Chart_AddAbove");
+    public static string Chart_AddPartner => Get("Chart_AddPartner");
+    public static string Chart_LinkPartner => Get("Chart_LinkPartner");
+    public static string Chart_Edit => Get("Chart_Edit");
+    public static string Chart_Refresh => Get("Chart_Refresh");
 }
