@@ -27,6 +27,7 @@ namespace BraroVan.Document.Editor
             this.toolStripWordWrap = new System.Windows.Forms.ToolStripButton();
             this.toolStripSeparator2 = new System.Windows.Forms.ToolStripSeparator();
             this.butSave = new System.Windows.Forms.ToolStripButton();
+            this.butSaveDb = new System.Windows.Forms.ToolStripButton();
             this.labLocation = new System.Windows.Forms.ToolStripLabel();
             this.fontDialog1 = new System.Windows.Forms.FontDialog();
             this.textBox1 = new System.Windows.Forms.TextBox();
@@ -50,6 +51,7 @@ namespace BraroVan.Document.Editor
             this.toolStripWordWrap,
             this.toolStripSeparator2,
             this.butSave,
+            this.butSaveDb,
             this.labLocation});
             this.toolStrip1.Location = new System.Drawing.Point(0, 0);
             this.toolStrip1.Name = "toolStrip1";
@@ -128,6 +130,16 @@ namespace BraroVan.Document.Editor
             this.butSave.ToolTipText = "同时保存到本地硬盘";
             this.butSave.Click += new System.EventHandler(this.butSave_Click);
             // 
+            // butSaveDb
+            // 
+            this.butSaveDb.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+            this.butSaveDb.Image = Properties.Resources.save;
+            this.butSaveDb.ImageTransparentColor = System.Drawing.Color.Magenta;
+            this.butSaveDb.Name = "butSaveDb";
+            this.butSaveDb.Size = new System.Drawing.Size(23, 22);
+            this.butSaveDb.Text = "保存到数据库";
+            this.butSaveDb.Click += new System.EventHandler(this.butSaveDb_Click);
+            // 
             // labLocation
             // 
             this.labLocation.AutoSize = false;
@@ -148,6 +160,8 @@ namespace BraroVan.Document.Editor
             this.textBox1.Size = new System.Drawing.Size(585, 238);
             this.textBox1.TabIndex = 30;
             this.textBox1.TextChanged += new System.EventHandler(this.textBox1_TextChanged);
+            this.textBox1.MouseCaptureChanged += new System.EventHandler(this.textBox1_MouseCaptureChanged);
+            this.textBox1.KeyDown += new System.Windows.Forms.KeyEventHandler(this.textBox1_KeyDown);
             // 
             // contextMenuStrip1
             // 
@@ -219,6 +233,7 @@ namespace BraroVan.Document.Editor
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator2;
         private System.Windows.Forms.ToolStripButton butSave;
+        private System.Windows.Forms.ToolStripButton butSaveDb;
         private System.Windows.Forms.ToolStripLabel labLocation;
         private System.Windows.Forms.ToolStripButton butFont;
         private System.Windows.Forms.FontDialog fontDialog1;
