@@ -11,13 +11,24 @@ namespace BraroVan.Document.Editor.BookmarkImport;
 public static class BookmarkImporter
 {
     public static string GetChromeBookmarksPath()
-        => CombineUserData("Google", "Chrome", "User Data", "Default", "Bookmarks");
+        => FirstExisting(CombineUserData("Google", "Chrome", "User Data", "Default", "Bookmarks"),
+                         CombineConfig("google-chrome", "Default", "Bookmarks"));
 
     public static string GetEdgeBookmarksPath()
-        => CombineUserData("Microsoft", "Edge", "User Data", "Default", "Bookmarks");
+        => FirstExisting(CombineUserData("Microsoft", "Edge", "User Data", "Default", "Bookmarks"),
+                         CombineConfig("microsoft-edge", "Default", "Bookmarks"));
 
     public static string GetBraveBookmarksPath()
-        => CombineUserData("BraveSoftware", "Brave-Browser", "User Data", "Default", "Bookmarks");
+        => FirstExisting(CombineUserData("BraveSoftware", "Brave-Browser", "User Data", "Default", "Bookmarks"),
+                         CombineConfig("BraveSoftware", "Brave-Browser", "Default", "Bookmarks"));
+
+    /// <summary>On Linux the browsers keep their profiles under ~/.config (ApplicationData).</summary>
+    private static string CombineConfig(params string[] segments)
+        => Path.Combine(new[] { Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) }.Concat(segments).ToArray());
+
+    /// <summary>The Windows path when it exists, else the Linux one when that exists, else the Windows path.</summary>
+    private static string FirstExisting(string windowsPath, string linuxPath)
+        => !File.Exists(windowsPath) && File.Exists(linuxPath) ? linuxPath : windowsPath;
 
     public static string GetIEFavoritesPath()
         => Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
