@@ -143,8 +143,9 @@ namespace BraroVan.Document.Editor
             {
                 var t = new TemplateFile { FileId = Convert.ToInt32(r["FileId"]), FileName = Convert.ToString(r["FileName"]), FilePath = DocNodeData.GetFullPath(Convert.ToString(r["FilePath"])) };
                 box.Items.Add(t);
-                if (t.FileId == selected) box.SelectedItem = t;
             }
+            foreach (TemplateFile t in box.Items)
+                if (t.FileId == selected) box.SelectedItem = t;
         }
 
         /// <summary>Stores the chosen news content and news list templates.</summary>
