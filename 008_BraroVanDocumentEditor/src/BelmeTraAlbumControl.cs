@@ -126,7 +126,7 @@ public class BelmeTraAlbumControl : UserControl, IEditorInterface
         status.Text = string.Format(Strings.BelmeTra_AlbumPhotos_Header_Format, album.Title, page.Total);
     }
 
-    private async Task CreateAlbumAsync()
+    public async Task CreateAlbumAsync()
     {
         using var f = new AlbumPickerForm();
         if (f.ShowDialog(this) != DialogResult.OK) return;

@@ -11,12 +11,19 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using Microsoft.Web.WebView2.WinForms;
+using BelmeTra.Common.Models;
+using BelmeTra.Common.Settings;
+using BelmeTra.Common.Storage;
 using Xunit;
 
 namespace BraroVan.Tests
 {
+    /// <summary>The editor tests drive WinForms and the shared Db, so they run alone.</summary>
+    [CollectionDefinition("Editor", DisableParallelization = true)]
+    public class EditorCollection { }
+
     /// <summary>The editors and viewers of BraroVan.Document.Editor, each on input made here.</summary>
-    [Collection("Db")]
+    [Collection("Editor")]
     public class EditorTests
     {
         private static readonly string Dir = Path.Combine(Path.GetTempPath(), "bv-editor-" + Guid.NewGuid().ToString("N"));
@@ -26,14 +33,14 @@ namespace BraroVan.Tests
             Directory.CreateDirectory(Dir);
         }
 
-        private static T Field<T>(object o, string name) =>
+        internal static T Field<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 
         /// <summary>Continuations posted to the current context run on this (UI) thread.</summary>
         private static void UiContext() => SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
 
         /// <summary>Runs the message loop until the condition holds or the time is up.</summary>
-        private static bool Pump(Func<bool> until, int ms = 10000)
+        internal static bool Pump(Func<bool> until, int ms = 10000)
         {
             var sw = Stopwatch.StartNew();
             while (!until() && sw.ElapsedMilliseconds < ms)
@@ -45,7 +52,7 @@ namespace BraroVan.Tests
         }
 
         /// <summary>Fills the next modal form of type T with fill when it opens.</summary>
-        private static void WhenShown<T>(Action<T> fill) where T : Form
+        internal static void WhenShown<T>(Action<T> fill) where T : Form
         {
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
@@ -237,6 +244,83 @@ namespace BraroVan.Tests
                 player.Stop();
                 player.Close();
             }
+        }
+    }
+
+    /// <summary>The online viewers against the stand-in server, with a fresh config folder.</summary>
+    [Collection("Editor")]
+    public class EditorOnlineTests : IClassFixture<StandInServerFixture>, IDisposable
+    {
+        private readonly StandInServerFixture _f;
+        private readonly string _prevConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        private readonly string _home = Path.Combine(Path.GetTempPath(), "bv-online-" + Guid.NewGuid().ToString("N"));
+
+        public EditorOnlineTests(StandInServerFixture f)
+        {
+            _f = f;
+            Directory.CreateDirectory(_home);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _home);
+            new BelmeTraSettings { AuthApiUrl = f.Url, ApiBaseUrl = f.Url, AccessToken = f.SignIn(), TokenExpiresAt = DateTime.UtcNow.AddHours(1) }.Save();
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        }
+
+        public void Dispose() => Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _prevConfig);
+
+        private static void Wait(Task t)
+        {
+            while (!t.IsCompleted) { Application.DoEvents(); Thread.Sleep(10); }
+            t.GetAwaiter().GetResult();
+        }
+
+        [Fact]
+        public void AlbumIsCreatedAndAPhotoUploaded()
+        {
+            string photo = Path.Combine(_home, "beach.png");
+            using (var bmp = new Bitmap(8, 8)) bmp.Save(photo, System.Drawing.Imaging.ImageFormat.Png);
+            using (var form = new Form())
+            using (var viewer = new BelmeTraAlbumControl { Dock = DockStyle.Fill })
+            {
+                form.Controls.Add(viewer);
+                form.Show();
+                EditorTests.WhenShown<AlbumPickerForm>(f => { EditorTests.Field<TextBox>(f, "txtTitle").Text = "Holiday"; EditorTests.Field<Button>(f, "btnOk").PerformClick(); });
+                Wait(viewer.CreateAlbumAsync());
+                Album album = Assert.Single(viewer.Albums, a => a.Title == "Holiday");
+
+                var done = new TaskCompletionSource<UploadState>();
+                viewer.UploadStateChanged += (s, e) => { if (e.NewState == UploadState.Succeeded || e.NewState == UploadState.Failed) done.TrySetResult(e.NewState); };
+                viewer.QueueUploads(album, new[] { photo });
+                Assert.True(EditorTests.Pump(() => done.Task.IsCompleted, 20000));
+                Assert.Equal(UploadState.Succeeded, done.Task.Result);
+
+                Wait(viewer.OpenAlbumAsync(album));
+                Assert.Contains("beach", EditorTests.Field<ListView>(viewer, "list").Items.Cast<ListViewItem>().Select(i => i.Text));
+            }
+        }
+
+        [Fact]
+        public void AirWebFolderRunsTheSiteWizard()
+        {
+            Db.SetDatabasePath = _home;
+            DocNodeData.DocRootFolder = _home;
+            DocNodeData.CurrentNode = new TreeNode("Bakery") { Tag = new DocNodeData(7, "Bakery", 0, "folder", "airweb", "Bakery", "") };
+            using (var form = new Form())
+            using (var site = new AirWebSiteControl { Dock = DockStyle.Fill })
+            {
+                form.Controls.Add(site);
+                form.Show();
+                site.Display();
+                EditorTests.Field<Dictionary<string, TextBox>>(site, "_boxes")["kind"].Text = "business";
+                EditorTests.Field<Dictionary<string, TextBox>>(site, "_boxes")["category"].Text = "Bakery";
+                EditorTests.Field<Dictionary<string, TextBox>>(site, "_boxes")["offer"].Text = "Sourdough bread";
+                EditorTests.Field<TextBox>(site, "_txtDomain").Text = "bakery.example";
+                var run = site.CreateSiteAsync(CancellationToken.None);
+                Wait(run);
+                Assert.True(run.Result, site.StatusText);
+            }
+            var config = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(_home, "airweb-7.json"))).RootElement;
+            long siteId = config.GetProperty("siteId").GetInt64();
+            Assert.Equal(_f.Url + "/preview/sites/" + siteId, config.GetProperty("previewUrl").GetString());
+            Assert.Contains("Sourdough bread", config.GetProperty("prompt").GetString());
         }
     }
 }
