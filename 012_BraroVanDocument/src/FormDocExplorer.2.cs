@@ -1,6 +1,5 @@
 using BraroVan.Common;
 using BraroVan.Common.AdoNet;
-using BraroVan.Common.Utility;
 using BraroVan.Document.Editor;
 using BraroVan.Document.WinForm;
 using System.Text;

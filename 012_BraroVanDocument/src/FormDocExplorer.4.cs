@@ -16,8 +16,6 @@ using ImageList = System.Windows.Forms.ImageList;
 using System.Text;
 using BelmeTra.Common;
 using System.Net.Http;
-using DevelopersGroup.FtpSync;
-using BraroVan.ViewQuery;
 using System.Data.SqlClient;
 using Microsoft.Web.WebView2.Core;
 using System.Configuration;

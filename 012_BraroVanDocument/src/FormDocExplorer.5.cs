@@ -7,7 +7,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using BraroVan.Common.Utility;
 using BraroVan.Document.Editor;
 using BraroVan.Document.Properties;
 using BelmeTra.Common;

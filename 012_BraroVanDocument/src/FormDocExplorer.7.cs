@@ -9,13 +9,11 @@ using System.Drawing;
 
 using System.Data;
 
-using MonthCalendar;
 
 using BraroVan.Document.Editor;
 using System.Linq;
 using BraroVan.Common;
 using System.Drawing.Imaging;
-using BraroVan.Document.Editor.Convert;
 
 namespace BraroVan.Document
 {

@@ -13,8 +13,6 @@ using BraroVan.Document.Editor;
 using BraroVan.Document.WinForm;
 using BraroVan.Common;
 using BraroVan.Common.AdoNet;
-using BraroVan.Common.Utility;
-using BraroVan.Document.Utility;
 using BraroVan.Document.Properties;
 using Microsoft.Web.WebView2.WinForms;
 using Microsoft.Web.WebView2.Core;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
 using BelmeTra.Common;
-using BraroVan.Common.Utility;
 using BraroVan.Document.Properties;
 
 namespace BraroVan.Document
