@@ -484,6 +484,43 @@ namespace BraroVan.Document
             }
         }
 
+        /// <summary>Stages every third-party plugin the feed has a newer version of; the upgrades
+        /// apply at the next start. Returns how many were staged.</summary>
+        private async Task<int> StagePluginUpdatesAsync()
+        {
+            if (pluginRegistry == null || _upgradeUrls == null || _upgradeUrls.Count == 0) return 0;
+            var feed = await PluginUpdateService.FetchPluginManifestAsync(_upgradeUrls, System.Threading.CancellationToken.None);
+            var seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            int staged = 0;
+            foreach (var p in pluginRegistry.All)
+            {
+                if (p.Source != PluginSource.ThirdParty || string.IsNullOrEmpty(p.BaseDirectory)) continue;
+                string id = Path.GetFileName(p.BaseDirectory);
+                if (!seen.Add(id) || !feed.TryGetValue(id, out var f)) continue;
+                if (!Version.TryParse(f.Ver, out var offered) || (Version.TryParse(p.Version, out var have) && offered <= have)) continue;
+                if (await PluginUpdateService.UpgradeOneAsync(f.Url, pluginRegistry.EditorConfigPath, System.Threading.CancellationToken.None)) staged++;
+            }
+            return staged;
+        }
+
+        private void ShowPluginUpdateReady(int count)
+        {
+            _pluginUpdateStaged = true;
+            statusUpdate.Text = string.Format(Strings.Plugin_Update_Ready_Format, count);
+            statusUpdate.Visible = true;
+        }
+
+        private void statusUpdate_Click(object sender, EventArgs e)
+        {
+            if (HostUpdateService.HasStagedUpdate)
+            {
+                if (MessageBox.Show(this, Strings.Update_Restart_Confirm, Strings.Update_Restart_Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                    HostUpdateService.ApplyAndRestart();
+            }
+            else if (_pluginUpdateStaged && MessageBox.Show(this, Strings.Plugin_Install_Restart_Confirm, Strings.Update_Restart_Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                Application.Restart();
+        }
+
         private void mainHelp_Click(object sender, EventArgs e)
         {
             string m_uiLang = System.Globalization.CultureInfo.CurrentUICulture.Name

@@ -45,8 +45,9 @@ namespace BraroVan.Document
             if (!PluginPaths.EnsureCreated())
                 return Fail(InstallStatus.Failed, "Plugin directory is not writable.");
 
-            // Extract into a temp dir for validation.
-            var extractDir = Path.Combine(Path.GetTempPath(), "PluginInstall_" + Guid.NewGuid().ToString("N"));
+            // Extract into a dot folder under the plugin root for validation: the Directory.Move
+            // into staging below only works within one filesystem.
+            var extractDir = Path.Combine(PluginPaths.PluginRoot, ".install_" + Guid.NewGuid().ToString("N"));
             try
             {
                 Directory.CreateDirectory(extractDir);
