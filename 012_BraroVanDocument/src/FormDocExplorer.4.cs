@@ -267,6 +267,19 @@ namespace BraroVan.Document
 
         
 
+        /// <summary>
+        /// The membership check at start, for the signed-in account (else the system user), then the
+        /// version label and buy link it decides.
+        /// </summary>
+        private void VerifyMembershipAtStart()
+        {
+            var s = BelmeTra.Common.Settings.BelmeTraSettings.Load();
+            if (s.HasValidToken && !string.IsNullOrEmpty(s.UserName)) m_username = s.UserName;
+            m_usernameid = string.IsNullOrEmpty(m_username) ? SystemInformation.UserName : m_username;
+            VerifyUser(Uri.EscapeDataString(m_usernameid));
+            InitialAndSaveUserInfo();
+        }
+
         private void VerifyUser(string RegisterUserId)
         {
             string url = ConfigurationManager.AppSettings.Get("CheckMembershipUrl") + "?usernameid=" + RegisterUserId + "&serviceid=10";
@@ -649,7 +662,7 @@ namespace BraroVan.Document
                 string m_account = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
                 if (!string.IsNullOrEmpty(m_account))
                 {
-                    string m_domain = m_account.Substring(0, m_account.IndexOf("\\"));
+                    string m_domain = m_account.IndexOf("\\") < 0 ? "" : m_account.Substring(0, m_account.IndexOf("\\"));
                     string m_user = m_account.Substring(m_account.IndexOf("\\") + 1);
                 }
                 Environment.Exit(1);

@@ -110,6 +110,7 @@ namespace BraroVan.Document
                 _splashSafetyTimer.Tick += (s, ev) => { CloseStartupSplash(); };
                 _splashSafetyTimer.Start();
             }
+            VerifyMembershipAtStart();
         }
 
 

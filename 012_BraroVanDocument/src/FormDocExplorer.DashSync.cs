@@ -56,6 +56,10 @@ namespace BraroVan.Document
             displayName.Click += SetDisplayName_Click;
             _accountMenu.DropDownItems.Add(displayName);
 
+            ToolStripMenuItem license = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.License_Title };
+            license.Click += (s, e) => { using (var f = new FormLicense(_getInfoUrls)) f.ShowDialog(this); };
+            _accountMenu.DropDownItems.Add(license);
+
             ToolStripMenuItem backupStatus = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.Backup_Status_MenuItem };
             backupStatus.Click += (s, e) =>
             {
@@ -117,6 +121,58 @@ namespace BraroVan.Document
             // Sets the initial sign-in and sign-out state; it also runs each time the Account menu
             // opens.
             RefreshAccountMenu();
+        }
+
+        /// <summary>
+        /// Opens the sign-in dialog; once signed in, the premium folders are added and the gated plugins
+        /// the licence covers are installed in the background.
+        /// </summary>
+        private void AccountSignIn_Click(object sender, EventArgs e)
+        {
+            using (var f = new FormSignIn())
+                if (f.ShowDialog(this) != DialogResult.OK) return;
+            RefreshAccountMenu();
+            m_username = BelmeTra.Common.Settings.BelmeTraSettings.Load().UserName ?? m_username;
+            try { AddPremiumFeaturesToTree(); } catch { }
+            _ = EnsureGatedPluginsOnSignInAsync();
+        }
+
+        private void AccountSignOut_Click(object sender, EventArgs e)
+        {
+            var s = BelmeTra.Common.Settings.BelmeTraSettings.Load();
+            s.AccessToken = null;
+            s.TokenExpiresAt = null;
+            s.Save();
+            RefreshAccountMenu();
+        }
+
+        /// <summary>Sign in or Sign out by the stored session; the menu names the signed-in account.</summary>
+        private void RefreshAccountMenu()
+        {
+            if (_accountMenu == null) return;
+            var s = BelmeTra.Common.Settings.BelmeTraSettings.Load();
+            bool signedIn = s.HasValidToken;
+            string who = string.IsNullOrEmpty(s.DisplayName) ? s.UserName : s.DisplayName;
+            _accountSignIn.Visible = !signedIn;
+            _accountSignOut.Visible = signedIn;
+            _accountMenu.Text = BraroVan.Document.Properties.Strings.App_Menu_Account
+                + (signedIn && !string.IsNullOrEmpty(who) ? " (" + who + ")" : "");
+        }
+
+        /// <summary>Asks for the name this device shows to LAN-share peers.</summary>
+        private void SetDisplayName_Click(object sender, EventArgs e)
+        {
+            using (var f = new Form { Text = BraroVan.Document.Properties.Strings.DisplayName_MenuItem, ClientSize = new System.Drawing.Size(320, 100),
+                       FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent, MinimizeBox = false, MaximizeBox = false })
+            {
+                var txt = new TextBox { Text = ShareIdentity.DisplayName, Location = new System.Drawing.Point(12, 34), Size = new System.Drawing.Size(296, 23) };
+                var ok = new Button { Text = BraroVan.Document.Properties.Strings.Common_OK, DialogResult = DialogResult.OK, Location = new System.Drawing.Point(233, 66) };
+                f.Controls.AddRange(new Control[] { new Label { Text = BraroVan.Document.Properties.Strings.DisplayName_Prompt, Location = new System.Drawing.Point(12, 10), AutoSize = true }, txt, ok });
+                f.AcceptButton = ok;
+                if (f.ShowDialog(this) != DialogResult.OK) return;
+                ShareIdentity.DisplayName = txt.Text;
+            }
+            MessageBox.Show(this, BraroVan.Document.Properties.Strings.DisplayName_Saved, BraroVan.Document.Properties.Strings.DisplayName_MenuItem);
         }
 
         private void SharedFiles_Click(object sender, EventArgs e)

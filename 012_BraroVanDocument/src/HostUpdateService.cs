@@ -78,7 +78,7 @@ namespace BraroVan.Document
             if (mgr is null || info is null) return;
             // Unlike the other members, this call is not wrapped in a try, so download failures
             // reach the caller.
-            await mgr.DownloadUpdatesAsync(info, null, false, default).ConfigureAwait(false);
+            await mgr.DownloadUpdatesAsync(info, null, default).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace BraroVan.Document
                 // Checked only after the check finishes; the check itself is not given the token.
                 if (ct.IsCancellationRequested) return null;
 
-                await mgr.DownloadUpdatesAsync(info, null, false, ct).ConfigureAwait(false);
+                await mgr.DownloadUpdatesAsync(info, null, ct).ConfigureAwait(false);
                 // Stored only after the download succeeds, so a cancelled or failed download
                 // leaves any earlier staged release in place.
                 _mgr = mgr; _staged = info;
