@@ -18,12 +18,13 @@ public sealed partial class StandInServer : IDisposable
     public string StateDir { get; }
     public string BaseUrl => "http://127.0.0.1:" + Port;
 
-    public StandInServer(int port, string stateDir)
+    /// <summary>Answers on <paramref name="port"/> and on any extra ports (Ollama's fixed 11434, say).</summary>
+    public StandInServer(int port, string stateDir, params int[] extraPorts)
     {
         Port = port;
         StateDir = Path.GetFullPath(stateDir);
         Directory.CreateDirectory(StateDir);
-        _listener.Prefixes.Add(BaseUrl + "/");
+        foreach (int p in new[] { port }.Concat(extraPorts)) _listener.Prefixes.Add("http://127.0.0.1:" + p + "/");
         AddAuthRoutes();
         AddBackupRoutes();
         AddPhotoRoutes();
