@@ -35,7 +35,7 @@ namespace BraroVan.Document
             Controls.AddRange(new Control[]
             {
                 new Label { Text = licensed ? Strings.Auth_Authorized : Strings.Auth_Unauthorized, Location = new Point(14, 14), AutoSize = true, Font = font, ForeColor = licensed ? Color.DarkBlue : Color.Red },
-                new Label { Text = Strings.Auth_TrialLabel + " " + (licensed ? Strings.Auth_Word_Use : Strings.Auth_Word_Trial), Location = new Point(14, 44), AutoSize = true },
+                new Label { Text = licensed ? Strings.Auth_Word_Use : Strings.Auth_Word_Trial, Location = new Point(14, 44), AutoSize = true },
                 new Label { Text = string.Format(Strings.Auth_Period_Format, StartDate, EndDate), Location = new Point(14, 70), AutoSize = true },
                 new Label
                 {
