@@ -124,6 +124,60 @@ public sealed partial class StandInServer
         return parts.Count == 1 ? "A " + parts[0] + "." : "A video of " + parts.Count + " frames: " + string.Join("; ", parts.Distinct()) + ".";
     }
 
+    /// <summary>The first JSON object written out in the prompt, when it parses as JSON.</summary>
+    private static JsonNode? TemplateJson(string system)
+    {
+        int start = system.IndexOf('{'), depth = 0;
+        for (int i = start; start >= 0 && i < system.Length; i++)
+        {
+            depth += system[i] == '{' ? 1 : system[i] == '}' ? -1 : 0;
+            if (depth == 0) { try { return JsonNode.Parse(system.Substring(start, i - start + 1)); } catch { return null; } }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Fills a JSON template from the text: a list of plain objects gets one per numbered line ("3. headline — text"),
+    /// a list of objects holding lists gets one; numbers take the line's number, strings its parts.
+    /// </summary>
+    private static JsonNode Fill(JsonNode tpl, string text, (int id, string line)? item)
+    {
+        if (tpl is JsonObject o)
+        {
+            var r = new JsonObject();
+            foreach (var p in o)
+            {
+                if (p.Value is JsonArray a && a.FirstOrDefault() is JsonObject inner)
+                {
+                    var list = new JsonArray();
+                    if (inner.Any(x => x.Value is JsonArray)) list.Add(Fill(inner, text, item));
+                    else
+                        foreach (Match m in Regex.Matches(text, "^\\s*(\\d+)[.)]\\s*(.+)$", RegexOptions.Multiline))
+                            list.Add(Fill(inner, text, (int.Parse(m.Groups[1].Value), m.Groups[2].Value.Trim())));
+                    r[p.Key] = list;
+                }
+                else if (p.Value is JsonValue v && v.TryGetValue<double>(out _)) r[p.Key] = item?.id ?? 0;
+                else
+                {
+                    string line = item?.line ?? "", head = line.Split(new[] { " — ", " - " }, 2, StringSplitOptions.None)[0];
+                    string k = p.Key.ToLowerInvariant();
+                    r[p.Key] = item != null
+                        ? (k is "headline" or "title" or "name" ? head : FirstSentence(line.Length > head.Length ? line.Substring(head.Length).Trim(' ', '—', '-') : line))
+                        : k == "title" ? TopWord(text) : FirstSentence(Regex.Replace(text, "^\\s*\\d+[.)]\\s*", "", RegexOptions.Multiline));
+                }
+            }
+            return r;
+        }
+        return tpl.DeepClone();
+    }
+
+    /// <summary>The text's most frequent longer word, capitalised: a title for a group of lines.</summary>
+    private static string TopWord(string text)
+    {
+        var w = Regex.Matches(text.ToLowerInvariant(), "\\p{L}{5,}").Cast<Match>().GroupBy(m => m.Value).OrderByDescending(g => g.Count()).ThenBy(g => g.Key).FirstOrDefault()?.Key ?? "items";
+        return char.ToUpperInvariant(w[0]) + w.Substring(1);
+    }
+
     /// <summary>
     /// The JSON object the system prompt asks for: each key of its template filled from the user's text.
     /// Dates, times and places are found by their form; other keys by the words of their name followed by a
@@ -131,6 +185,8 @@ public sealed partial class StandInServer
     /// </summary>
     private static JsonObject JsonReply(string system, string user)
     {
+        if (TemplateJson(system) is JsonObject nested && nested.Any(p => p.Value is JsonArray a && a.FirstOrDefault() is JsonObject))
+            return (JsonObject)Fill(nested, user, null);
         var tm = Regex.Match(system, "\\{[^{}]*\"\\w+\"[^{}]*\\}", RegexOptions.Singleline);
         var today = Regex.Match(system, "Today is (\\d{4}-\\d{2}-\\d{2})") is { Success: true } td ? DateTime.Parse(td.Groups[1].Value, CultureInfo.InvariantCulture) : DateTime.Today;
         string text = Regex.Replace(user, "\\s+", " ").Trim(), rest = text;
