@@ -109,6 +109,7 @@ namespace BraroVan.Document
                 _splashSafetyTimer.Tick += (s, ev) => { CloseStartupSplash(); };
                 _splashSafetyTimer.Start();
             }
+            VerifyMembershipAtStart();
         }
 
 
