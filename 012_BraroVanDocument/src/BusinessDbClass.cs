@@ -1471,7 +1471,7 @@ namespace BraroVan.Document
                 string m_sourcefolder = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
                 // Prefer the document root folder over the executable folder.
                 if (!string.IsNullOrWhiteSpace(Editor.DocNodeData.DocRootFolder)) m_sourcefolder = Editor.DocNodeData.DocRootFolder;
-                string m_aboutdbname = "GarriRex.sqlite";
+                string m_aboutdbname = BraroVan.Common.AdoNet.Db.SqliteFileName;
                 System.IO.File.Copy(System.IO.Path.Combine(m_sourcefolder, m_aboutdbname), System.IO.Path.Combine(m_rootfolder, m_aboutdbname), true);
                 // After a successful copy, DocRootFolder points at the backup folder, so later
                 // GetFullPath calls resolve there.

@@ -350,7 +350,7 @@ public partial class FormDocExplorer : System.Windows.Forms.Form, IForm, IHostFi
     /// </summary>
     private void RunFirstRunImportWizard()
     {
-        using (var wizard = new WinForm.FormFirstRunImport(withRestoreOption: true))
+        using (var wizard = new WinForm.FormFirstRunImport(firstRun: true))
         {
             DialogResult result = wizard.ShowDialog(this);
 
@@ -384,6 +384,72 @@ public partial class FormDocExplorer : System.Windows.Forms.Form, IForm, IHostFi
             }
 
             treeView1.SelectedNode = nexi;
+        }
+    }
+
+    /// <summary>
+    /// Inserts the first project as the current one and returns its id (0 or below on failure).
+    /// </summary>
+    private int InsertFirstRunProject(string name)
+    {
+        try
+        {
+            var row = new Dictionary<string, object>
+            {
+                ["UserId"] = m_username ?? string.Empty,
+                ["ProjectName"] = name,
+                ["ProjectStatus"] = "current",
+                ["Description"] = name,
+                ["RootFolder"] = DocNodeData.DocRootFolder ?? string.Empty,
+                ["CreatedDate"] = DateTime.Now,
+                ["UpdatedDate"] = DateTime.Now
+            };
+            return BusinessClass.Instance.TableProject.Insert(row, true);
+        }
+        catch (Exception) { return -1; }
+    }
+
+    /// <summary>
+    /// Imports each chosen source under the node: a local folder as it is, a browser's bookmarks
+    /// as .url files written to &lt;root&gt;\Bookmarks\&lt;name&gt; and imported from there.
+    /// </summary>
+    private void RunSourceImports(TreeNode root, IList<WinForm.FormFirstRunImport.ImportSource> sources)
+    {
+        m_totalFilesNum = 0;
+        m_totalFolderNum = 0;
+        foreach (var src in sources)
+        {
+            try
+            {
+                string path = src.Path;
+                string filter = "";
+                if (src.Kind == WinForm.FormFirstRunImport.ImportSourceKind.ChromiumBookmarks)
+                {
+                    string baseDir = string.IsNullOrEmpty(DocNodeData.DocRootFolder) ? Application.StartupPath : DocNodeData.DocRootFolder;
+                    path = Path.Combine(baseDir, "Bookmarks", SanitizeFileName(src.ShortName ?? src.DisplayName));
+                    WriteBookmarkFiles(Editor.BookmarkImport.BookmarkImporter.LoadFromChromium(src.Path), path);
+                    filter = ".url";
+                }
+                AddFilesToTreeView(root, path, root.Nodes.Count, filter);
+            }
+            catch (Exception) { }
+        }
+        root.Expand();
+    }
+
+    private void WriteBookmarkFiles(Editor.BookmarkImport.BookmarkFolder folder, string dir)
+    {
+        Directory.CreateDirectory(dir);
+        foreach (var item in folder.Items)
+        {
+            string name = SanitizeFileName(item.Title);
+            if (string.IsNullOrEmpty(name)) name = "Link";
+            File.WriteAllText(Path.Combine(dir, name + ".url"), "[InternetShortcut]\r\nURL=" + item.Url + "\r\n");
+        }
+        foreach (var sub in folder.Folders)
+        {
+            string name = SanitizeFileName(sub.Name);
+            WriteBookmarkFiles(sub, Path.Combine(dir, string.IsNullOrEmpty(name) ? "Folder" : name));
         }
     }
 
@@ -451,7 +517,7 @@ public partial class FormDocExplorer : System.Windows.Forms.Form, IForm, IHostFi
             if (!IsEditorTypeRegistered(type)) return;
             try
             {
-                var node = GenerateOneTreeNodeAndSaveToDB(name, fid, dbid ?? string.Empty, order++, type, string.Empty, null);
+                var node = GenerateOneTreeNodeAndSaveToDB(name, fid, dbid ?? string.Empty, order++, type, string.Empty);
                 features!.Nodes.Add(node);
             }
             catch (Exception) { }
@@ -463,6 +529,21 @@ public partial class FormDocExplorer : System.Windows.Forms.Form, IForm, IHostFi
         try { CreateDatedNote(features); } catch (Exception) { }
 
         features!.Expand();
+    }
+
+    /// <summary>
+    /// Returns the project root's child folder with the given name, creating it (a top-level "db"
+    /// folder, as ReconcileReleaseNoteParent makes it) when there is none.
+    /// </summary>
+    private TreeNode EnsureFeatureFolder(TreeNode root, string name)
+    {
+        foreach (TreeNode child in root.Nodes)
+        {
+            if (child.Tag is DocNodeData d && !(d is FileDocNodeData) && child.Text == name) return child;
+        }
+        TreeNode node = GenerateOneTreeNodeAndSaveToDB(name, 0, string.Empty, 0, "db", name);
+        root.Nodes.Insert(0, node);
+        return node;
     }
 
     /// <summary>
@@ -501,7 +582,7 @@ public partial class FormDocExplorer : System.Windows.Forms.Form, IForm, IHostFi
             if (!IsEditorTypeRegistered(type) || HasTyped(type)) return;
             try
             {
-                var node = GenerateOneTreeNodeAndSaveToDB(name, fid, dbid ?? string.Empty, order++, type, string.Empty, null);
+                var node = GenerateOneTreeNodeAndSaveToDB(name, fid, dbid ?? string.Empty, order++, type, string.Empty);
                 features!.Nodes.Add(node);
                 added++;
             }
@@ -522,8 +603,7 @@ public partial class FormDocExplorer : System.Windows.Forms.Form, IForm, IHostFi
                     m_username ?? string.Empty,
                     order++,
                     "ol",
-                    string.Empty,
-                    null);
+                    string.Empty);
 
                 features!.Nodes.Add(olNode);
 
@@ -836,7 +916,7 @@ public partial class FormDocExplorer : System.Windows.Forms.Form, IForm, IHostFi
             return;
         }
 
-        using (var wizard = new WinForm.FormFirstRunImport(withRestoreOption: false))
+        using (var wizard = new WinForm.FormFirstRunImport(firstRun: false))
         {
             if (wizard.ShowDialog(this) != DialogResult.OK) return;
             if (wizard.SelectedSources.Count == 0) return;

@@ -279,7 +279,7 @@ namespace BraroVan.Document
             catch
             {
             }
-            this.Dispose();
+            this.Close();
         }
 
         private void menuUpdateFolder_Click(object sender, System.EventArgs e)

@@ -49,7 +49,7 @@ namespace BraroVan.Document
             m_totalFolderNum = 0;
 
             TreeNode curNode = treeView1.SelectedNode;
-            ImportLocalFoldersFiles(treeView1.SelectedNode, m_folder, treeView1.SelectedNode.Nodes.Count + 1, ".url");
+            AddFilesToTreeView(treeView1.SelectedNode, m_folder, treeView1.SelectedNode.Nodes.Count + 1, ".url");
             treeView1.SelectedNode = curNode.Nodes[curNode.Nodes.Count - 1];
             m_import.Hide();
             ExpandNodes();
@@ -60,7 +60,44 @@ namespace BraroVan.Document
         {
             if (IsExpired()) return;
 
-            ImportLocalFoldersFiles(treeView1.SelectedNode, Environment.GetFolderPath(Environment.SpecialFolder.Favorites), treeView1.SelectedNode.Nodes.Count + 1, ".url");
+            AddFilesToTreeView(treeView1.SelectedNode, Environment.GetFolderPath(Environment.SpecialFolder.Favorites), treeView1.SelectedNode.Nodes.Count + 1, ".url");
+        }
+
+        /// <summary>
+        /// Imports the disk folder m_path as a "disk" folder node under m_node (order m_order), with
+        /// its subfolders and the files whose extension is m_filter (all files when empty), into
+        /// the tree and the database.
+        /// </summary>
+        public void AddFilesToTreeView(TreeNode m_node, string m_path, int m_order, string m_filter)
+        {
+            if (m_node == null || string.IsNullOrEmpty(m_path) || !Directory.Exists(m_path)) return;
+            int m_parentid = m_node.Tag is DocNodeData m_parent ? m_parent.Id : 0;
+            string m_name = Path.GetFileName(m_path.TrimEnd(Path.DirectorySeparatorChar));
+            TreeNode m_folder = GenerateOneTreeNodeAndSaveToDB(string.IsNullOrEmpty(m_name) ? m_path : m_name, m_parentid, m_path, m_order, "disk", m_path);
+            m_node.Nodes.Add(m_folder);
+            m_import.SetFolderNum = ++m_totalFolderNum;
+            int m_folderid = ((DocNodeData)m_folder.Tag).Id;
+
+            string[] m_subdirs = Directory.GetDirectories(m_path);
+            Array.Sort(m_subdirs, StringComparer.OrdinalIgnoreCase);
+            foreach (string m_dir in m_subdirs)
+            {
+                AddFilesToTreeView(m_folder, m_dir, m_folder.Nodes.Count, m_filter);
+            }
+
+            string[] m_files = Directory.GetFiles(m_path, "*" + (m_filter ?? ""));
+            Array.Sort(m_files, StringComparer.OrdinalIgnoreCase);
+            foreach (string m_file in m_files)
+            {
+                string m_imagekey = GetFileImagekey(m_file);
+                TreeNode m_filenode = BusinessDbClass.GengerateOneTreeNode(0, Path.GetFileName(m_file), m_folder.Nodes.Count,
+                    m_file, m_file, m_imagekey, Path.GetExtension(m_file), 0);
+                FileDocNodeData m_data = (FileDocNodeData)m_filenode.Tag;
+                m_data.GetFileSizeFromFile();
+                m_folder.Nodes.Add(m_filenode);
+                BusinessDbClass.InsertFileInfoToDatabase(m_data, m_folderid, m_imagekey);
+                m_import.SetFileNum = ++m_totalFilesNum;
+            }
         }
 
         /// <summary>

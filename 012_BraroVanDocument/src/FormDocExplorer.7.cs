@@ -31,7 +31,6 @@ namespace BraroVan.Document
     {
         private delegate void ActualFuncForSaveToDisk(string m_path, string m_content, System.Text.Encoding m_encoder);
         private delegate void FinishLoading();
-        private delegate void LoadInitDataEvent();
         private static readonly HashSet<string> _seedStopWords = new HashSet<string>(System.StringComparer.OrdinalIgnoreCase)
         {
             "the","and","for","with","that","this","are","was","will","you","your","our",
@@ -436,8 +435,6 @@ namespace BraroVan.Document
             }
              
         }
-
-        sealed class ParsedEvent { public DateTime? Date; public string Time; public string Title; public string Location; }
 
         sealed class FolderListComparer : System.Collections.IComparer
         {

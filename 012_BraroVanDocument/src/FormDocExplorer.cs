@@ -439,6 +439,7 @@ namespace BraroVan.Document
                         option.ShowDialog();
                     }
                 }
+                Program.OpenDatabase(BraroVan.Document.Editor.DocNodeData.DocRootFolder);
 
                 InitializeComponent();
                 try { this.Icon = BraroVan.Document.Properties.Resources.AppIcon; } catch { }
@@ -522,6 +523,61 @@ namespace BraroVan.Document
                 // left only partly set up.
                 MessageBox.Show("Error:" + ex.ToString());
             }
+        }
+
+        // Load: registers the node menus, reads the editor registry (built-ins and plugins),
+        // creates the editors in the right pane, then fills the tree from the database.
+        private void FormDataDoc_Load(object sender, EventArgs e) {
+            try {
+                BraroVan.Document.Editor.DocNodeData.MenuList["Main"] = contextMenuStrip1;
+                BraroVan.Document.Editor.DocNodeData.MenuList["Folder"] = contextMenuStrip2;
+                BraroVan.Document.Editor.DocNodeData.MenuList["File"] = contextMenuStrip3;
+
+                pluginRegistry = new PluginRegistry();
+                pluginRegistry.Load(System.IO.Path.Combine(Application.StartupPath, "editorConfig.xml"));
+                editor.ReadEditFromXmlDoc(pluginRegistry.ComposeMergedXml());
+                pluginRegistry.ApplyBaseDirectories(editor);
+                editor.LoadAssembly();
+                editor.AddControl(panEditorBody.Controls);
+                editor.AddExtraImagesIcon(imageList1);
+                editor.AttachSaveFunction(FormDocExplorer_OnSaveDisk, FormDocExplorer_OnSaveDb);
+                foreach (ToolStripMenuItem mi in editor.GetMenusForAdding().Values) {
+                    mi.Click += (s, e2) => {
+                        // The item name is "<type icon>__<editor id>".
+                        string type = ((ToolStripMenuItem)s).Name.Split(new[] { "__" }, StringSplitOptions.None)[0];
+                        m_document = editor[type];
+                        if (m_document != null) CreateNewFileNode(m_document.GetFileFilter(), m_document.GetFirstExtension(), type);
+                    };
+                    contextMenuStrip2.Items.Add(mi);
+                }
+
+                _getInfoUrls = ConfigUrls("GetInfoUrls");
+                _upgradeUrls = ConfigUrls("UpgradeUrls");
+                m_helpurl = BelmeTra.Common.CommonUtility.GetValueFromConfig("HelpUrl");
+
+                LoadInitDocFromDb();
+            }
+            catch (System.Exception ex) {
+                MessageBox.Show("Error:" + ex.ToString());
+            }
+            CloseStartupSplash();
+        }
+
+        // An appSettings value holding URLs separated by ';'.
+        private static List<string> ConfigUrls(string key) {
+            return new List<string>(BelmeTra.Common.CommonUtility.GetValueFromConfig(key)
+                .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        // Editors' "save to database": the text becomes the file's content row.
+        private void FormDocExplorer_OnSaveDb(object m_sender, string m_content) {
+            var m_editor = m_sender as BraroVan.Document.Editor.IEditorInterface;
+            var m_item = m_editor?.TreeNodeFileInfo ?? treeView1.SelectedNode?.Tag as BraroVan.Document.Editor.FileDocNodeData;
+            if (m_item == null || m_item.Id < 1) return;
+            BraroVan.Common.BusinessClass.Instance.TableFileContent.Delete("FileId=" + m_item.Id);
+            BusinessDbClass.InsertFileContentInfoToDatabase(m_item.Id, m_content);
+            if (m_editor != null) m_editor.HasChanged = false;
+            MessageBox.Show(Strings.SaveSuccess_Message, Strings.SaveSuccess_Title);
         }
 
         private void ShareFirstRunSetup(object sender, EventArgs e) {

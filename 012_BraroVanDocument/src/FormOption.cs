@@ -81,7 +81,7 @@ namespace BraroVan.Document
             }
             else
             {
-                if (Directory.Exists(txtFolder.Text) == true)
+                if (Directory.Exists(txtFolder.Text) == false)
                 {
                     int result = BelmeTra.Common.CommonUtility.CreateNewDirectory(txtFolder.Text); // 建立新目錄
                     // A negative result keeps the previous root and leaves the dialog open.

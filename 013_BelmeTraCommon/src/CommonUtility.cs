@@ -10,7 +10,7 @@ namespace BelmeTra.Common
 	{
 		public static string GetValueFromConfig(string key)
 		{
-			return string.Empty;
+			return System.Configuration.ConfigurationManager.AppSettings[key] ?? string.Empty;
 		}
 
 		public static string GetSingleDataByAdapter(string sql)

@@ -52,7 +52,7 @@ namespace BraroVan.Document.Services.Sync
     /// user. Used to recover after losing the machine: sign in, pick a restore folder, run, then point the app at it.
     /// <para/>
     /// The database is downloaded to a staging file and promoted only when the next run finds
-    /// <c>GarriRex.sqlite.restore-pending</c> in SystemData — the SQLite provider keeps a
+    /// <c>NexiUni.sqlite.restore-pending</c> in SystemData — the SQLite provider keeps a
     /// pooled connection open against the live file, so overwriting it in place while the app is running
     /// would be both unsafe and useless (the old data is already cached in memory). The restore
     /// therefore takes effect on restart. Local file paths in the restored database are rewritten to the
@@ -89,7 +89,7 @@ namespace BraroVan.Document.Services.Sync
                 // connection pool while the app runs.
                 string pending = RestorePendingPathFor(systemDataDir);
                 if (!File.Exists(pending)) return;
-                string live = Path.Combine(systemDataDir, "GarriRex.sqlite");
+                string live = Path.Combine(systemDataDir, BraroVan.Common.AdoNet.Db.SqliteFileName);
                 // Keep the previous database one restore deep in case the user changed their mind.
                 try { if (File.Exists(live)) File.Copy(live, live + ".pre-restore", overwrite: true); } catch { }
                 // If this copy fails the pending file stays, so the next launch tries again; the
@@ -103,7 +103,7 @@ namespace BraroVan.Document.Services.Sync
         }
 
         private static string RestorePendingPathFor(string systemDataDir)
-            => Path.Combine(systemDataDir, "GarriRex.sqlite" + PendingSuffix);
+            => Path.Combine(systemDataDir, BraroVan.Common.AdoNet.Db.SqliteFileName + PendingSuffix);
 
         /// <summary>
         /// Returns ok=false with zero files for missing input or a missing backup database; a
