@@ -228,7 +228,7 @@ namespace BraroVan.Document
         /// <summary>
         /// Closes every actor and edit form held by each registered editor and viewer. It then
         /// drops the references so the registry keeps no closed instances before the form is
-        /// disposed.
+        /// closed.
         /// </summary>
         private void mainExit_Click(object sender, System.EventArgs e)
         {

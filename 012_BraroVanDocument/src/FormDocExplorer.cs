@@ -542,12 +542,7 @@ namespace BraroVan.Document
                 editor.AddExtraImagesIcon(imageList1);
                 editor.AttachSaveFunction(FormDocExplorer_OnSaveDisk, FormDocExplorer_OnSaveDb);
                 foreach (ToolStripMenuItem mi in editor.GetMenusForAdding().Values) {
-                    mi.Click += (s, e2) => {
-                        // The item name is "<type icon>__<editor id>".
-                        string type = ((ToolStripMenuItem)s).Name.Split(new[] { "__" }, StringSplitOptions.None)[0];
-                        m_document = editor[type];
-                        if (m_document != null) CreateNewFileNode(m_document.GetFileFilter(), m_document.GetFirstExtension(), type);
-                    };
+                    mi.Click += NewFromEditorMenu_Click;
                     contextMenuStrip2.Items.Add(mi);
                 }
 
@@ -561,6 +556,32 @@ namespace BraroVan.Document
                 MessageBox.Show("Error:" + ex.ToString());
             }
             CloseStartupSplash();
+        }
+
+        // An editor's "new" item (named "<type icon>__<editor id>"): a folder type whose editor is a
+        // form adds the folder through that form; any other type creates a new file.
+        private void NewFromEditorMenu_Click(object sender, EventArgs e) {
+            var mi = (ToolStripMenuItem)sender;
+            string type = mi.Name.Split(new[] { "__" }, StringSplitOptions.None)[0];
+            m_document = editor[type];
+            if (m_document == null || treeView1.SelectedNode == null) return;
+            m_editor = m_document.Editor((string)mi.Tag);
+            ClassInfo m_class = m_editor == null ? null : editor.GetClass(m_editor.AssemblyId, m_editor.ClassId);
+            if (!m_document.IsFolder || m_class?.EditForm == null || m_class.Editor == null) {
+                CreateNewFileNode(m_document.GetFileFilter(), m_document.GetFirstExtension(), type);
+                return;
+            }
+            TreeNode parent = treeView1.SelectedNode;
+            m_class.Editor.CurrentNode = null;
+            m_class.Editor.ProjectId = BraroVan.Document.Editor.DocNodeData.ProjectId;
+            m_class.Editor.ParentId = (parent.Tag as BraroVan.Document.Editor.DocNodeData)?.Id ?? 0;
+            m_class.EditForm.ShowDialog(this);
+            if (!m_class.Editor.Succeed) return;
+            TreeNode made = m_class.Editor.CurrentNode;
+            TreeNode node = BusinessDbClass.GengerateOneTreeNode(((BraroVan.Document.Editor.DocNodeData)made.Tag).Id, made.Text,
+                parent.Nodes.Count, "", made.ToolTipText, m_document.EditName);
+            parent.Nodes.Add(node);
+            treeView1.SelectedNode = node;
         }
 
         // An appSettings value holding URLs separated by ';'.
