@@ -707,7 +707,7 @@ namespace BraroVan.Document
         /// </summary>
         /// <param name="node">generated node</param>
         /// <param name="m_folderid">folder Id in the database</param>
-        private static void GetFileInfoFromDatabase(TreeNode node, int m_folderid, int m_newfolderid)
+        internal static void GetFileInfoFromDatabase(TreeNode node, int m_folderid, int m_newfolderid)
         {
             if (node == null || node.Tag == null) return;
 
@@ -1484,9 +1484,9 @@ namespace BraroVan.Document
         {
             if (_parent.Tag is BraroVan.Document.Editor.DocNodeData dd)
             {
-                // The root's int Tag ends the recursion with "", so the result starts with a
-                // backslash, for example "\a\b".
-                return GetParentId(_parent.Parent) + "\\" + dd.FilePath;
+                // The root's int Tag ends the recursion with "", so the result is the chain of
+                // folder paths below the root, for example "a\b".
+                return System.IO.Path.Combine(GetParentId(_parent.Parent), dd.FilePath);
             }
             else return "";
         }
@@ -1506,7 +1506,7 @@ namespace BraroVan.Document
                 }
             }
 
-            string path = "belmetra\\" + m_photopath;
+            string path = System.IO.Path.Combine("belmetra", m_photopath);
             // Without a document root, the album path is resolved under the application startup
             // folder.
             if (string.IsNullOrEmpty(BraroVan.Document.Editor.DocNodeData.DocRootFolder))
@@ -1527,7 +1527,7 @@ namespace BraroVan.Document
                 _backupForm.label1.Text = Strings.Prog_CopyAlbum;
                 Application.DoEvents();
 
-                string str = System.IO.Path.Combine(m_rootpath, "belmetra\\" + m_photopath);
+                string str = System.IO.Path.Combine(m_rootpath, "belmetra", m_photopath);
                 CreateDirectory(str);
 
                 CopyLocalPhotos(path, str);
@@ -1614,7 +1614,7 @@ namespace BraroVan.Document
 
                 // The target is relative, made of the parent path plus the source file name. It is
                 // stored as the file's new FilePath.
-                string tovariable = m_parentpath + "\\" + System.IO.Path.GetFileName(_FolderTag.FilePath);
+                string tovariable = System.IO.Path.Combine(m_parentpath, System.IO.Path.GetFileName(_FolderTag.FilePath));
 
                 if (_FolderTag as BraroVan.Document.Editor.FileDocNodeData != null)
                 {
@@ -1639,7 +1639,7 @@ namespace BraroVan.Document
                 else
                 {
                     // if it is the folder change its path and
-                    OneDepthFilesCopy(tn, m_parentpath + "\\" + _FolderTag.FileName);
+                    OneDepthFilesCopy(tn, System.IO.Path.Combine(m_parentpath, _FolderTag.FileName));
                     dbInstance.TableFile.Update("update T_Folder set FolderPath='" + tovariable.Replace("'", "''") + "' where FolderID=" + _FolderTag.Id.ToString());
                 }
             }

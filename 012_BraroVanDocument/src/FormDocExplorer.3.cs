@@ -295,7 +295,7 @@ namespace BraroVan.Document
             if (string.Compare(m_tag.SaveType, "folder") != 0 && string.Compare(m_tag.SaveType, "db") != 0)
             {
                 this.m_document = editor[m_tag.SaveType];
-                this.m_editor = this.m_document.FirstEditor();
+                this.m_editor = this.m_document?.FirstEditor();
                 if (this.m_editor == null)
                 {
                     MessageBox.Show(Properties.Strings.CannotEditBasedOn_Message, Properties.Strings.CannotEditBasedOn_Title);

@@ -29,6 +29,8 @@ namespace BraroVan.Document
         private void mainImportMyFavorite_Click(object sender, EventArgs e)
         {
             if (IsExpired()) return;
+            string m_folder = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
+            if (!FavoritesFolderExists(m_folder)) return;
 
             m_import.FilesNum = 0;
             m_import.FolderNum = 0;
@@ -37,11 +39,10 @@ namespace BraroVan.Document
             m_totalFilesNum = 0;
             m_totalFolderNum = 0;
 
-            m_import.StartFolder = folderBrowserDialog1.SelectedPath;
+            m_import.StartFolder = m_folder;
 
             m_import.SetMessageInfoWindow(false, BraroVan.Document.Properties.Strings.Import_Counting_Favorites_Message);
             m_import.Show(this);
-            string m_folder = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
             m_import.CalculateFoldersFiles(m_folder);
 
             m_import.SetMessageInfoWindow(true, "");
@@ -50,7 +51,7 @@ namespace BraroVan.Document
 
             TreeNode curNode = treeView1.SelectedNode;
             ImportLocalFoldersFiles(treeView1.SelectedNode, m_folder, treeView1.SelectedNode.Nodes.Count + 1, ".url");
-            treeView1.SelectedNode = curNode.Nodes[curNode.Nodes.Count - 1];
+            if (curNode.Nodes.Count > 0) treeView1.SelectedNode = curNode.Nodes[curNode.Nodes.Count - 1];
             m_import.Hide();
             ExpandNodes();
             textBox1.Text = BraroVan.Document.Properties.Strings.Status_ImportedSuccessfully;
@@ -59,8 +60,19 @@ namespace BraroVan.Document
         private void subImportMyFavorite_Click(object sender, EventArgs e)
         {
             if (IsExpired()) return;
+            string m_folder = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
+            if (!FavoritesFolderExists(m_folder)) return;
 
-            ImportLocalFoldersFiles(treeView1.SelectedNode, Environment.GetFolderPath(Environment.SpecialFolder.Favorites), treeView1.SelectedNode.Nodes.Count + 1, ".url");
+            ImportLocalFoldersFiles(treeView1.SelectedNode, m_folder, treeView1.SelectedNode.Nodes.Count + 1, ".url");
+        }
+
+        // The Favorites folder is empty ("") where the system has none (Linux, Mono); say so.
+        private bool FavoritesFolderExists(string m_folder)
+        {
+            if (!string.IsNullOrEmpty(m_folder) && Directory.Exists(m_folder)) return true;
+            MessageBox.Show(this, BraroVan.Document.Properties.Strings.Filter_WebFavorite + ": " + BraroVan.Document.Properties.Strings.FirstRun_NotFound,
+                BraroVan.Document.Properties.Strings.Hint_Title, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            return false;
         }
 
         /// <summary>
@@ -589,7 +601,7 @@ namespace BraroVan.Document
                     }
 
                     m_nodedata.Add("FolderOrder", 1);
-                    m_nodedata.Add("FilePath", path);
+                    m_nodedata.Add("FolderPath", path);
                     int m_id = BraroVan.Common.BusinessClass.Instance.TableFolder.Insert(m_nodedata, true);
                     _copyNode = treeView1.SelectedNode;
                     if (m_id > 0)

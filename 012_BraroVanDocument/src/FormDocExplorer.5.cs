@@ -352,7 +352,7 @@ namespace BraroVan.Document
                 // the selected node.
                 if (treeView1.SelectedNode != folderNode) treeView1.SelectedNode = folderNode;
 
-                string folderPath = folderData.FilePath;
+                string folderPath = DocNodeData.GetFullPath(folderData.FilePath);
                 if (string.IsNullOrWhiteSpace(folderPath) || !Directory.Exists(folderPath))
                 {
                     MessageBox.Show(this, Strings.NewFile_FolderNotOnDisk, Strings.NewFile_PromptTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);

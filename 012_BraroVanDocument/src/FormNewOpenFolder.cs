@@ -99,7 +99,7 @@ namespace BraroVan.Document
                 }
                 else
                 {
-                    m_data.Add("FolderType", "db");
+                    m_data.Add("FolderType", string.IsNullOrEmpty(m_type) ? "db" : m_type);
                     m_data.Add("ProjectId", DocNodeData.ProjectId);
                     m_data.Add("ParentFolder", ParentId);
                     m_data.Add("FolderOrder", FolderOrder);

@@ -253,7 +253,7 @@ namespace BraroVan.Document
         private static string ToFtsExpression(string keyword, bool includeContent)
         {
             // For example, "report q3" with content off becomes `{FileName FileDesc LocalSummary}
-            // : report* AND {FileName FileDesc LocalSummary} : q3*`.
+            // : "report"* AND {FileName FileDesc LocalSummary} : "q3"*`.
             string[] terms = keyword.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             if (terms.Length == 0) return string.Empty;
 
@@ -269,7 +269,8 @@ namespace BraroVan.Document
                         b.Append(c);
                 if (b.Length == 0) continue;
 
-                string safe = b.ToString() + "*";
+                // Quoted, so a term with "." or "_" is one phrase and not an FTS5 syntax error.
+                string safe = "\"" + b.ToString() + "\"*";
                 if (!includeContent)
                 {
                     parts.Add("{FileName FileDesc LocalSummary} : " + safe);
@@ -698,7 +699,7 @@ namespace BraroVan.Document
             this.lblExt.AutoSize = true; this.lblExt.Location = new System.Drawing.Point(410, 44);
             this.lblExt.Text = "Ext:";
             this.txtExt.Location = new System.Drawing.Point(450, 40); this.txtExt.Width = 100;
-            this.txtExt.PlaceholderText = ".pdf, .docx";
+            new ToolTip().SetToolTip(this.txtExt, ".pdf, .docx");
             this.lblFrom.Visible = false; this.lblTo.Visible = false; // labels redundant when checkbox has the text
 
             this.chkIncludeContent.AutoSize = true; this.chkIncludeContent.Location = new System.Drawing.Point(12, 72);

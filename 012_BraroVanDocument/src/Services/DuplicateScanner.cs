@@ -76,9 +76,8 @@ namespace BraroVan.Document.Services
             {
                 string hash = r["ContentHash"]?.ToString() ?? "";
                 if (string.IsNullOrEmpty(hash)) continue;
-                // Skips a key once a resolved group of the same type carries it in Notes. That
-                // match only works while Notes still holds the original hash or name, and
-                // ResolveGroup overwrites Notes with the outcome.
+                // Skips a key once a resolved group of the same type carries it in Notes.
+                // ResolveGroup keeps the key as the first line of Notes.
                 if (SkipBecauseDismissed(TypeHash, hash)) continue;
 
                 int groupId = InsertGroup(TypeHash, nowIso, hash);
@@ -153,32 +152,11 @@ namespace BraroVan.Document.Services
         {
             try
             {
-                Db.Update(
+                return Db.Insert(
                     "INSERT INTO T_DuplicateGroup (DetectedAt, DetectionType, Notes) " +
-                    "VALUES ('" + Esc(nowIso) + "', '" + Esc(detectionType) + "', '" + Esc(notes) + "')");
-                return FetchLastGroupId();
+                    "VALUES ('" + Esc(nowIso) + "', '" + Esc(detectionType) + "', '" + Esc(notes) + "')", true);
             }
             catch (Exception) { return 0; }
-        }
-
-        /// <summary>
-        /// Returns 0 on any failure, and callers treat 0 as "no group". The MAX(GroupId) branch
-        /// returns the newest id, not necessarily this connection's own insert.
-        /// </summary>
-        private static int FetchLastGroupId()
-        {
-            try
-            {
-                // SQLite hands back the auto-assigned rowid; other providers
-                // fall back to the highest GroupId.
-                var dt = Db.GetDataTable(
-                    Db.DataProvider == "Microsoft.Data.Sqlite"
-                        ? "SELECT last_insert_rowid() AS GroupId"
-                        : "SELECT MAX(GroupId) AS GroupId FROM T_DuplicateGroup");
-                if (dt == null || dt.Rows.Count == 0) return 0;
-                return SafeInt(dt.Rows[0]["GroupId"]);
-            }
-            catch { return 0; }
         }
 
         /// <summary>
@@ -227,15 +205,15 @@ namespace BraroVan.Document.Services
                     "SELECT GroupId FROM T_DuplicateGroup " +
                     "WHERE ResolvedAt IS NOT NULL " +
                     "  AND DetectionType = '" + Esc(detectionType) + "' " +
-                    "  AND Notes = '" + Esc(notes) + "'");
+                    "  AND (Notes = '" + Esc(notes) + "' OR substr(Notes, 1, length('" + Esc(notes) + "') + 1) = '" + Esc(notes) + "' || char(10))");
                 return dt != null && dt.Rows.Count > 0;
             }
             catch { return false; }
         }
 
         /// <summary>
-        /// Sets the resolution time and replaces Notes with the outcome text. A null outcome is
-        /// stored as an empty string.
+        /// Sets the resolution time and adds the outcome text to Notes as a second line, after the
+        /// grouping key that SkipBecauseDismissed matches. A null outcome adds an empty line.
         /// </summary>
         public static void ResolveGroup(int groupId, string outcome)
         {
@@ -245,7 +223,7 @@ namespace BraroVan.Document.Services
                 Db.Update(
                     "UPDATE T_DuplicateGroup SET " +
                     "  ResolvedAt = '" + Esc(DateTime.UtcNow.ToString("o")) + "', " +
-                    "  Notes      = '" + Esc(outcome ?? "") + "' " +
+                    "  Notes      = coalesce(Notes, '') || char(10) || '" + Esc(outcome ?? "") + "' " +
                     "WHERE GroupId = " + groupId);
             }
             catch (Exception) { }

@@ -391,7 +391,7 @@ namespace BraroVan.Document.Services
                 if (string.IsNullOrEmpty(text)) return;
 
                 var d = new Dictionary<string, object> { { "FileId", fileId }, { "ContentText", text } };
-                BusinessClass.Instance.TableFileContent.Insert(d, isResetAutoIndex: false);
+                BusinessClass.Instance.TableFileContent.Insert(d, m_getid: false);
             }
             catch (Exception) { }
         }

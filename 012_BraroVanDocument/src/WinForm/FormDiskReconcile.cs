@@ -277,10 +277,10 @@ namespace BraroVan.Document.WinForm
         {
             try
             {
-                var rel = Path.GetRelativePath(_rootPath, fullPath);
-                // GetRelativePath returns "." when the path equals the root, which would show as
-                // an unreadable entry.
-                return rel == "." ? fullPath : rel;
+                // A path under the root shows without the root; anything else (the root itself
+                // included) shows in full.
+                string root = _rootPath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                return fullPath.StartsWith(root, StringComparison.OrdinalIgnoreCase) ? fullPath.Substring(root.Length) : fullPath;
             }
             catch
             {

@@ -400,7 +400,7 @@ namespace BraroVan.Document.Services.Sync
             File.Move(tmp, localPath);
         }
 
-        private static string ResolveImageKey(string path)
+        internal static string ResolveImageKey(string path)
         {
             try
             {
