@@ -210,13 +210,9 @@ namespace BraroVan.Document
 
             if (System.Windows.Forms.MessageBox.Show(string.Format(Properties.Strings.Delete_RemoveFromDisk_Format, m_tag.FilePath), Properties.Strings.SaveFile_PromptModified_Title, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
             {
-                // The database row goes first, then the file if present, then the tree node.
-                BusinessDbClass.DeleteOneFileInfoFromDatabase(m_tag.Id);
-
-                if (File.Exists(m_tag.FilePath))
-                {
-                    File.Delete(m_tag.FilePath);
-                }
+                // The row goes to the Trash (soft delete), where it can be restored within the
+                // grace period; the file stays on disk until the Trash is emptied.
+                Services.DuplicateScanner.SoftDeleteFile(m_tag.Id, Properties.Strings.Menu_DeleteFromDisk);
                 this.treeView1.SelectedNode.Remove();
 
                 this.textBox1.Text = Properties.Strings.Status_DeletedSuccessfully;
