@@ -54,7 +54,7 @@ namespace BraroVan.Document
             m_totalFilesNum = 0;
             m_totalFolderNum = 0;
             int m_count = m_parent.Nodes.Count;
-            ImportLocalFoldersFiles(m_parent, m_folder, m_count + 1, "");
+            AddFilesToTreeView(m_parent, m_folder, m_count + 1, "");
             m_import.Hide();
 
             m_parent.Expand();
@@ -199,9 +199,8 @@ namespace BraroVan.Document
                 panEditorBody.Controls.Add(m_control);
                 m_control.Dock = DockStyle.Fill;
             }
-            if (_activeEditControl != null && _activeEditControl != m_control && !_activeEditControl.IsDisposed)
-                _activeEditControl.Visible = false;
-            if (m_control != textBox1) textBox1.Visible = false;
+            foreach (Control m_other in panEditorBody.Controls)
+                if (m_other != m_control) m_other.Visible = false;
             _activeEditControl = m_control;
             m_control.Visible = true;
             m_control.BringToFront();
