@@ -50,8 +50,8 @@ namespace BraroVan.Document
             m_totalFolderNum = 0;
 
             TreeNode curNode = treeView1.SelectedNode;
-            ImportLocalFoldersFiles(treeView1.SelectedNode, m_folder, treeView1.SelectedNode.Nodes.Count + 1, ".url");
-            if (curNode.Nodes.Count > 0) treeView1.SelectedNode = curNode.Nodes[curNode.Nodes.Count - 1];
+            AddFilesToTreeView(treeView1.SelectedNode, m_folder, treeView1.SelectedNode.Nodes.Count + 1, ".url");
+            treeView1.SelectedNode = curNode.Nodes[curNode.Nodes.Count - 1];
             m_import.Hide();
             ExpandNodes();
             textBox1.Text = BraroVan.Document.Properties.Strings.Status_ImportedSuccessfully;
@@ -60,19 +60,9 @@ namespace BraroVan.Document
         private void subImportMyFavorite_Click(object sender, EventArgs e)
         {
             if (IsExpired()) return;
-            string m_folder = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
-            if (!FavoritesFolderExists(m_folder)) return;
+            if (!FavoritesFolderExists(Environment.GetFolderPath(Environment.SpecialFolder.Favorites))) return;
 
-            ImportLocalFoldersFiles(treeView1.SelectedNode, m_folder, treeView1.SelectedNode.Nodes.Count + 1, ".url");
-        }
-
-        // The Favorites folder is empty ("") where the system has none (Linux, Mono); say so.
-        private bool FavoritesFolderExists(string m_folder)
-        {
-            if (!string.IsNullOrEmpty(m_folder) && Directory.Exists(m_folder)) return true;
-            MessageBox.Show(this, BraroVan.Document.Properties.Strings.Filter_WebFavorite + ": " + BraroVan.Document.Properties.Strings.FirstRun_NotFound,
-                BraroVan.Document.Properties.Strings.Hint_Title, MessageBoxButtons.OK, MessageBoxIcon.Information);
-            return false;
+            AddFilesToTreeView(treeView1.SelectedNode, Environment.GetFolderPath(Environment.SpecialFolder.Favorites), treeView1.SelectedNode.Nodes.Count + 1, ".url");
         }
 
         /// <summary>

@@ -63,6 +63,15 @@ namespace BraroVan.Document
             try { Services.FileIndexWorker.Instance?.Kick(); } catch { }
         }
 
+        // The Favorites folder is empty ("") where the system has none (Linux, Mono); say so.
+        private bool FavoritesFolderExists(string m_folder)
+        {
+            if (!string.IsNullOrEmpty(m_folder) && Directory.Exists(m_folder)) return true;
+            MessageBox.Show(this, Strings.Filter_WebFavorite + ": " + Strings.FirstRun_NotFound, Strings.Hint_Title,
+                MessageBoxButtons.OK, MessageBoxIcon.Information);
+            return false;
+        }
+
         // Folder menu (and Home > Import files): the picked files are added to the selected folder,
         // or to the folder of the selected file.
         private void menuImportFiles_Click(object sender, EventArgs e)
