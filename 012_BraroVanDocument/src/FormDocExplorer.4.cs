@@ -60,7 +60,6 @@ namespace BraroVan.Document
         private void subImportMyFavorite_Click(object sender, EventArgs e)
         {
             if (IsExpired()) return;
-            if (!FavoritesFolderExists(Environment.GetFolderPath(Environment.SpecialFolder.Favorites))) return;
 
             AddFilesToTreeView(treeView1.SelectedNode, Environment.GetFolderPath(Environment.SpecialFolder.Favorites), treeView1.SelectedNode.Nodes.Count + 1, ".url");
         }
