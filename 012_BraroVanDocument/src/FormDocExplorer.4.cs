@@ -61,7 +61,7 @@ namespace BraroVan.Document
         {
             if (IsExpired()) return;
 
-            AddFilesToTreeView(treeView1.SelectedNode, Environment.GetFolderPath(Environment.SpecialFolder.Favorites), treeView1.SelectedNode.Nodes.Count + 1, ".url");
+            ImportLocalFoldersFiles(treeView1.SelectedNode, Environment.GetFolderPath(Environment.SpecialFolder.Favorites), treeView1.SelectedNode.Nodes.Count + 1, ".url");
         }
 
         /// <summary>
