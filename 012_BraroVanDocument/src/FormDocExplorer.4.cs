@@ -27,6 +27,8 @@ namespace BraroVan.Document
         private void mainImportMyFavorite_Click(object sender, EventArgs e)
         {
             if (IsExpired()) return;
+            string m_folder = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
+            if (!FavoritesFolderExists(m_folder)) return;
 
             m_import.FilesNum = 0;
             m_import.FolderNum = 0;
@@ -35,11 +37,10 @@ namespace BraroVan.Document
             m_totalFilesNum = 0;
             m_totalFolderNum = 0;
 
-            m_import.StartFolder = folderBrowserDialog1.SelectedPath;
+            m_import.StartFolder = m_folder;
 
             m_import.SetMessageInfoWindow(false, BraroVan.Document.Properties.Strings.Import_Counting_Favorites_Message);
             m_import.Show(this);
-            string m_folder = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
             m_import.CalculateFoldersFiles(m_folder);
 
             m_import.SetMessageInfoWindow(true, "");
@@ -674,7 +675,7 @@ namespace BraroVan.Document
                     }
 
                     m_nodedata.Add("FolderOrder", 1);
-                    m_nodedata.Add("FilePath", path);
+                    m_nodedata.Add("FolderPath", path);
                     int m_id = BraroVan.Common.BusinessClass.Instance.TableFolder.Insert(m_nodedata, true);
                     _copyNode = treeView1.SelectedNode;
                     if (m_id > 0)
