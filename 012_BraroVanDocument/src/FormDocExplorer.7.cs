@@ -9,7 +9,6 @@ using System.Drawing;
 
 using System.Data;
 
-using MonthCalendar;
 
 using BraroVan.Document.Editor;
 using System.Linq;
@@ -74,6 +73,122 @@ namespace BraroVan.Document
                     await _homeView.CoreWebView2.ExecuteScriptAsync(js);
             }
             catch { }
+        }
+
+        // -----------------------------------------------------------------
+        // Home page: the dashboard in the right pane and the messages its page posts.
+        // -----------------------------------------------------------------
+        private async void ShowHomeDashboard()
+        {
+            try
+            {
+                if (_homeView == null)
+                {
+                    _homeView = new Microsoft.Web.WebView2.WinForms.WebView2 { Dock = DockStyle.Fill, Visible = false };
+                    panEditorBody.Controls.Add(_homeView);
+                    await _homeView.EnsureCoreWebView2Async();
+                    _homeView.CoreWebView2.WebMessageReceived += HomeView_WebMessageReceived;
+                }
+                // The page takes the pane the way an opened file does.
+                if (_activeEditControl != null && _activeEditControl != _homeView && !_activeEditControl.IsDisposed)
+                    _activeEditControl.Visible = false;
+                if (textBox1 != null) textBox1.Visible = false;
+                _activeEditControl = _homeView;
+                _homeView.Visible = true;
+                _homeView.BringToFront();
+                panSummaryHeader.Visible = false;
+                LayoutRightPane();
+                _homeView.CoreWebView2.NavigateToString(Services.HomeDashboard.BuildHtml());
+
+                // Weather, news and the ribbon counts load in the background; then today's
+                // snapshot is archived and the page is built again from the fresh caches.
+                await System.Threading.Tasks.Task.WhenAll(Services.HomeDashboard.RefreshWeatherAsync(),
+                    Services.HomeDashboard.RefreshNewsAsync(), Services.OnboardingRibbon.RefreshCountsAsync());
+                Services.DashboardArchive.CaptureToday();
+                if (IsDisposed) return;
+                _homeView.CoreWebView2.NavigateToString(Services.HomeDashboard.BuildHtml());
+                await RefreshRibbonCountsAsync();
+            }
+            catch (Exception) { }
+        }
+
+        private void HomeView_WebMessageReceived(object sender, Microsoft.Web.WebView2.Core.CoreWebView2WebMessageReceivedEventArgs e)
+        {
+            try
+            {
+                // The page posts JSON.stringify({action:...}), so the message is a string holding JSON.
+                using var doc = System.Text.Json.JsonDocument.Parse(e.TryGetWebMessageAsString());
+                var m = doc.RootElement;
+                string action = m.GetProperty("action").GetString();
+                int id = m.TryGetProperty("id", out var idv) && idv.ValueKind == System.Text.Json.JsonValueKind.Number ? idv.GetInt32() : 0;
+                switch (action)
+                {
+                    case "openFile": OpenFileFromSearch(id); break;
+                    case "openEvent": OpenEventFolder(id); break;
+                    case "addEvent": QuickAddEventFromText(); break;
+                    case "openUrl":
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(m.GetProperty("url").GetString()) { UseShellExecute = true });
+                        break;
+                    case "openSettings": OpenDashboardSettings(); break;
+                    case "openHistory": OpenDashboardHistory(); break;
+                    case "refresh": ShowHomeDashboard(); break;
+                    case "addFolders": ShowImportFoldersWizard(); break;
+                    case "launchTile":
+                        string tile = m.GetProperty("id").GetString();
+                        if (tile == "notes" || tile == "calendar") NotesCalendar_Click(this, EventArgs.Empty);
+                        else if (tile == "ai") AiSettings_Click(this, EventArgs.Empty);
+                        break;
+                    case "startImport": StartRibbonImport(m.GetProperty("ids")); break;
+                    case "ribbonToggle":
+                    case "premiumToggle":
+                        var settings = Services.DashboardSettings.Load();
+                        bool collapsed = m.GetProperty("collapsed").GetBoolean();
+                        if (action == "ribbonToggle") settings.RibbonCollapsed = collapsed;
+                        else settings.PremiumCollapsed = collapsed;
+                        settings.Save();
+                        break;
+                    case "signIn": AccountSignIn_Click(this, EventArgs.Empty); break;
+                }
+            }
+            catch (Exception) { }
+        }
+
+        /// <summary>Imports the ribbon cards the page had checked into the project root.</summary>
+        private void StartRibbonImport(System.Text.Json.JsonElement ids)
+        {
+            var wanted = new HashSet<string>(ids.EnumerateArray().Select(x => x.GetString()), StringComparer.OrdinalIgnoreCase);
+            var sources = new List<WinForm.FormFirstRunImport.ImportSource>();
+            foreach (var c in Services.OnboardingRibbon.BuildCards())
+                if (wanted.Contains(c.Id))
+                    sources.Add(new WinForm.FormFirstRunImport.ImportSource
+                    {
+                        DisplayName = c.Title, Path = c.Path, IsDefault = true,
+                        ShortName = c.IsBookmark ? char.ToUpperInvariant(c.Id[0]) + c.Id.Substring(1) : null,
+                        Kind = c.IsBookmark ? WinForm.FormFirstRunImport.ImportSourceKind.ChromiumBookmarks : WinForm.FormFirstRunImport.ImportSourceKind.LocalFolder
+                    });
+            if (sources.Count == 0 || treeView1.Nodes.Count == 0) { ShowImportFoldersWizard(); return; }
+            RunSourceImports(treeView1.Nodes[0], sources);
+            Services.OnboardingRibbon.Invalidate();
+            ShowHomeDashboard();
+        }
+
+        private void OpenDashboardSettings()
+        {
+            using (var f = new WinForm.FormDashboardSettings())
+            {
+                if (f.ShowDialog(this) == DialogResult.OK) ShowHomeDashboard();
+            }
+        }
+
+        /// <summary>A document picked in the history opens in the tree; a folder reminder opens its folder.</summary>
+        private void OpenDashboardHistory()
+        {
+            using (var f = new WinForm.FormDashboardHistory())
+            {
+                if (f.ShowDialog(this) != DialogResult.OK) return;
+                if (f.ResultFileId > 0) OpenFileFromSearch(f.ResultFileId);
+                else if (f.ResultFolderId > 0) OpenEventFolder(f.ResultFolderId);
+            }
         }
         
         private void treeView1_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)

@@ -35,6 +35,8 @@ namespace BraroVan.Document
             ToolStripMenuItem homeMenu = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.Home_MenuItem };
             ToolStripMenuItem homeShow = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.Home_Menu_Show };
             homeShow.Click += (s, e) => ShowHomeDashboard();
+            // The start opens the Home page too, once the window is up.
+            Shown += (s, e) => ShowHomeDashboard();
             ToolStripMenuItem homeImportFiles = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.Home_Menu_ImportFiles };
             homeImportFiles.Click += menuImportFiles_Click;
             ToolStripMenuItem homeImportFolder = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.Home_Menu_ImportFolder };
@@ -144,7 +146,7 @@ namespace BraroVan.Document
 
         private void NotesCalendar_Click(object sender, EventArgs e)
         {
-            new FormNotesCalendar(OpenFileFromSearch).Show(this);
+            new FormNotesCalendar(OpenFileFromSearch, QuickAddEventFromText).Show(this);
         }
 
         private void Sync_Click(object sender, EventArgs e)

@@ -23,9 +23,10 @@ namespace BraroVan.Document.WinForm
 
         #region Constructors
 
-        public FormNotesCalendar(Action<int> openFile)
+        public FormNotesCalendar(Action<int> openFile, Action quickAddEvent = null)
         {
             _openFile = openFile;
+            _quickAddEvent = quickAddEvent;
             InitializeComponent();
             Load += (_, _) =>
             {
@@ -72,6 +73,10 @@ namespace BraroVan.Document.WinForm
             {
                 ReloadMonth();
             };
+            // Day-cell context menu: a right click selects the day, then offers the quick event.
+            var dayMenu = new ContextMenuStrip();
+            dayMenu.Items.Add(Strings.QuickEvent_Title, null, (_, _) => _quickAddEvent?.Invoke());
+            _calendar.ContextMenuStrip = dayMenu;
             _split.Panel1.Controls.Add(_calendar);
 
             // 右侧顶部筛选区
@@ -354,6 +359,7 @@ namespace BraroVan.Document.WinForm
             ".rtf", ".md", ".txt"
         };
         private readonly Action<int> _openFile;
+        private readonly Action _quickAddEvent;
         private SplitContainer _split;
         private MonthCalendar _calendar;
         private TextBox _txtSearch;
