@@ -1,0 +1,100 @@
+using System.Configuration;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using BraroVan.Document.Services;
+using Xunit;
+
+namespace BraroVan.Tests
+{
+    public class HomeTests
+    {
+        /// <summary>Answers every request on a free loopback port with what the test computes from it.</summary>
+        private sealed class Served : IDisposable
+        {
+            private readonly HttpListener _l = new HttpListener();
+            public readonly string Url;
+            public readonly List<string> Requests = new List<string>();
+
+            public Served(Func<HttpListenerRequest, string> answer)
+            {
+                var t = new TcpListener(IPAddress.Loopback, 0);
+                t.Start();
+                Url = "http://127.0.0.1:" + ((IPEndPoint)t.LocalEndpoint).Port + "/";
+                t.Stop();
+                _l.Prefixes.Add(Url);
+                _l.Start();
+                Task.Run(async () =>
+                {
+                    while (_l.IsListening)
+                    {
+                        var c = await _l.GetContextAsync();
+                        lock (Requests) Requests.Add(c.Request.Url.PathAndQuery);
+                        var b = Encoding.UTF8.GetBytes(answer(c.Request));
+                        c.Response.OutputStream.Write(b, 0, b.Length);
+                        c.Response.Close();
+                    }
+                });
+            }
+
+            public void Dispose() => _l.Close();
+        }
+
+        /// <summary>Points an App.config appSetting of this test run at the given value.</summary>
+        private static void SetAppSetting(string key, string value)
+        {
+            var cfg = ConfigurationManager.OpenMappedExeConfiguration(
+                new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile },
+                ConfigurationUserLevel.None);
+            cfg.AppSettings.Settings.Remove(key);
+            cfg.AppSettings.Settings.Add(key, value);
+            cfg.Save(ConfigurationSaveMode.Modified);
+            ConfigurationManager.RefreshSection("appSettings");
+        }
+
+        [Fact]
+        public async Task WeatherGeocodesTheCityThenReadsCurrentAndDailyForecast()
+        {
+            using var srv = new Served(r => r.Url.AbsolutePath == "/v1/search"
+                ? "{\"results\":[{\"name\":\"Oslo\",\"latitude\":59.91,\"longitude\":10.75,\"country\":\"Norway\"}]}"
+                : "{\"current\":{\"temperature_2m\":-3.5,\"weather_code\":71},\"daily\":{\"time\":[\"2026-12-14\",\"2026-12-15\"],"
+                  + "\"weather_code\":[71,0],\"temperature_2m_max\":[-1.0,2.0],\"temperature_2m_min\":[-6.0,-4.0]}}");
+            SetAppSetting("WeatherApiUrl", srv.Url);
+            var s = new DashboardSettings { WeatherLocation = "oslo", Units = "imperial" };
+
+            Assert.True(await WeatherService.RefreshAsync(s, default));
+
+            var w = WeatherService.Cached;
+            Assert.Equal("Oslo", w.Location);
+            Assert.Equal(("Snow", "❄️"), WeatherService.Category(w.CurrentCode));
+            Assert.Equal(2, w.Daily.Count);
+            Assert.Equal(2.0, w.Daily[1].Max);
+            Assert.Equal(59.91, s.WeatherLat);
+            Assert.Contains(srv.Requests, q => q.StartsWith("/v1/forecast?latitude=59.91&longitude=10.75") && q.Contains("temperature_unit=fahrenheit"));
+        }
+
+        [Fact]
+        public async Task NewsReadsRssAndAtomSourcesIntoGroups()
+        {
+            using var srv = new Served(r => r.Url.AbsolutePath == "/rss"
+                ? "<rss version='2.0'><channel><title>Daily</title><item><title>Bridge opens</title><link>http://a.test/1</link>"
+                  + "<description>&lt;p&gt;The &lt;b&gt;new&lt;/b&gt; bridge&lt;/p&gt;</description></item></channel></rss>"
+                : "<feed xmlns='http://www.w3.org/2005/Atom'><title>Tech</title><entry><title>Chip news</title>"
+                  + "<link href='http://b.test/2'/><summary>Faster chips</summary></entry></feed>");
+            var s = new DashboardSettings { NewsAiCurate = false, NewsAiTranslate = false, NewsSources = new List<NewsSource>
+            {
+                new NewsSource { Label = "Daily", Url = srv.Url + "rss" },
+                new NewsSource { Label = "Tech", Url = srv.Url + "atom" },
+                new NewsSource { Label = "Off", Url = srv.Url + "off", Enabled = false },
+            } };
+
+            Assert.True(await NewsService.RefreshAsync(s, default));
+
+            var g = NewsService.Cached.Groups;
+            Assert.Equal(new[] { "Daily", "Tech" }, g.Select(x => x.Title));
+            Assert.Equal("The new bridge", g[0].Items[0].Summary);
+            Assert.Equal("http://b.test/2", g[1].Items[0].Link);
+            Assert.DoesNotContain(srv.Requests, q => q == "/off");
+        }
+    }
+}
