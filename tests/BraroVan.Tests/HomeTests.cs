@@ -2,13 +2,37 @@ using System.Configuration;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Globalization;
+using System.Reflection;
+using BraroVan.Common.AdoNet;
+using BraroVan.Document;
 using BraroVan.Document.Services;
+using BraroVan.Document.WinForm;
+using Pabo.Calendar;
 using Xunit;
 
 namespace BraroVan.Tests
 {
-    public class HomeTests
+    [Collection("Database")]
+    public class HomeTests : IDisposable
     {
+        // Tests that save dashboard settings put the user's own file back afterwards.
+        private readonly byte[] _savedSettings = File.Exists(DashboardSettings.SettingsPath) ? File.ReadAllBytes(DashboardSettings.SettingsPath) : null;
+
+        public void Dispose()
+        {
+            if (_savedSettings != null) File.WriteAllBytes(DashboardSettings.SettingsPath, _savedSettings);
+            else File.Delete(DashboardSettings.SettingsPath);
+        }
+
+        private static string NewDatabase()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "home-" + Guid.NewGuid().ToString("N"))).FullName;
+            Db.SetDatabasePath = dir;
+            BusinessDbClass.EnsureSchemaMigrations();
+            return dir;
+        }
+
         /// <summary>Answers every request on a free loopback port with what the test computes from it.</summary>
         private sealed class Served : IDisposable
         {
@@ -95,6 +119,34 @@ namespace BraroVan.Tests
             Assert.Equal("The new bridge", g[0].Items[0].Summary);
             Assert.Equal("http://b.test/2", g[1].Items[0].Link);
             Assert.DoesNotContain(srv.Requests, q => q == "/off");
+        }
+    
+        [Fact]
+        public void NotesCalendarMarksHolidayAndNoteDaysAndOpensTheNote()
+        {
+            NewDatabase();
+            CultureInfo.CurrentUICulture = new CultureInfo("en-US");
+            var noteDay = new DateTime(DateTime.Today.Year, 12, 10);
+            Db.ExecuteNonQuery("INSERT INTO T_Folder (FolderName, ParentFolder, ProjectId) VALUES ('Notes', 0, 1)");
+            Db.ExecuteNonQuery("INSERT INTO T_File (FolderId, FileName, FileExt, FileDate) VALUES (1, @n, '.txt', @d)", ("@n", "plan.txt"), ("@d", noteDay));
+            int opened = 0;
+            using var f = new FormNotesCalendar(id => opened = id);
+            f.Show();
+            var cal = f.Controls.OfType<SplitContainer>().Single().Panel1.Controls.OfType<Pabo.Calendar.MonthCalendar>().Single();
+            cal.SelectDate(noteDay);
+
+            var query = typeof(FormNotesCalendar).GetMethod("Calendar_DayQueryInfo", BindingFlags.NonPublic | BindingFlags.Instance);
+            DayQueryInfoEventArgs Ask(DateTime d) { var e = new DayQueryInfoEventArgs(d); query.Invoke(f, new object[] { cal, e }); return e; }
+            var christmas = Ask(new DateTime(noteDay.Year, 12, 25));
+            Assert.True(christmas.OwnerDraw);
+            Assert.Equal("Christmas Day", christmas.Info.Text);
+            Assert.Equal("1", Ask(noteDay).Info.Text);
+
+            var list = f.Controls.OfType<SplitContainer>().Single().Panel2.Controls.OfType<ListView>().Single();
+            Assert.Equal("plan.txt", list.Items[0].Text);
+            list.Items[0].Selected = true;
+            typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { EventArgs.Empty });
+            Assert.Equal(1, opened);
         }
     }
 }
