@@ -74,6 +74,10 @@ namespace BraroVan.Document
             aiSettings.Click += AiSettings_Click;
             _accountMenu.DropDownItems.Add(aiSettings);
 
+            ToolStripMenuItem aiBootstrap = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.AiBootstrap_MenuItem };
+            aiBootstrap.Click += AiBootstrap_Click;
+            _accountMenu.DropDownItems.Add(aiBootstrap);
+
             // Account submenu mirrors of the Home-panel toggles (Settings…,
             // History…) so they're reachable without the side panel open.
             ToolStripMenuItem acctDashSettings = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.Dash_SettingsMenuItem };
@@ -175,6 +179,23 @@ namespace BraroVan.Document
             }
         }
 
+        /// <summary>Creates a folder of a plugin type (e.g. a family chart) from a typed description,
+        /// under the selected folder, then reloads the tree and selects it.</summary>
+        private void AiBootstrap_Click(object sender, EventArgs e)
+        {
+            // A folder node is the parent; the project root (Tag is an int) or a file gives 0, the top level.
+            var d = treeView1.SelectedNode?.Tag as DocNodeData;
+            int parentId = d != null && !(d is FileDocNodeData) ? d.Id : 0;
+            using (var f = new FormAiBootstrap(PluginBootstrapDiscovery.Discover(), DocNodeData.ProjectId, parentId))
+            {
+                if (f.ShowDialog(this) != DialogResult.OK || f.CreatedFolderId <= 0) return;
+                treeView1.Nodes.Clear();
+                BusinessDbClass.FillParentNode(treeView1.Nodes);
+                var node = FindFolderNode(treeView1.Nodes, f.CreatedFolderId);
+                if (node != null) treeView1.SelectedNode = node;
+            }
+        }
+
         private void StartFileSummaryWorker()
         {
             try
@@ -187,6 +208,63 @@ namespace BraroVan.Document
                 if (btnSummaryRetry != null) btnSummaryRetry.Text = BraroVan.Document.Properties.Strings.AiSummary_Retry;
             }
             catch (Exception) { }
+        }
+
+        // Summary band (panSummaryProgress): batch count, the file just described, failures + Retry.
+        private int _summaryBatchTotal, _summaryBatchDone;
+
+        private void OnFileSummaryBatchStarted(object sender, int total)
+        {
+            RunOnUi(() =>
+            {
+                _summaryBatchTotal = total;
+                _summaryBatchDone = 0;
+                lblSummaryProgressText.Text = string.Format(BraroVan.Document.Properties.Strings.AiSummary_Preparing_Format, total);
+                panSummaryProgress.Visible = true;
+            });
+        }
+
+        private void OnFileSummaryProgress(object sender, FileSummaryProgress p)
+        {
+            RunOnUi(() =>
+            {
+                _summaryBatchDone++;
+                string mode = p.UsedAi ? BraroVan.Document.Properties.Strings.AiSummary_Mode_Ai : BraroVan.Document.Properties.Strings.AiSummary_Mode_Local;
+                lblSummaryProgressText.Text = p.Remaining > 0
+                    ? string.Format(BraroVan.Document.Properties.Strings.AiSummary_Status_FormatRemaining, mode, _summaryBatchDone, _summaryBatchTotal, p.FileName, p.Remaining)
+                    : string.Format(BraroVan.Document.Properties.Strings.AiSummary_Status_Format, mode, _summaryBatchDone, _summaryBatchTotal, p.FileName);
+                panSummaryProgress.Visible = true;
+                // The selected file's header shows its new description at once.
+                if (treeView1.SelectedNode?.Tag is FileDocNodeData f && f.Id == p.FileId)
+                {
+                    f.Description = p.Description;
+                    txtFileDesc.Text = p.Description;
+                }
+                // Caught up with nothing failed: the band hides after a moment.
+                if (p.Remaining == 0 && (FileSummaryWorker.Instance?.FailedCount ?? 0) == 0)
+                {
+                    var t = new Timer { Interval = 3500 };
+                    t.Tick += (s, e) => { t.Dispose(); if ((FileSummaryWorker.Instance?.FailedCount ?? 0) == 0) panSummaryProgress.Visible = false; };
+                    t.Start();
+                }
+            });
+        }
+
+        private void OnFileSummaryFailedListChanged(object sender, EventArgs e)
+        {
+            int failed = (sender as FileSummaryWorker)?.FailedCount ?? 0;
+            RunOnUi(() =>
+            {
+                lblSummaryFailedCount.Text = string.Format(BraroVan.Document.Properties.Strings.AiSummary_FailedCount_Format, failed);
+                lblSummaryFailedCount.Visible = failed > 0;
+                btnSummaryRetry.Visible = failed > 0;
+                if (failed > 0) panSummaryProgress.Visible = true;
+            });
+        }
+
+        private void btnSummaryRetry_Click(object sender, EventArgs e)
+        {
+            try { FileSummaryWorker.Instance?.RetryAll(); } catch { }
         }
 
         /// <summary>Starts the file indexing worker and requests a drift sweep

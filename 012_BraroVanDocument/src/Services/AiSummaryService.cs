@@ -53,7 +53,9 @@ namespace BraroVan.Document.Services
             _providerKind = !string.IsNullOrWhiteSpace(providerKind)
                 ? providerKind
                 : (AiSettings.IsLocalUrl(_apiUrl) ? "local" : "server");
-            _http = http ?? new HttpClient();
+            // HttpClient's own limit is set to the longest per-call timeout (video, 180 s), so the
+            // linked token in SendChatAsync decides, not the 100 s default.
+            _http = http ?? new HttpClient { Timeout = TimeSpan.FromSeconds(180) };
         }
 
         /// <summary>
@@ -275,11 +277,11 @@ namespace BraroVan.Document.Services
                 if (!response.IsSuccessStatusCode)
                 {
                     // Don't record failed calls in the ledger — there's no usage to count.
-                    await response.Content.ReadAsStringAsync(timeoutCts.Token);
+                    await response.Content.ReadAsStringAsync();
                     return null;
                 }
 
-                var stream = await response.Content.ReadAsStreamAsync(timeoutCts.Token);
+                var stream = await response.Content.ReadAsStreamAsync();
                 using var doc = await JsonDocument.ParseAsync(stream, cancellationToken: timeoutCts.Token);
 
                 // Usage is recorded before the answer is parsed, so a reply with no usable choices
@@ -306,7 +308,7 @@ namespace BraroVan.Document.Services
                 {
                     var reasoning = rEl.GetString() ?? "";
                     // Look for a quoted line or "Description: ..." in the reasoning
-                    var lines = reasoning.Split('\n', StringSplitOptions.RemoveEmptyEntries);
+                    var lines = reasoning.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
                     // Try to find a description in the final lines
                     for (int i = lines.Length - 1; i >= 0; i--)
                     {
@@ -316,7 +318,7 @@ namespace BraroVan.Document.Services
                             result = line.Trim('"');
                             break;
                         }
-                        if (line.Contains("Description:", StringComparison.OrdinalIgnoreCase))
+                        if (line.IndexOf("Description:", StringComparison.OrdinalIgnoreCase) >= 0)
                         {
                             // Splits at the first colon on the line, so a line such as "Final
                             // Description: A cat" still yields "A cat".

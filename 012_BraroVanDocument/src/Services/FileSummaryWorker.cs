@@ -149,9 +149,19 @@ namespace BraroVan.Document.Services
             {
                 dt = BusinessClass.Instance.TableFile.GetDataTable(
                     "select FileId, FileName, FilePath, FileExt, LocalSummary, FileDesc from T_File " +
-                    "where (LocalSummary is null or LocalSummary = '') order by FileId desc");
+                    "where (LocalSummary is null or LocalSummary = '') " +
+                    "  and (DeletedAt is null or DeletedAt = '') order by FileId desc");
             }
             catch (Exception) { return 0; }
+            // Files matching the ignore rules are left out, as FileIndexWorker does.
+            try { IgnoreFilter.Reload(); } catch { }
+            if (dt != null)
+                foreach (var r in dt.Select())
+                {
+                    string p = SafeString(r["FilePath"]);
+                    if (IgnoreFilter.ShouldIgnore(p) || IgnoreFilter.ShouldIgnore(BraroVan.Document.Editor.DocNodeData.GetFullPath(p)))
+                        dt.Rows.Remove(r);
+                }
             // No pending rows returns 0, and BatchStarted is not raised.
             if (dt == null || dt.Rows.Count == 0) return 0;
 
@@ -171,7 +181,8 @@ namespace BraroVan.Document.Services
                 if (_cts.IsCancellationRequested) break;
                 int fileId = SafeInt(dt.Rows[i]["FileId"]);
                 string fileName = SafeString(dt.Rows[i]["FileName"]);
-                string filePath = SafeString(dt.Rows[i]["FilePath"]);
+                // FilePath is stored workspace-relative; the extractor and AI need the full path.
+                string filePath = BraroVan.Document.Editor.DocNodeData.GetFullPath(SafeString(dt.Rows[i]["FilePath"]));
                 bool rowFailed = false;
                 try
                 {

@@ -54,7 +54,8 @@ namespace BraroVan.Document.Services
     /// </summary>
     public static class LocalAiDetector
     {
-        public const string OllamaBase = "http://localhost:11434";
+        /// <summary>Ollama's default address; settable so another port can be probed.</summary>
+        public static string OllamaBase = "http://localhost:11434";
         /// <summary>
         /// One client is shared by every call. Timeouts come from per-call linked tokens, not from
         /// HttpClient.Timeout, so each probe can pick its own limit.
@@ -105,7 +106,7 @@ namespace BraroVan.Document.Services
                     using (var resp = await _http.GetAsync(OllamaBase + "/api/version", HttpCompletionOption.ResponseHeadersRead, cts.Token).ConfigureAwait(false))
                     {
                         if (!resp.IsSuccessStatusCode) return (false, (string)null);
-                        string body = await resp.Content.ReadAsStringAsync(cts.Token).ConfigureAwait(false);
+                        string body = await resp.Content.ReadAsStringAsync().ConfigureAwait(false);
                         string version = null;
                         try
                         {
@@ -143,7 +144,7 @@ namespace BraroVan.Document.Services
                     using (var resp = await _http.GetAsync(OllamaBase + "/api/tags", cts.Token).ConfigureAwait(false))
                     {
                         if (!resp.IsSuccessStatusCode) return models;
-                        string body = await resp.Content.ReadAsStringAsync(cts.Token).ConfigureAwait(false);
+                        string body = await resp.Content.ReadAsStringAsync().ConfigureAwait(false);
                         using (var doc = JsonDocument.Parse(body))
                         {
                             var root = doc.RootElement;
@@ -184,7 +185,7 @@ namespace BraroVan.Document.Services
                     using (var resp = await _http.SendAsync(req, HttpCompletionOption.ResponseHeadersRead, ct).ConfigureAwait(false))
                     {
                         if (!resp.IsSuccessStatusCode) return false;
-                        using (var stream = await resp.Content.ReadAsStreamAsync(ct).ConfigureAwait(false))
+                        using (var stream = await resp.Content.ReadAsStreamAsync().ConfigureAwait(false))
                         using (var reader = new StreamReader(stream))
                         {
                             string line;

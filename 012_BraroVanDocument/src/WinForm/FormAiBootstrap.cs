@@ -127,8 +127,8 @@ internal class FormAiBootstrap : Form
     void UpdatePlaceholders()
     {
         var d = _selected?.Descriptor;
-        txtPrompt.PlaceholderText = d?.DescriptionPlaceholder ?? "";
-        txtExamples.PlaceholderText = d?.ExamplesPlaceholder ?? "";
+        SetPlaceholder(txtPrompt, d?.DescriptionPlaceholder ?? "");
+        SetPlaceholder(txtExamples, d?.ExamplesPlaceholder ?? "");
         lblStatus.Text = d?.InputHint ?? "";
 
         bool examples = d?.ShowExamplesField ?? true;
@@ -137,6 +137,23 @@ internal class FormAiBootstrap : Form
         // Reflow the preview label / textarea when the examples field is hidden so the
         // textarea sits just below the prompt row instead of leaving a gray gap.
         RepositionPreview(examples);
+    }
+
+    // net48's TextBox has no PlaceholderText: a grey label inside the box shows the hint while
+    // the box is empty and unfocused.
+    static void SetPlaceholder(TextBox box, string text)
+    {
+        var cue = box.Controls.OfType<Label>().FirstOrDefault();
+        if (cue == null)
+        {
+            cue = new Label { Dock = DockStyle.Fill, ForeColor = System.Drawing.SystemColors.GrayText, BackColor = box.BackColor };
+            cue.Click += (s, e) => box.Focus();
+            box.Enter += (s, e) => cue.Visible = false;
+            box.Leave += (s, e) => cue.Visible = box.TextLength == 0 && cue.Text.Length > 0;
+            box.Controls.Add(cue);
+        }
+        cue.Text = text;
+        cue.Visible = box.TextLength == 0 && text.Length > 0 && !box.Focused;
     }
 
     void RepositionPreview(bool examplesShown)
