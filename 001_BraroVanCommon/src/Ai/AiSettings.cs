@@ -114,13 +114,12 @@ namespace BraroVan.Common.Ai
             var active = settings.GetActiveProfile();
             var usable = settings.Profiles
                 .Where(p => !string.IsNullOrWhiteSpace(p.ApiUrl)
-                    && (!string.IsNullOrEmpty(p.ApiKey) || IsLocal(p)));
+                    && (!string.IsNullOrEmpty(p.ApiKey) || IsLocal(p) || AiSettings.IsLocalUrl(p.ApiUrl)));
             return (settings.PreferLocalFirst ? usable.OrderBy(p => IsLocal(p) ? 0 : 1).ThenBy(p => p == active ? 0 : 1)
                                               : usable.OrderBy(p => p == active ? 0 : 1))
                 .ToList();
         }
 
-        private static bool IsLocal(AiProfile p) =>
-            string.Equals(p.Kind, "local", StringComparison.OrdinalIgnoreCase) || AiSettings.IsLocalUrl(p.ApiUrl);
+        private static bool IsLocal(AiProfile p) => string.Equals(p.Kind, "local", StringComparison.OrdinalIgnoreCase);
     }
 }
