@@ -184,15 +184,23 @@ namespace BraroVan.Document
         private void AiBootstrap_Click(object sender, EventArgs e)
         {
             // A folder node is the parent; the project root (Tag is an int) or a file gives 0, the top level.
-            var d = treeView1.SelectedNode?.Tag as DocNodeData;
-            int parentId = d != null && !(d is FileDocNodeData) ? d.Id : 0;
-            using (var f = new FormAiBootstrap(PluginBootstrapDiscovery.Discover(), DocNodeData.ProjectId, parentId))
+            var parent = treeView1.SelectedNode;
+            var d = parent?.Tag as DocNodeData;
+            bool inFolder = d != null && !(d is FileDocNodeData);
+            using (var f = new FormAiBootstrap(PluginBootstrapDiscovery.Discover(), DocNodeData.ProjectId, inFolder ? d.Id : 0))
             {
                 if (f.ShowDialog(this) != DialogResult.OK || f.CreatedFolderId <= 0) return;
+                if (inFolder)
+                {
+                    ReloadFolderChildren(parent);
+                    treeView1.SelectedNode = FindChildByFolderId(parent, f.CreatedFolderId) ?? parent;
+                    return;
+                }
                 treeView1.Nodes.Clear();
                 BusinessDbClass.FillParentNode(treeView1.Nodes);
-                var node = FindFolderNode(treeView1.Nodes, f.CreatedFolderId);
-                if (node != null) treeView1.SelectedNode = node;
+                ExpandNodes();
+                TreeNodesSortedClass.InitStatus();
+                treeView1.SelectedNode = FindFolderNode(treeView1.Nodes, f.CreatedFolderId);
             }
         }
 
