@@ -238,9 +238,10 @@ namespace BraroVan.Document
             {
                 _summaryBatchDone++;
                 string mode = p.UsedAi ? BraroVan.Document.Properties.Strings.AiSummary_Mode_Ai : BraroVan.Document.Properties.Strings.AiSummary_Mode_Local;
-                lblSummaryProgressText.Text = p.Remaining > 0
-                    ? string.Format(BraroVan.Document.Properties.Strings.AiSummary_Status_FormatRemaining, mode, _summaryBatchDone, _summaryBatchTotal, p.FileName, p.Remaining)
-                    : string.Format(BraroVan.Document.Properties.Strings.AiSummary_Status_Format, mode, _summaryBatchDone, _summaryBatchTotal, p.FileName);
+                // "{mode} · Summarising {done} of {total}[, {remaining} left]"
+                lblSummaryProgressText.Text = mode + " · " + (p.Remaining > 0
+                    ? string.Format(BraroVan.Document.Properties.Strings.AiSummary_Status_FormatRemaining, _summaryBatchDone, _summaryBatchTotal, p.Remaining)
+                    : string.Format(BraroVan.Document.Properties.Strings.AiSummary_Status_Format, _summaryBatchDone, _summaryBatchTotal));
                 panSummaryProgress.Visible = true;
                 // The selected file's header shows its new description at once.
                 if (treeView1.SelectedNode?.Tag is FileDocNodeData f && f.Id == p.FileId)
