@@ -1,0 +1,362 @@
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using BraroVan.Common.AdoNet;
+using BraroVan.Document;
+using BraroVan.Document.Editor;
+using BraroVan.Document.Services;
+using Xunit;
+
+namespace BraroVan.Tests
+{
+    // The tree's jobs, run on FormDocExplorer as the program starts it on a temporary root. The
+    // modal dialogs a job opens are answered in order by Answering; any other dialog gets "No".
+    [Collection("AppData")]
+    public class TreeTests
+    {
+        const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        static string NewDir(string tag)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), tag + "-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        static object Get(object o, string name) =>
+            o.GetType().GetField(name, Any)?.GetValue(o) ?? o.GetType().GetProperty(name, Any)?.GetValue(o);
+
+        static object Call(object o, string name, params object[] args) =>
+            o.GetType().GetMethods(Any).First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(o, args);
+
+        static void Click(FormDocExplorer f, string handler) => Call(f, handler, null, System.EventArgs.Empty);
+
+        static void Answering(System.Action job, params System.Action<Form>[] steps)
+        {
+            var queue = new Queue<System.Action<Form>>(steps);
+            var seen = new HashSet<Form>();
+            var timer = new Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
+            {
+                Form dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Modal && x.Visible && !seen.Contains(x));
+                if (dlg == null) return;
+                seen.Add(dlg);
+                (queue.Count > 0 ? queue.Dequeue() : Press(DialogResult.No))(dlg);
+            };
+            timer.Start();
+            try { job(); }
+            finally { timer.Stop(); }
+            Application.DoEvents();
+        }
+
+        static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
+        // Clicks the dialog's button for r (by DialogResult, else by its text); closes with r when none.
+        static System.Action<Form> Press(DialogResult r) => f =>
+        {
+            var b = All(f).OfType<Button>().FirstOrDefault(x => x.DialogResult == r)
+                ?? All(f).OfType<Button>().FirstOrDefault(x => x.Text.Replace("&", "").Equals(r.ToString(), System.StringComparison.OrdinalIgnoreCase));
+            if (b != null) b.PerformClick(); else f.DialogResult = r;
+        };
+
+        // Fills the dialog's text boxes in order, then presses its accept button.
+        static System.Action<Form> Fill(params string[] texts) => f =>
+        {
+            var boxes = All(f).OfType<TextBox>().Where(t => t.Enabled && !t.ReadOnly).OrderBy(t => t.Top).ToList();
+            for (int i = 0; i < texts.Length; i++) if (texts[i] != null) boxes[i].Text = texts[i];
+            ((Button)f.AcceptButton ?? All(f).OfType<Button>().OrderBy(b => b.Left).First()).PerformClick();
+        };
+
+        sealed class Program : System.IDisposable
+        {
+            public FormDocExplorer Form;
+            public TreeView Tree;
+            public string Root, Docs;
+
+            static bool _registry;
+
+            public Program()
+            {
+                // The program reads the editor registry beside its exe; a test host runs from
+                // elsewhere, so the registry beside the tests is read once here.
+                if (!_registry)
+                {
+                    string dir = System.AppDomain.CurrentDomain.BaseDirectory;
+                    _registry = EditorList.Instance.ReadEditFromXml(Path.Combine(dir, "editorConfig.xml"));
+                    EditorList.Instance.ApplyBaseDirectories(new Dictionary<string, string> { { "editor", dir }, { "chart", dir } });
+                }
+                string config = NewDir("cfg");
+                Root = NewDir("root");
+                System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+                Directory.CreateDirectory(Path.Combine(config, "GarriRex"));
+                File.WriteAllText(Path.Combine(config, "GarriRex", "docroot.txt"), Root);
+                // The schema migration runs once per process; each test opens a new database.
+                typeof(BusinessDbClass).GetField("_schemaMigrated", Any).SetValue(null, false);
+                Answering(() => { Form = new FormDocExplorer(); Form.Show(); Application.DoEvents(); });
+                Tree = (TreeView)Get(Form, "treeView1");
+                Docs = NewDir("docs");
+                File.WriteAllText(Path.Combine(Docs, "a.txt"), "alpha.beta zebra");
+                File.WriteAllText(Path.Combine(Docs, "c.txt"), "charlie");
+                new System.Drawing.Bitmap(8, 8).Save(Path.Combine(Docs, "b.png"));
+                FileTemplateFactory.CreateOnDisk(Path.Combine(Docs, "d.docx"), "openxml-doc", "delta words", null);
+                Directory.CreateDirectory(Path.Combine(Docs, "sub"));
+            }
+
+            public TreeNode Imported => Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == Path.GetFileName(Docs));
+
+            public TreeNode Node(TreeNode parent, string text) => parent.Nodes.Cast<TreeNode>().Single(n => n.Text == text);
+
+            // Imports Docs under the project root the way the import menus do.
+            public TreeNode Import()
+            {
+                Form.AddFilesToTreeView(Tree.Nodes[0], Docs, Tree.Nodes[0].Nodes.Count + 1, "");
+                return Imported;
+            }
+
+            public void Select(TreeNode n) { Tree.SelectedNode = n; DocNodeData.CurrentNode = n; }
+
+            public void Dispose() { Answering(() => { Form.Close(); Form.Dispose(); }); }
+        }
+
+        static int FileId(TreeNode n) => ((FileDocNodeData)n.Tag).Id;
+
+        static object Scalar(string sql, params (string, object)[] ps) => Db.GetDataTable(sql, ps).Rows[0][0];
+
+        [Fact]
+        public void ImportLocalFolderAddsTheFolderWithItsFilesToTreeAndDatabase()
+        {
+            using (var p = new Program())
+            {
+                ((FolderBrowserDialog)Get(p.Form, "folderBrowserDialog1")).SelectedPath = p.Docs;
+                Answering(() => Click(p.Form, "menuImportLocalFolder_Click"), Press(DialogResult.OK), Press(DialogResult.Yes));
+                TreeNode folder = p.Imported;
+                Assert.Equal(new[] { "sub", "a.txt", "b.png", "c.txt", "d.docx" }, folder.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Equal(4L, System.Convert.ToInt64(Scalar("SELECT COUNT(*) FROM T_File WHERE FolderId=@f", ("f", ((DocNodeData)folder.Tag).Id))));
+            }
+        }
+
+        [Fact]
+        public void OpeningAFileShowsItsViewerInTheRightPaneWithItsDescription()
+        {
+            using (var p = new Program())
+            {
+                TreeNode folder = p.Import();
+                var body = (Panel)Get(p.Form, "panEditorBody");
+                foreach (TreeNode n in folder.Nodes)
+                {
+                    p.Select(n);
+                    Call(p.Form, "DisplayDocumentContent", n);
+                    Control shown = body.Controls.Cast<Control>().First(c => c.Visible);
+                    if (n.Tag is FileDocNodeData) Assert.IsAssignableFrom<IEditorInterface>(shown);
+                    else Assert.IsType<ListView>(shown);
+                }
+                TreeNode a = p.Node(folder, "a.txt");
+                p.Select(a);
+                Call(p.Form, "DisplayDocumentContent", a);
+                Assert.Contains("zebra", ((IEditorInterface)body.Controls.Cast<Control>().First(c => c.Visible)).TextContent);
+                var desc = (TextBox)Get(p.Form, "txtFileDesc");
+                Assert.True(((Panel)Get(p.Form, "panSummaryHeader")).Visible);
+                desc.Text = "my note";
+                Call(p.Form, "txtFileDesc_Leave", null, System.EventArgs.Empty);
+                Assert.Equal("my note", Scalar("SELECT FileDesc FROM T_File WHERE FileId=@id", ("id", FileId(a))));
+            }
+        }
+
+        [Fact]
+        public void FolderIsCreatedEditedAndDeleted()
+        {
+            using (var p = new Program())
+            {
+                p.Select(p.Tree.Nodes[0]);
+                Answering(() => Click(p.Form, "menuCreateNewFolder_Click"), Fill("Plans", "next year"));
+                TreeNode folder = p.Node(p.Tree.Nodes[0], "Plans");
+                int id = ((DocNodeData)folder.Tag).Id;
+                Assert.Equal("db", Scalar("SELECT FolderType FROM T_Folder WHERE FolderId=@id", ("id", id)));
+                p.Select(folder);
+                Answering(() => Click(p.Form, "menuUpdateFolder_Click"), Fill("Plans 2"));
+                Assert.Equal("Plans 2", Scalar("SELECT FolderName FROM T_Folder WHERE FolderId=@id", ("id", id)));
+                Answering(() => Click(p.Form, "menuDeleteFolder_Click"), Press(DialogResult.Yes));
+                Assert.Equal(0L, System.Convert.ToInt64(Scalar("SELECT COUNT(*) FROM T_Folder WHERE FolderId=@id", ("id", id))));
+                Assert.DoesNotContain(p.Tree.Nodes[0].Nodes.Cast<TreeNode>(), n => n.Text == "Plans 2");
+            }
+        }
+
+        [Fact]
+        public void FileIsRenamedCopiedPastedMovedAndSorted()
+        {
+            using (var p = new Program())
+            {
+                TreeNode folder = p.Import(), sub = p.Node(folder, "sub");
+                p.Select(p.Node(folder, "c.txt"));
+                Answering(() => Click(p.Form, "RenameFile_Click"), Fill("apple.txt"));
+                Assert.True(File.Exists(Path.Combine(p.Docs, "apple.txt")));
+                Assert.Equal("apple", p.Tree.SelectedNode.Text);
+
+                Click(p.Form, "toolMenuItemCopy_Click");
+                p.Select(sub);
+                Click(p.Form, "toolStripMenuPaste_Click");
+                Assert.Single(sub.Nodes);
+                Assert.Equal(((DocNodeData)sub.Tag).Id, Scalar("SELECT FolderId FROM T_File WHERE FileId=@id", ("id", FileId(sub.Nodes[0]))));
+
+                // Ctrl+drop of a.txt on sub moves it into sub.
+                TreeNode a = p.Node(folder, "a.txt");
+                var at = p.Tree.PointToScreen(new System.Drawing.Point(sub.Bounds.X + 2, sub.Bounds.Y + 2));
+                Call(p.Form, "treeView1_DragDrop", p.Tree, new DragEventArgs(new DataObject(a), 8, at.X, at.Y, DragDropEffects.Move, DragDropEffects.Move));
+                Assert.Same(sub, a.Parent);
+                Assert.Equal(((DocNodeData)sub.Tag).Id, Scalar("SELECT FolderId FROM T_File WHERE FileId=@id", ("id", FileId(a))));
+
+                p.Select(folder);
+                Click(p.Form, "toolStripMenuFileName_Click");
+                Assert.Equal(new[] { "apple", "b.png", "d.docx", "sub" }, folder.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Equal(1, System.Convert.ToInt32(Scalar("SELECT FileOrder FROM T_File WHERE FileId=@id", ("id", FileId(folder.Nodes[0])))));
+            }
+        }
+
+        [Fact]
+        public void DeletedFileGoesToTheTrashAndIsRestoredFromIt()
+        {
+            using (var p = new Program())
+            {
+                TreeNode b = p.Node(p.Import(), "b.png");
+                int id = FileId(b);
+                p.Select(b);
+                Answering(() => Click(p.Form, "menuDeleteCurrentFile_Click"), Press(DialogResult.Yes));
+                Assert.Null(b.TreeView);
+                Assert.True(File.Exists(Path.Combine(p.Docs, "b.png")));
+                using (var trash = new BraroVan.Document.WinForm.FormTrash())
+                {
+                    trash.Show();
+                    var list = (ListView)Get(trash, "lvTrash");
+                    list.Items.Cast<ListViewItem>().Single(i => (int)i.Tag == id).Selected = true;
+                    Call(trash, "btnRestore_Click", null, System.EventArgs.Empty);
+                }
+                Assert.Equal(System.DBNull.Value, Scalar("SELECT DeletedAt FROM T_File WHERE FileId=@id", ("id", id)));
+            }
+        }
+
+        [Fact]
+        public void NewProjectOpenProjectAndSaveAsWithBackup()
+        {
+            using (var p = new Program())
+            {
+                p.Import();
+                string first = p.Tree.Nodes[0].Text, backup = NewDir("backup");
+                Answering(() => Click(p.Form, "mainNewProject_Click"), Fill("Second"));
+                Assert.Equal("Second", p.Tree.Nodes[0].Text);
+                Assert.Empty(p.Tree.Nodes[0].Nodes);
+
+                Answering(() => Click(p.Form, "mainOpenProject_Click"), f =>
+                {
+                    var box = (ComboBox)Get(f, "comboBox1");
+                    box.SelectedIndex = box.Items.Cast<DataRowView>().ToList().FindIndex(r => (string)r["ProjectName"] == first);
+                    Call(f, "butOk_Click", null, System.EventArgs.Empty);
+                });
+                Assert.Equal(first, p.Tree.Nodes[0].Text);
+
+                Answering(() => Click(p.Form, "mainSaveAsProject_Click"), f =>
+                {
+                    var dlg = (FormNewProject)f;
+                    dlg.DefaultTitle = "Copy";
+                    dlg.chkBackup.Checked = true;
+                    dlg.BackupFolder = backup;
+                    ((Button)dlg.AcceptButton).PerformClick();
+                });
+                Assert.Equal("Copy", p.Tree.Nodes[0].Text);
+                Assert.True(File.Exists(Path.Combine(backup, "Copy", Path.GetFileName(p.Docs), "a.txt")));
+            }
+        }
+
+        [Fact]
+        public void SearchFindsAWordInsideAnImportedFileAndATermWithADot()
+        {
+            using (var p = new Program())
+            {
+                TreeNode a = p.Node(p.Import(), "a.txt");
+                FileIndexWorker.Start().Kick();
+                for (int i = 0; i < 100 && Db.GetDataTable("SELECT FileId FROM T_File_fts WHERE T_File_fts MATCH 'zebra'").Rows.Count == 0; i++)
+                    System.Threading.Thread.Sleep(100);
+                foreach (string q in new[] { "zebra", "alpha.beta" })
+                {
+                    Call(p.Form, "OpenSearchWithQuery", q, true);
+                    var search = Application.OpenForms.OfType<FormSearch>().Last();
+                    var results = (ListView)Get(search, "lvResults");
+                    for (int i = 0; i < 50 && results.Items.Count == 0; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(100); }
+                    Assert.Contains(results.Items.Cast<ListViewItem>(), it => it.Text == "a.txt");
+                    search.Close();
+                }
+            }
+        }
+
+        [Fact]
+        public void DuplicatesFindsTwoCopiesCompareShowsThemAndADismissedGroupStaysAway()
+        {
+            using (var p = new Program())
+            {
+                File.WriteAllText(Path.Combine(p.Docs, "sub", "a.txt"), "alpha.beta zebra");
+                TreeNode folder = p.Import();
+                FileIndexWorker.Start().Kick();
+                for (int i = 0; i < 100 && System.Convert.ToInt64(Scalar("SELECT COUNT(*) FROM T_File WHERE ContentHash IS NULL OR ContentHash=''")) > 0; i++)
+                    System.Threading.Thread.Sleep(100);
+                DuplicateScanner.Scan();
+                DataTable groups = DuplicateScanner.GetOpenGroups();
+                int group = System.Convert.ToInt32(groups.Rows[0]["GroupId"]);
+                Assert.Equal(2, DuplicateScanner.GetMembers(group).Rows.Count);
+                using (var compare = new BraroVan.Document.WinForm.FormCompare(group)) { compare.Show(); Application.DoEvents(); }
+                DuplicateScanner.ResolveGroup(group, "dismissed");
+                DuplicateScanner.Scan();
+                Assert.Empty(DuplicateScanner.GetOpenGroups().Rows.Cast<DataRow>());
+            }
+        }
+
+        [Fact]
+        public void NewOfficeFileFromItsTypeIsAValidDocumentInTheFolder()
+        {
+            using (var p = new Program())
+            {
+                TreeNode folder = p.Import();
+                p.Select(folder);
+                Answering(() => Call(p.Form, "NewFileItem_Click", ".xlsx", "Book", "openxml-sheet", null, null, false), Fill("Budget"));
+                string path = Path.Combine(p.Docs, "Budget.xlsx");
+                using (var doc = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Open(path, false))
+                    Assert.Empty(new DocumentFormat.OpenXml.Validation.OpenXmlValidator().Validate(doc));
+                Assert.Contains(folder.Nodes.Cast<TreeNode>(), n => n.Text == "Budget");
+            }
+        }
+
+        [Fact]
+        public void ReconcileImportsAFileAddedOnDisk()
+        {
+            using (var p = new Program())
+            {
+                TreeNode folder = p.Import();
+                Directory.CreateDirectory(Path.Combine(p.Docs, "later"));
+                File.WriteAllText(Path.Combine(p.Docs, "later", "new.txt"), "new");
+                p.Select(folder);
+                Answering(() => Click(p.Form, "ReconcileFolder_Click"), f =>
+                {
+                    var apply = All(f).OfType<Button>().First(b => b.DialogResult == DialogResult.None);
+                    for (int i = 0; i < 50 && !apply.Enabled; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(100); }
+                    apply.PerformClick();
+                }, Press(DialogResult.OK));
+                Assert.Single(p.Node(folder, "later").Nodes.Cast<TreeNode>(), n => n.Text == "new.txt");
+            }
+        }
+
+        [Fact]
+        public void FavoritesMissingOnThisSystemIsReported()
+        {
+            using (var p = new Program())
+            {
+                p.Select(p.Tree.Nodes[0]);
+                int before = p.Tree.Nodes[0].Nodes.Count;
+                bool reported = false;
+                Answering(() => Click(p.Form, "mainImportMyFavorite_Click"), f => { reported = true; Press(DialogResult.OK)(f); });
+                Assert.True(reported);
+                Assert.Equal(before, p.Tree.Nodes[0].Nodes.Count);
+            }
+        }
+    }
+}
