@@ -1472,7 +1472,10 @@ namespace BraroVan.Document
                 // Prefer the document root folder over the executable folder.
                 if (!string.IsNullOrWhiteSpace(Editor.DocNodeData.DocRootFolder)) m_sourcefolder = Editor.DocNodeData.DocRootFolder;
                 string m_aboutdbname = BraroVan.Common.AdoNet.Db.SqliteFileName;
-                System.IO.File.Copy(System.IO.Path.Combine(m_sourcefolder, m_aboutdbname), System.IO.Path.Combine(m_rootfolder, m_aboutdbname), true);
+                // The database sits in SystemData under the root; the backup gets the same layout,
+                // so its folder opens as a document root.
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(m_rootfolder, "SystemData"));
+                System.IO.File.Copy(System.IO.Path.Combine(m_sourcefolder, "SystemData", m_aboutdbname), System.IO.Path.Combine(m_rootfolder, "SystemData", m_aboutdbname), true);
                 // After a successful copy, DocRootFolder points at the backup folder, so later
                 // GetFullPath calls resolve there.
                 BraroVan.Document.Editor.DocNodeData.DocRootFolder = m_rootfolder;

@@ -266,6 +266,8 @@ namespace BraroVan.Tests
                 });
                 Assert.Equal("Copy", p.Tree.Nodes[0].Text);
                 Assert.True(File.Exists(Path.Combine(backup, "Copy", Path.GetFileName(p.Docs), "a.txt")));
+                Assert.True(File.Exists(Path.Combine(backup, "SystemData", Db.SqliteFileName)));
+                Assert.Equal(Path.Combine(backup, "Copy", Path.GetFileName(p.Docs), "a.txt"), DocNodeData.GetFullPath(((FileDocNodeData)p.Node(p.Imported, "a.txt").Tag).FilePath));
             }
         }
 
