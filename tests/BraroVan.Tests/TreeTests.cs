@@ -139,6 +139,71 @@ namespace BraroVan.Tests
         }
 
         [Fact]
+        public void ImportFilesAddsThePickedFilesToTheSelectedFolder()
+        {
+            using (var p = new Program())
+            {
+                TreeNode sub = p.Node(p.Import(), "sub");
+                p.Select(sub);
+                ((OpenFileDialog)Get(p.Form, "openFileDialog1")).InitialDirectory = p.Docs;
+                Answering(() => Click(p.Form, "menuImportFiles_Click"), f =>
+                {
+                    All(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = "c.txt";
+                    All(f).OfType<Button>().First(b => b.Text == "Open").PerformClick();
+                });
+                Assert.Equal("c.txt", sub.Nodes.Cast<TreeNode>().Single().Text);
+                Assert.Equal(((DocNodeData)sub.Tag).Id, Scalar("SELECT FolderId FROM T_File WHERE FileId=@id", ("id", FileId(sub.Nodes[0]))));
+            }
+        }
+
+        [Fact]
+        public void FileInfoIsEditedCopiedToTheClipboardReindexedAndRemoved()
+        {
+            using (var p = new Program())
+            {
+                TreeNode c = p.Node(p.Import(), "c.txt");
+                int id = FileId(c);
+                p.Select(c);
+                Answering(() => Click(p.Form, "toolStripModifyFile_Click"), Fill("Charlie", "the c file"));
+                Assert.Equal("Charlie", c.Text);
+                Assert.Equal("the c file", Scalar("SELECT FileDesc FROM T_File WHERE FileId=@id", ("id", id)));
+
+                Click(p.Form, "toolStripCopyMenuItem_Click");
+                Assert.Contains(Path.Combine(p.Docs, "c.txt"), Clipboard.GetFileDropList().Cast<string>());
+
+                FileIndexWorker.Stop();
+                Db.ExecuteNonQuery("UPDATE T_File SET LastIndexedAt='x' WHERE FileId=@id", ("id", id));
+                Click(p.Form, "ReindexFile_Click");
+                Assert.Equal(System.DBNull.Value, Scalar("SELECT LastIndexedAt FROM T_File WHERE FileId=@id", ("id", id)));
+
+                Answering(() => Click(p.Form, "menuRemoveFromDb_Click"), Press(DialogResult.Yes));
+                Assert.Equal(0L, System.Convert.ToInt64(Scalar("SELECT COUNT(*) FROM T_File WHERE FileId=@id", ("id", id))));
+                Assert.True(File.Exists(Path.Combine(p.Docs, "c.txt")));
+            }
+        }
+
+        [Fact]
+        public void IgnorePatternsAndFileTypesAreSavedFromTheAccountMenu()
+        {
+            using (var p = new Program())
+            {
+                Answering(() => Click(p.Form, "Ignore_Click"), f =>
+                {
+                    ((TextBox)Get(f, "txtPatterns")).Text = "*.tmp";
+                    ((Button)Get(f, "btnSave")).PerformClick();
+                });
+                Assert.True(IgnoreFilter.ShouldIgnore(Path.Combine(p.Docs, "x.tmp")));
+                Answering(() => Click(p.Form, "FileTypes_Click"), f =>
+                {
+                    var grid = (DataGridView)Get(f, "_grid");
+                    grid.Rows.Add(".csv", "CSV table", "Table", "text", "a,b", "9", true, false, null);
+                    ((Button)Get(f, "_btnSave")).PerformClick();
+                });
+                Assert.Equal("CSV table", Scalar("SELECT DisplayName FROM T_FileType WHERE Extension='.csv'"));
+            }
+        }
+
+        [Fact]
         public void OpeningAFileShowsItsViewerInTheRightPaneWithItsDescription()
         {
             using (var p = new Program())
@@ -293,23 +358,31 @@ namespace BraroVan.Tests
         }
 
         [Fact]
-        public void DuplicatesFindsTwoCopiesCompareShowsThemAndADismissedGroupStaysAway()
+        public void DuplicatesFindsTwoCopiesCompareShowsTheirDiffAndADismissedGroupStaysAway()
         {
             using (var p = new Program())
             {
                 File.WriteAllText(Path.Combine(p.Docs, "sub", "a.txt"), "alpha.beta zebra");
-                TreeNode folder = p.Import();
+                File.WriteAllText(Path.Combine(p.Docs, "sub", "c.txt"), "charlie two");
+                p.Import();
                 FileIndexWorker.Start().Kick();
                 for (int i = 0; i < 100 && System.Convert.ToInt64(Scalar("SELECT COUNT(*) FROM T_File WHERE ContentHash IS NULL OR ContentHash=''")) > 0; i++)
                     System.Threading.Thread.Sleep(100);
                 DuplicateScanner.Scan();
-                DataTable groups = DuplicateScanner.GetOpenGroups();
-                int group = System.Convert.ToInt32(groups.Rows[0]["GroupId"]);
-                Assert.Equal(2, DuplicateScanner.GetMembers(group).Rows.Count);
-                using (var compare = new BraroVan.Document.WinForm.FormCompare(group)) { compare.Show(); Application.DoEvents(); }
-                DuplicateScanner.ResolveGroup(group, "dismissed");
+                DataRow[] groups = DuplicateScanner.GetOpenGroups().Rows.Cast<DataRow>().ToArray();
+                int copies = System.Convert.ToInt32(groups.Single(g => (string)g["Notes"] != "c.txt")["GroupId"]);
+                int names = System.Convert.ToInt32(groups.Single(g => (string)g["Notes"] == "c.txt")["GroupId"]);
+                Assert.Equal(2, DuplicateScanner.GetMembers(copies).Rows.Count);
+                using (var compare = new BraroVan.Document.WinForm.FormCompare(names))
+                {
+                    compare.Show();
+                    Application.DoEvents();
+                    Assert.Contains("charlie", ((RichTextBox)Get(compare, "txtLeft")).Text + ((RichTextBox)Get(compare, "txtRight")).Text);
+                    Assert.NotEqual(((RichTextBox)Get(compare, "txtLeft")).Text, ((RichTextBox)Get(compare, "txtRight")).Text);
+                }
+                DuplicateScanner.ResolveGroup(copies, "dismissed");
                 DuplicateScanner.Scan();
-                Assert.Empty(DuplicateScanner.GetOpenGroups().Rows.Cast<DataRow>());
+                Assert.DoesNotContain(DuplicateScanner.GetOpenGroups().Rows.Cast<DataRow>(), g => (string)g["Notes"] != "c.txt");
             }
         }
 
