@@ -17,7 +17,7 @@ public class PluginTests : IDisposable
     // The editor registry the program ships beside the exe.
     private static readonly string EditorConfig = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "editorConfig.xml");
 
-    public PluginTests() => Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_tmp, "config"));
+    public PluginTests() => Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(_tmp, "config")).FullName);
 
     public void Dispose() => Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _prevConfig);
 
