@@ -210,13 +210,9 @@ namespace BraroVan.Document
 
             if (System.Windows.Forms.MessageBox.Show(string.Format(Properties.Strings.Delete_RemoveFromDisk_Format, m_tag.FilePath), Properties.Strings.SaveFile_PromptModified_Title, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
             {
-                // The database row goes first, then the file if present, then the tree node.
-                BusinessDbClass.DeleteOneFileInfoFromDatabase(m_tag.Id);
-
-                if (File.Exists(m_tag.FilePath))
-                {
-                    File.Delete(m_tag.FilePath);
-                }
+                // The row goes to the Trash (soft delete), where it can be restored within the
+                // grace period; the file stays on disk until the Trash is emptied.
+                Services.DuplicateScanner.SoftDeleteFile(m_tag.Id, Properties.Strings.Menu_DeleteFromDisk);
                 this.treeView1.SelectedNode.Remove();
 
                 this.textBox1.Text = Properties.Strings.Status_DeletedSuccessfully;
@@ -228,7 +224,7 @@ namespace BraroVan.Document
         /// <summary>
         /// Closes every actor and edit form held by each registered editor and viewer. It then
         /// drops the references so the registry keeps no closed instances before the form is
-        /// disposed.
+        /// closed.
         /// </summary>
         private void mainExit_Click(object sender, System.EventArgs e)
         {
@@ -279,7 +275,7 @@ namespace BraroVan.Document
             catch
             {
             }
-            this.Dispose();
+            this.Close();
         }
 
         private void menuUpdateFolder_Click(object sender, System.EventArgs e)
@@ -295,7 +291,7 @@ namespace BraroVan.Document
             if (string.Compare(m_tag.SaveType, "folder") != 0 && string.Compare(m_tag.SaveType, "db") != 0)
             {
                 this.m_document = editor[m_tag.SaveType];
-                this.m_editor = this.m_document.FirstEditor();
+                this.m_editor = this.m_document?.FirstEditor();
                 if (this.m_editor == null)
                 {
                     MessageBox.Show(Properties.Strings.CannotEditBasedOn_Message, Properties.Strings.CannotEditBasedOn_Title);

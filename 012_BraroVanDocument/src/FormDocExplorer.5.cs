@@ -7,7 +7,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using BraroVan.Common.Utility;
 using BraroVan.Document.Editor;
 using BraroVan.Document.Properties;
 using BelmeTra.Common;
@@ -110,6 +109,7 @@ namespace BraroVan.Document
                 _splashSafetyTimer.Tick += (s, ev) => { CloseStartupSplash(); };
                 _splashSafetyTimer.Start();
             }
+            VerifyMembershipAtStart();
         }
 
 
@@ -352,7 +352,7 @@ namespace BraroVan.Document
                 // the selected node.
                 if (treeView1.SelectedNode != folderNode) treeView1.SelectedNode = folderNode;
 
-                string folderPath = folderData.FilePath;
+                string folderPath = DocNodeData.GetFullPath(folderData.FilePath);
                 if (string.IsNullOrWhiteSpace(folderPath) || !Directory.Exists(folderPath))
                 {
                     MessageBox.Show(this, Strings.NewFile_FolderNotOnDisk, Strings.NewFile_PromptTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);

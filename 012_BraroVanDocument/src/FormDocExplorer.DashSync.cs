@@ -35,6 +35,8 @@ namespace BraroVan.Document
             ToolStripMenuItem homeMenu = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.Home_MenuItem };
             ToolStripMenuItem homeShow = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.Home_Menu_Show };
             homeShow.Click += (s, e) => ShowHomeDashboard();
+            // The start opens the Home page too, once the window is up.
+            Shown += (s, e) => ShowHomeDashboard();
             ToolStripMenuItem homeImportFiles = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.Home_Menu_ImportFiles };
             homeImportFiles.Click += menuImportFiles_Click;
             ToolStripMenuItem homeImportFolder = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.Home_Menu_ImportFolder };
@@ -56,6 +58,10 @@ namespace BraroVan.Document
             displayName.Click += SetDisplayName_Click;
             _accountMenu.DropDownItems.Add(displayName);
 
+            ToolStripMenuItem license = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.License_Title };
+            license.Click += (s, e) => { using (var f = new FormLicense(_getInfoUrls)) f.ShowDialog(this); };
+            _accountMenu.DropDownItems.Add(license);
+
             ToolStripMenuItem backupStatus = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.Backup_Status_MenuItem };
             backupStatus.Click += (s, e) =>
             {
@@ -73,6 +79,10 @@ namespace BraroVan.Document
             ToolStripMenuItem aiSettings = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.AiSettings_MenuItem };
             aiSettings.Click += AiSettings_Click;
             _accountMenu.DropDownItems.Add(aiSettings);
+
+            ToolStripMenuItem aiBootstrap = new ToolStripMenuItem { Text = BraroVan.Document.Properties.Strings.AiBootstrap_MenuItem };
+            aiBootstrap.Click += AiBootstrap_Click;
+            _accountMenu.DropDownItems.Add(aiBootstrap);
 
             // Account submenu mirrors of the Home-panel toggles (Settings…,
             // History…) so they're reachable without the side panel open.
@@ -119,6 +129,58 @@ namespace BraroVan.Document
             RefreshAccountMenu();
         }
 
+        /// <summary>
+        /// Opens the sign-in dialog; once signed in, the premium folders are added and the gated plugins
+        /// the licence covers are installed in the background.
+        /// </summary>
+        private void AccountSignIn_Click(object sender, EventArgs e)
+        {
+            using (var f = new FormSignIn())
+                if (f.ShowDialog(this) != DialogResult.OK) return;
+            RefreshAccountMenu();
+            m_username = BelmeTra.Common.Settings.BelmeTraSettings.Load().UserName ?? m_username;
+            try { AddPremiumFeaturesToTree(); } catch { }
+            _ = EnsureGatedPluginsOnSignInAsync();
+        }
+
+        private void AccountSignOut_Click(object sender, EventArgs e)
+        {
+            var s = BelmeTra.Common.Settings.BelmeTraSettings.Load();
+            s.AccessToken = null;
+            s.TokenExpiresAt = null;
+            s.Save();
+            RefreshAccountMenu();
+        }
+
+        /// <summary>Sign in or Sign out by the stored session; the menu names the signed-in account.</summary>
+        private void RefreshAccountMenu()
+        {
+            if (_accountMenu == null) return;
+            var s = BelmeTra.Common.Settings.BelmeTraSettings.Load();
+            bool signedIn = s.HasValidToken;
+            string who = string.IsNullOrEmpty(s.DisplayName) ? s.UserName : s.DisplayName;
+            _accountSignIn.Visible = !signedIn;
+            _accountSignOut.Visible = signedIn;
+            _accountMenu.Text = BraroVan.Document.Properties.Strings.App_Menu_Account
+                + (signedIn && !string.IsNullOrEmpty(who) ? " (" + who + ")" : "");
+        }
+
+        /// <summary>Asks for the name this device shows to LAN-share peers.</summary>
+        private void SetDisplayName_Click(object sender, EventArgs e)
+        {
+            using (var f = new Form { Text = BraroVan.Document.Properties.Strings.DisplayName_MenuItem, ClientSize = new System.Drawing.Size(320, 100),
+                       FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent, MinimizeBox = false, MaximizeBox = false })
+            {
+                var txt = new TextBox { Text = ShareIdentity.DisplayName, Location = new System.Drawing.Point(12, 34), Size = new System.Drawing.Size(296, 23) };
+                var ok = new Button { Text = BraroVan.Document.Properties.Strings.Common_OK, DialogResult = DialogResult.OK, Location = new System.Drawing.Point(233, 66) };
+                f.Controls.AddRange(new Control[] { new Label { Text = BraroVan.Document.Properties.Strings.DisplayName_Prompt, Location = new System.Drawing.Point(12, 10), AutoSize = true }, txt, ok });
+                f.AcceptButton = ok;
+                if (f.ShowDialog(this) != DialogResult.OK) return;
+                ShareIdentity.DisplayName = txt.Text;
+            }
+            MessageBox.Show(this, BraroVan.Document.Properties.Strings.DisplayName_Saved, BraroVan.Document.Properties.Strings.DisplayName_MenuItem);
+        }
+
         private void SharedFiles_Click(object sender, EventArgs e)
         {
             new FormSharedFiles(OpenFileFromSearch).Show(this);
@@ -144,7 +206,7 @@ namespace BraroVan.Document
 
         private void NotesCalendar_Click(object sender, EventArgs e)
         {
-            new FormNotesCalendar(OpenFileFromSearch).Show(this);
+            new FormNotesCalendar(OpenFileFromSearch, QuickAddEventFromText).Show(this);
         }
 
         private void Sync_Click(object sender, EventArgs e)
@@ -175,6 +237,31 @@ namespace BraroVan.Document
             }
         }
 
+        /// <summary>Creates a folder of a plugin type (e.g. a family chart) from a typed description,
+        /// under the selected folder, then reloads the tree and selects it.</summary>
+        private void AiBootstrap_Click(object sender, EventArgs e)
+        {
+            // A folder node is the parent; the project root (Tag is an int) or a file gives 0, the top level.
+            var parent = treeView1.SelectedNode;
+            var d = parent?.Tag as DocNodeData;
+            bool inFolder = d != null && !(d is FileDocNodeData);
+            using (var f = new FormAiBootstrap(PluginBootstrapDiscovery.Discover(), DocNodeData.ProjectId, inFolder ? d.Id : 0))
+            {
+                if (f.ShowDialog(this) != DialogResult.OK || f.CreatedFolderId <= 0) return;
+                if (inFolder)
+                {
+                    ReloadFolderChildren(parent);
+                    treeView1.SelectedNode = FindChildByFolderId(parent, f.CreatedFolderId) ?? parent;
+                    return;
+                }
+                treeView1.Nodes.Clear();
+                BusinessDbClass.FillParentNode(treeView1.Nodes);
+                ExpandNodes();
+                TreeNodesSortedClass.InitStatus();
+                treeView1.SelectedNode = FindFolderNode(treeView1.Nodes, f.CreatedFolderId);
+            }
+        }
+
         private void StartFileSummaryWorker()
         {
             try
@@ -187,6 +274,64 @@ namespace BraroVan.Document
                 if (btnSummaryRetry != null) btnSummaryRetry.Text = BraroVan.Document.Properties.Strings.AiSummary_Retry;
             }
             catch (Exception) { }
+        }
+
+        // Summary band (panSummaryProgress): batch count, the file just described, failures + Retry.
+        private int _summaryBatchTotal, _summaryBatchDone;
+
+        private void OnFileSummaryBatchStarted(object sender, int total)
+        {
+            RunOnUi(() =>
+            {
+                _summaryBatchTotal = total;
+                _summaryBatchDone = 0;
+                lblSummaryProgressText.Text = string.Format(BraroVan.Document.Properties.Strings.AiSummary_Preparing_Format, total);
+                panSummaryProgress.Visible = true;
+            });
+        }
+
+        private void OnFileSummaryProgress(object sender, FileSummaryProgress p)
+        {
+            RunOnUi(() =>
+            {
+                _summaryBatchDone++;
+                string mode = p.UsedAi ? BraroVan.Document.Properties.Strings.AiSummary_Mode_Ai : BraroVan.Document.Properties.Strings.AiSummary_Mode_Local;
+                // "{mode} · Summarising {done} of {total}[, {remaining} left]"
+                lblSummaryProgressText.Text = mode + " · " + (p.Remaining > 0
+                    ? string.Format(BraroVan.Document.Properties.Strings.AiSummary_Status_FormatRemaining, _summaryBatchDone, _summaryBatchTotal, p.Remaining)
+                    : string.Format(BraroVan.Document.Properties.Strings.AiSummary_Status_Format, _summaryBatchDone, _summaryBatchTotal));
+                panSummaryProgress.Visible = true;
+                // The selected file's header shows its new description at once.
+                if (treeView1.SelectedNode?.Tag is FileDocNodeData f && f.Id == p.FileId)
+                {
+                    f.Description = p.Description;
+                    txtFileDesc.Text = p.Description;
+                }
+                // Caught up with nothing failed: the band hides after a moment.
+                if (p.Remaining == 0 && (FileSummaryWorker.Instance?.FailedCount ?? 0) == 0)
+                {
+                    var t = new Timer { Interval = 3500 };
+                    t.Tick += (s, e) => { t.Dispose(); if ((FileSummaryWorker.Instance?.FailedCount ?? 0) == 0) panSummaryProgress.Visible = false; };
+                    t.Start();
+                }
+            });
+        }
+
+        private void OnFileSummaryFailedListChanged(object sender, EventArgs e)
+        {
+            int failed = (sender as FileSummaryWorker)?.FailedCount ?? 0;
+            RunOnUi(() =>
+            {
+                lblSummaryFailedCount.Text = string.Format(BraroVan.Document.Properties.Strings.AiSummary_FailedCount_Format, failed);
+                lblSummaryFailedCount.Visible = failed > 0;
+                btnSummaryRetry.Visible = failed > 0;
+                if (failed > 0) panSummaryProgress.Visible = true;
+            });
+        }
+
+        private void btnSummaryRetry_Click(object sender, EventArgs e)
+        {
+            try { FileSummaryWorker.Instance?.RetryAll(); } catch { }
         }
 
         /// <summary>Starts the file indexing worker and requests a drift sweep
