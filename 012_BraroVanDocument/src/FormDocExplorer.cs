@@ -531,6 +531,7 @@ namespace BraroVan.Document
                 BraroVan.Document.Editor.DocNodeData.MenuList["Folder"] = contextMenuStrip2;
                 BraroVan.Document.Editor.DocNodeData.MenuList["File"] = contextMenuStrip3;
 
+                PluginStartupActions.ApplyPending();   // removals and staged upgrades from the last session
                 pluginRegistry = new PluginRegistry();
                 pluginRegistry.Load(System.IO.Path.Combine(Application.StartupPath, "editorConfig.xml"));
                 editor.ReadEditFromXmlDoc(pluginRegistry.ComposeMergedXml());
