@@ -44,8 +44,8 @@ namespace BraroVan.Document
                 // If the roaming folder is unavailable, config is stored beside the executable. In
                 // that case every derived path (plugins, state, license) moves with it.
                 var roaming = Environment.GetFolderPath(
-                    Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create);
-                if (!string.IsNullOrEmpty(roaming) && Directory.Exists(roaming))
+                    Environment.SpecialFolder.ApplicationData);
+                if (!string.IsNullOrEmpty(roaming) && (Directory.Exists(roaming) || Directory.CreateDirectory(roaming).Exists))
                     return Path.Combine(roaming, CompanyFolder);
                 return Path.Combine(AppDir, "config");
             }
