@@ -40,11 +40,12 @@ namespace BraroVan.Tests
             public readonly string Url;
             public readonly List<string> Requests = new List<string>();
 
-            public Served(Func<HttpListenerRequest, string> answer)
+            /// <param name="url">A fixed address from the test settings, else a free loopback port.</param>
+            public Served(Func<HttpListenerRequest, string> answer, string url = null)
             {
                 var t = new TcpListener(IPAddress.Loopback, 0);
                 t.Start();
-                Url = "http://127.0.0.1:" + ((IPEndPoint)t.LocalEndpoint).Port + "/";
+                Url = url ?? "http://127.0.0.1:" + ((IPEndPoint)t.LocalEndpoint).Port + "/";
                 t.Stop();
                 _l.Prefixes.Add(Url);
                 _l.Start();
@@ -64,26 +65,14 @@ namespace BraroVan.Tests
             public void Dispose() => _l.Close();
         }
 
-        /// <summary>Points an App.config appSetting of this test run at the given value.</summary>
-        private static void SetAppSetting(string key, string value)
-        {
-            var cfg = ConfigurationManager.OpenMappedExeConfiguration(
-                new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile },
-                ConfigurationUserLevel.None);
-            cfg.AppSettings.Settings.Remove(key);
-            cfg.AppSettings.Settings.Add(key, value);
-            cfg.Save(ConfigurationSaveMode.Modified);
-            ConfigurationManager.RefreshSection("appSettings");
-        }
-
         [Fact]
         public async Task WeatherGeocodesTheCityThenReadsCurrentAndDailyForecast()
         {
             using var srv = new Served(r => r.Url.AbsolutePath == "/v1/search"
                 ? "{\"results\":[{\"name\":\"Oslo\",\"latitude\":59.91,\"longitude\":10.75,\"country\":\"Norway\"}]}"
                 : "{\"current\":{\"temperature_2m\":-3.5,\"weather_code\":71},\"daily\":{\"time\":[\"2026-12-14\",\"2026-12-15\"],"
-                  + "\"weather_code\":[71,0],\"temperature_2m_max\":[-1.0,2.0],\"temperature_2m_min\":[-6.0,-4.0]}}");
-            SetAppSetting("WeatherApiUrl", srv.Url);
+                  + "\"weather_code\":[71,0],\"temperature_2m_max\":[-1.0,2.0],\"temperature_2m_min\":[-6.0,-4.0]}}",
+                ConfigurationManager.AppSettings.Get("WeatherApiUrl") + "/");
             var s = new DashboardSettings { WeatherLocation = "oslo", Units = "imperial" };
 
             Assert.True(await WeatherService.RefreshAsync(s, default));
@@ -128,7 +117,7 @@ namespace BraroVan.Tests
             CultureInfo.CurrentUICulture = new CultureInfo("en-US");
             var noteDay = new DateTime(DateTime.Today.Year, 12, 10);
             Db.ExecuteNonQuery("INSERT INTO T_Folder (FolderName, ParentFolder, ProjectId) VALUES ('Notes', 0, 1)");
-            Db.ExecuteNonQuery("INSERT INTO T_File (FolderId, FileName, FileExt, FileDate) VALUES (1, @n, '.txt', @d)", ("@n", "plan.txt"), ("@d", noteDay));
+            Db.ExecuteNonQuery("INSERT INTO T_File (FolderId, FileName, FileExt, FileDate) VALUES (1, @n, '.txt', @d)", ("n", "plan.txt"), ("d", noteDay));
             int opened = 0;
             using var f = new FormNotesCalendar(id => opened = id);
             f.Show();
