@@ -471,7 +471,7 @@ namespace BraroVan.Document
                 {
                     BraroVan.Common.AdoNet.Db.Update(
                         "INSERT INTO T_SyncProvider (Kind, DisplayName, CredMode, Flavor, Mode, Enabled) "
-                        + "VALUES ('s3', 'GarriRex Backup', 'managed', 'b2', 'backup', 0)");
+                        + "VALUES ('s3', 'NexiUni Backup', 'managed', 'b2', 'backup', 0)");
                 }
             }
             catch { }

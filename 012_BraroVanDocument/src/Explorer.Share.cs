@@ -347,9 +347,8 @@ namespace BraroVan.Document
             if (reference == null || string.IsNullOrEmpty(reference.Key)) return null;
             try
             {
-                // This lookup matches the reference key against RemotePath and not ShareToken, so
-                // it finds copies that were synced in, not files this device shares.
-                DataTable dt = Db.GetDataTable("SELECT FilePath FROM T_File WHERE RemotePath = @key LIMIT 1",
+                // The reference key is the file's share token.
+                DataTable dt = Db.GetDataTable("SELECT FilePath FROM T_File WHERE ShareToken = @key LIMIT 1",
                     new (string, object)[] { ("key", reference.Key) });
                 if (dt != null && dt.Rows.Count > 0)
                 {
@@ -369,7 +368,7 @@ namespace BraroVan.Document
             if (reference == null || string.IsNullOrEmpty(reference.Key)) return false;
             try
             {
-                DataTable dt = Db.GetDataTable("SELECT FileId FROM T_File WHERE RemotePath = @key LIMIT 1",
+                DataTable dt = Db.GetDataTable("SELECT FileId FROM T_File WHERE ShareToken = @key LIMIT 1",
                     new (string, object)[] { ("key", reference.Key) });
                 if (dt != null && dt.Rows.Count > 0)
                 {
@@ -548,7 +547,7 @@ namespace BraroVan.Document
                 // The replace makes a repeated share replace the earlier row when its key
                 // conflicts, so SharedAt is refreshed and not duplicated. Sizes that are zero or
                 // negative are stored as 0.
-                Db.ExecuteNonQuery("INSERT OR REPLACE INTO T_IncomingShare (SenderDevice, SenderName, Token, FileName, Size, Permission, SharedAt) VALUES (@dev, @name, @tok, @file, @size, @perm, @at)",
+                Db.ExecuteNonQuery("INSERT OR REPLACE INTO T_IncomingShare (SenderDevice, SenderName, Token, FileName, Size, Permission, SharedAt, SenderEndpoint) VALUES (@dev, @name, @tok, @file, @size, @perm, @at, (SELECT SenderEndpoint FROM T_IncomingShare WHERE SenderDevice = @dev AND Token = @tok))",
                     new (string, object)[]
                     {
                         ("dev", senderDevice),

@@ -486,7 +486,7 @@ public partial class FormDocExplorer : Form, IForm, IHostFileShare
             return;
         try
         {
-            Db.Update("UPDATE T_File SET SharePermission = '" + perm + "' WHERE FileId = " + fdd.Id);
+            BusinessDbClass.SetFileShareGroup(fdd.Id, "default", perm);
         }
         catch
         {

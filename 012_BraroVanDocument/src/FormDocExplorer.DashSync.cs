@@ -352,6 +352,16 @@ namespace BraroVan.Document
             try { ApplySyncStateToNode(p.FileId); } catch { }
         }
 
+        // Repaints one file's glyph after its sync state changed: the node's own level is run
+        // through the same pass ApplyAllSyncStateIcons makes over the whole tree.
+        private void ApplySyncStateToNode(int fileId)
+        {
+            TreeNode node = FindFileNode(treeView1.Nodes, fileId);
+            if (node == null) return;
+            EnsureSyncStateImages();
+            ApplyStateRecursive(node.Parent?.Nodes ?? treeView1.Nodes, LoadSharedFileIds(), IsBackupActive() ? LoadBackupGlyphByFileId() : null);
+        }
+
         private void ScheduleGroupSharedRefresh()
         {
             if (_pullRefreshTimer == null)

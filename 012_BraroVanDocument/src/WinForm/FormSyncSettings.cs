@@ -87,7 +87,6 @@ namespace BraroVan.Document.WinForm
                 // width and not the designer default.
                 SetupSplitterLayout();
                 Reload();
-                cmbKind.SelectedIndex = 0;
             };
 
             KeyDown += delegate(object? s, KeyEventArgs e)
@@ -429,7 +428,7 @@ namespace BraroVan.Document.WinForm
                         }
                         // Managed mode tests with the signed-in account's token, and the endpoint,
                         // key and bucket fields are not used.
-                        provider = S3SyncProvider.CreateBrokered(cfg.AuthApiUrl, cfg.AccessToken);
+                        provider = S3SyncProvider.CreateBrokered(cfg.AuthApiUrl, cfg.AccessToken, SyncWorker.CurrentDeviceId());
                     }
                     else
                     {

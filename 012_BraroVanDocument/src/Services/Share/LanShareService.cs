@@ -55,7 +55,7 @@ namespace BraroVan.Document.Services.Share
             {
                 if (_started) return;
                 StartServerLocked();
-                _presence = new SharePresence(_server != null && _server.IsRunning ? _server.Port : 41887);
+                _presence = new SharePresence(_server != null && _server.IsRunning ? _server.Port : ShareSettings.Load().ServerPort);
                 _presence.Start();
                 _started = true;
             }
@@ -73,7 +73,7 @@ namespace BraroVan.Document.Services.Share
                 if (_server == null || !_server.IsRunning) StartServerLocked();
                 if (_presence == null)
                 {
-                    _presence = new SharePresence(_server != null && _server.IsRunning ? _server.Port : 41887);
+                    _presence = new SharePresence(_server != null && _server.IsRunning ? _server.Port : ShareSettings.Load().ServerPort);
                     _presence.Start();
                 }
             }
@@ -85,7 +85,7 @@ namespace BraroVan.Document.Services.Share
             {
                 _server = new ShareServer(ResolveToken, ResolveWritablePath, RecordNotice, RevokeReference, OnWriteBack,
                                           token => HistoryJsonForToken(token), (token, name) => HistoryFileForToken(token, name));
-                _server.Start(41887);
+                _server.Start(ShareSettings.Load().ServerPort);
             }
             catch (Exception) { }
         }
@@ -166,7 +166,7 @@ namespace BraroVan.Document.Services.Share
                 FileName = file.FileName,
                 Size = file.Size,
                 Permission = file.Permission,
-                SenderPort = _server != null && _server.IsRunning ? _server.Port : 41887,
+                SenderPort = _server != null && _server.IsRunning ? _server.Port : ShareSettings.Load().ServerPort,
             };
             string endpoint = peer.Endpoint;
             Task.Run(() => ShareClient.SendNotifyAsync(endpoint, notice));

@@ -20,9 +20,10 @@ namespace BraroVan.Document.Services.Share
             get { return Path.Combine(ShareIdentity.AppDataDir, "share-netsetup-v1.done"); }
         }
 
+        // netsh and UAC exist only on Windows; elsewhere there is nothing to set up.
         public static bool AlreadyConfigured
         {
-            get { return File.Exists(MarkerPath); }
+            get { return File.Exists(MarkerPath) || Environment.OSVersion.Platform != PlatformID.Win32NT; }
         }
 
         /// <summary>

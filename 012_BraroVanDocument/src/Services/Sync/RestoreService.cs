@@ -128,7 +128,7 @@ namespace BraroVan.Document.Services.Sync
                 // restore, so the method stops here.
                 using var s = await provider.DownloadAsync("/manifest/skywalker.db", ct).ConfigureAwait(false);
                 using var fs = new FileStream(tmpDb, FileMode.Create, FileAccess.Write, FileShare.None);
-                await s.CopyToAsync(fs, ct).ConfigureAwait(false);
+                await s.CopyToAsync(fs, 81920, ct).ConfigureAwait(false);
             }
             catch (Exception ex) { return (false, "Could not find a backup for this account: " + ex.GetBaseException().Message, 0); }
 
@@ -167,7 +167,7 @@ namespace BraroVan.Document.Services.Sync
                         Directory.CreateDirectory(Path.GetDirectoryName(localFull)!);
                         using (var s = await provider.DownloadAsync(r.RemotePath!, ct).ConfigureAwait(false))
                         using (var fs = new FileStream(localFull, FileMode.Create, FileAccess.Write, FileShare.None))
-                            await s.CopyToAsync(fs, ct).ConfigureAwait(false);
+                            await s.CopyToAsync(fs, 81920, ct).ConfigureAwait(false);
 
                         using var upd = conn.CreateCommand();
                         // The stored path becomes the relative restored path, and the row is
@@ -214,7 +214,8 @@ namespace BraroVan.Document.Services.Sync
         /// </summary>
         private static bool IsInsideFolder(string rootFull, string full)
         {
-            string r = Path.GetRelativePath(rootFull, full);
+            string r = Uri.UnescapeDataString(new Uri(rootFull.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)
+                .MakeRelativeUri(new Uri(full)).ToString()).Replace('/', Path.DirectorySeparatorChar);
             return r != "." && r != ".."
                 && !r.StartsWith(".." + Path.DirectorySeparatorChar, StringComparison.Ordinal)
                 && !r.StartsWith(".." + Path.AltDirectorySeparatorChar, StringComparison.Ordinal)

@@ -57,7 +57,7 @@ namespace BraroVan.Document.Services.Sync
             return Str(doc.RootElement, "url");
         }
 
-        public async Task<(bool ok, string message)> TestAsync(string prefix, CancellationToken ct)
+        public async Task<(bool ok, string reason)> TestAsync(string prefix, CancellationToken ct)
         {
             try
             {

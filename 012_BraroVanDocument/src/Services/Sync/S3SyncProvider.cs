@@ -22,7 +22,7 @@ namespace BraroVan.Document.Services.Sync
     /// <para/>
     /// Either way the callers only ever see <see cref="ISyncProvider"/>.
     /// </summary>
-    public sealed class S3SyncProvider : ISyncProvider, IDisposable
+    public sealed class S3SyncProvider : ISyncProvider, ISyncPullSource, IDisposable
     {
         private readonly IS3Access _access;
         /// <summary>
@@ -50,7 +50,7 @@ namespace BraroVan.Document.Services.Sync
             return p;
         }
 
-        public Task<(bool ok, string message)> TestConnectionAsync(CancellationToken ct = default)
+        public Task<(bool ok, string reason)> TestConnectionAsync(CancellationToken ct = default)
             => _access.TestAsync(string.IsNullOrEmpty(_prefix) ? "" : _prefix + "/", ct);
 
         /// <summary>Streams a local stream to S3. Returns the S3 ETag of the uploaded object.</summary>
@@ -68,7 +68,7 @@ namespace BraroVan.Document.Services.Sync
             => _access.HeadEtagAsync(KeyFor(remotePath), ct);
 
         /// <summary>Opens a stream over the remote object's content.</summary>
-        public Task<Stream> DownloadAsync(string remotePath, CancellationToken ct = default)
+        public Task<Stream?> DownloadAsync(string remotePath, CancellationToken ct = default)
             => _access.GetAsync(KeyFor(remotePath), ct);
 
         public Task DeleteAsync(string remotePath, CancellationToken ct = default)

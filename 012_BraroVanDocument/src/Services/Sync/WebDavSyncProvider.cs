@@ -21,7 +21,7 @@ namespace BraroVan.Document.Services.Sync
     /// optional; added internally). All paths returned by ListAsync are paths *relative
     /// to the configured RootPath* for the user's share — callers never see the prefix.
     /// </remarks>
-    public sealed class WebDavSyncProvider : ISyncProvider
+    public sealed class WebDavSyncProvider : ISyncProvider, ISyncPullSource
     {
         /// <summary>
         /// The client is held for the provider's lifetime and carries the Basic credentials as a
@@ -60,7 +60,7 @@ namespace BraroVan.Document.Services.Sync
             _http.DefaultRequestHeaders.UserAgent.ParseAdd("BraroVan-DocumentManager/1.0");
         }
 
-        public async Task<(bool ok, string message)> TestConnectionAsync(CancellationToken ct = default)
+        public async Task<(bool ok, string reason)> TestConnectionAsync(CancellationToken ct = default)
         {
             try
             {
@@ -73,7 +73,7 @@ namespace BraroVan.Document.Services.Sync
                     .ConfigureAwait(false);
 
                 // 207 Multi-Status is the canonical answer for a working DAV endpoint.
-                if (resp.StatusCode == HttpStatusCode.MultiStatus)
+                if (resp.StatusCode == (HttpStatusCode)207)
                     return (true, "OK (207 Multi-Status)");
                 // Some endpoints return 200 for root PROPFIND — accept that too.
                 if (resp.StatusCode == HttpStatusCode.OK)
@@ -147,8 +147,8 @@ namespace BraroVan.Document.Services.Sync
                     .ConfigureAwait(false);
                 // Anything other than 207, including 404 or an exception, yields null instead of
                 // an error.
-                if (resp.StatusCode != HttpStatusCode.MultiStatus) return null;
-                string xml = await resp.Content.ReadAsStringAsync(ct).ConfigureAwait(false);
+                if (resp.StatusCode != (HttpStatusCode)207) return null;
+                string xml = await resp.Content.ReadAsStringAsync().ConfigureAwait(false);
                 return ExtractSelfEtag(xml);
             }
             catch (System.Exception) { return null; }
@@ -167,17 +167,18 @@ namespace BraroVan.Document.Services.Sync
             catch { return null; }
         }
 
-        public async Task<Stream> DownloadAsync(string remotePath, CancellationToken ct = default)
+        public async Task<Stream?> DownloadAsync(string remotePath, CancellationToken ct = default)
         {
             string target = Join(_rootPath, NormaliseFile(remotePath));
             // The body is buffered in memory so the caller gets a seekable stream and the response
             // is released before returning.
             var resp = await _http.GetAsync(BuildUri(target), HttpCompletionOption.ResponseHeadersRead, ct)
                 .ConfigureAwait(false);
-            // Non-success statuses throw here, before any buffering.
+            // A missing file gives null; other non-success statuses throw here, before any buffering.
+            if (resp.StatusCode == HttpStatusCode.NotFound) { resp.Dispose(); return null; }
             resp.EnsureSuccessStatusCode();
             var ms = new MemoryStream();
-            await resp.Content.CopyToAsync(ms, ct).ConfigureAwait(false);
+            await resp.Content.CopyToAsync(ms).ConfigureAwait(false);
             ms.Position = 0;
             resp.Dispose();
             return ms;
@@ -204,12 +205,13 @@ namespace BraroVan.Document.Services.Sync
             req.Content = new StringContent(PropfindAllpropBody, Encoding.UTF8, "application/xml");
             using var resp = await _http.SendAsync(req, HttpCompletionOption.ResponseHeadersRead, ct)
                 .ConfigureAwait(false);
-            if (resp.StatusCode != HttpStatusCode.MultiStatus)
+            if (resp.StatusCode != (HttpStatusCode)207)
                 throw new HttpRequestException($"PROPFIND {target} failed: {(int)resp.StatusCode} {resp.ReasonPhrase}");
-            string xml = await resp.Content.ReadAsStringAsync(ct).ConfigureAwait(false);
-            // The target path is passed in so the folder's own entry can be recognised and
-            // skipped.
-            return ParsePropfind(xml, target);
+            string xml = await resp.Content.ReadAsStringAsync().ConfigureAwait(false);
+            // The listed folder is passed in so its own entry can be recognised and skipped; hrefs
+            // are made relative to the root, as ListAsync promises.
+            return ParsePropfind(xml, NormaliseFolder(remoteFolder ?? ""),
+                Uri.UnescapeDataString(BuildUri(_rootPath).AbsolutePath).TrimEnd('/'));
         }
 
         // ------------------------------------------------------------------ plumbing
@@ -260,7 +262,7 @@ namespace BraroVan.Document.Services.Sync
             }
         }
 
-        private static List<RemoteFileInfo> ParsePropfind(string xml, string targetPath)
+        private static List<RemoteFileInfo> ParsePropfind(string xml, string targetPath, string rootAbs)
         {
             var list = new List<RemoteFileInfo>();
             try
@@ -270,8 +272,12 @@ namespace BraroVan.Document.Services.Sync
                 foreach (var response in doc.Descendants(dav + "response"))
                 {
                     // The href is unescaped before comparing it and storing it as Path, so names
-                    // come back decoded.
-                    string href = Uri.UnescapeDataString(response.Element(dav + "href")?.Value ?? "");
+                    // come back decoded. A server-absolute href ("/dav/root/a/b.txt", or a full
+                    // URL) becomes root-relative ("/a/b.txt").
+                    string href = response.Element(dav + "href")?.Value ?? "";
+                    if (Uri.TryCreate(href, UriKind.Absolute, out var abs) && abs.Scheme.StartsWith("http")) href = abs.AbsolutePath;
+                    href = Uri.UnescapeDataString(href);
+                    if (href.StartsWith(rootAbs + "/", System.StringComparison.Ordinal)) href = href.Substring(rootAbs.Length);
                     // Skip the folder itself (first response is the Depth:0/self entry on most servers).
                     if (string.Equals(TrimQuery(href).TrimEnd('/'),
                                       TrimQuery(targetPath).TrimEnd('/'),
@@ -294,7 +300,7 @@ namespace BraroVan.Document.Services.Sync
                     list.Add(new RemoteFileInfo
                     {
                         Name = name,
-                        Path = href,
+                        Path = href.TrimEnd('/'),
                         Size = size,
                         IsDirectory = isDir,
                         ETag = etag,
