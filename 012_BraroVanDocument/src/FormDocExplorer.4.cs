@@ -16,8 +16,6 @@ using ImageList = System.Windows.Forms.ImageList;
 using System.Text;
 using BelmeTra.Common;
 using System.Net.Http;
-using DevelopersGroup.FtpSync;
-using BraroVan.ViewQuery;
 using System.Data.SqlClient;
 using Microsoft.Web.WebView2.Core;
 using System.Configuration;
@@ -29,6 +27,8 @@ namespace BraroVan.Document
         private void mainImportMyFavorite_Click(object sender, EventArgs e)
         {
             if (IsExpired()) return;
+            string m_folder = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
+            if (!FavoritesFolderExists(m_folder)) return;
 
             m_import.FilesNum = 0;
             m_import.FolderNum = 0;
@@ -37,11 +37,10 @@ namespace BraroVan.Document
             m_totalFilesNum = 0;
             m_totalFolderNum = 0;
 
-            m_import.StartFolder = folderBrowserDialog1.SelectedPath;
+            m_import.StartFolder = m_folder;
 
             m_import.SetMessageInfoWindow(false, BraroVan.Document.Properties.Strings.Import_Counting_Favorites_Message);
             m_import.Show(this);
-            string m_folder = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
             m_import.CalculateFoldersFiles(m_folder);
 
             m_import.SetMessageInfoWindow(true, "");
@@ -49,7 +48,7 @@ namespace BraroVan.Document
             m_totalFolderNum = 0;
 
             TreeNode curNode = treeView1.SelectedNode;
-            ImportLocalFoldersFiles(treeView1.SelectedNode, m_folder, treeView1.SelectedNode.Nodes.Count + 1, ".url");
+            AddFilesToTreeView(treeView1.SelectedNode, m_folder, treeView1.SelectedNode.Nodes.Count + 1, ".url");
             treeView1.SelectedNode = curNode.Nodes[curNode.Nodes.Count - 1];
             m_import.Hide();
             ExpandNodes();
@@ -60,7 +59,44 @@ namespace BraroVan.Document
         {
             if (IsExpired()) return;
 
-            ImportLocalFoldersFiles(treeView1.SelectedNode, Environment.GetFolderPath(Environment.SpecialFolder.Favorites), treeView1.SelectedNode.Nodes.Count + 1, ".url");
+            AddFilesToTreeView(treeView1.SelectedNode, Environment.GetFolderPath(Environment.SpecialFolder.Favorites), treeView1.SelectedNode.Nodes.Count + 1, ".url");
+        }
+
+        /// <summary>
+        /// Imports the disk folder m_path as a "disk" folder node under m_node (order m_order), with
+        /// its subfolders and the files whose extension is m_filter (all files when empty), into
+        /// the tree and the database.
+        /// </summary>
+        public void AddFilesToTreeView(TreeNode m_node, string m_path, int m_order, string m_filter)
+        {
+            if (m_node == null || string.IsNullOrEmpty(m_path) || !Directory.Exists(m_path)) return;
+            int m_parentid = m_node.Tag is DocNodeData m_parent ? m_parent.Id : 0;
+            string m_name = Path.GetFileName(m_path.TrimEnd(Path.DirectorySeparatorChar));
+            TreeNode m_folder = GenerateOneTreeNodeAndSaveToDB(string.IsNullOrEmpty(m_name) ? m_path : m_name, m_parentid, m_path, m_order, "disk", m_path);
+            m_node.Nodes.Add(m_folder);
+            m_import.SetFolderNum = ++m_totalFolderNum;
+            int m_folderid = ((DocNodeData)m_folder.Tag).Id;
+
+            string[] m_subdirs = Directory.GetDirectories(m_path);
+            Array.Sort(m_subdirs, StringComparer.OrdinalIgnoreCase);
+            foreach (string m_dir in m_subdirs)
+            {
+                AddFilesToTreeView(m_folder, m_dir, m_folder.Nodes.Count, m_filter);
+            }
+
+            string[] m_files = Directory.GetFiles(m_path, "*" + (m_filter ?? ""));
+            Array.Sort(m_files, StringComparer.OrdinalIgnoreCase);
+            foreach (string m_file in m_files)
+            {
+                string m_imagekey = GetFileImagekey(m_file);
+                TreeNode m_filenode = BusinessDbClass.GengerateOneTreeNode(0, Path.GetFileName(m_file), m_folder.Nodes.Count,
+                    m_file, m_file, m_imagekey, Path.GetExtension(m_file), 0);
+                FileDocNodeData m_data = (FileDocNodeData)m_filenode.Tag;
+                m_data.GetFileSizeFromFile();
+                m_folder.Nodes.Add(m_filenode);
+                BusinessDbClass.InsertFileInfoToDatabase(m_data, m_folderid, m_imagekey);
+                m_import.SetFileNum = ++m_totalFilesNum;
+            }
         }
 
         /// <summary>
@@ -266,6 +302,19 @@ namespace BraroVan.Document
         public string MemberLevel { get; set; }
 
         
+
+        /// <summary>
+        /// The membership check at start, for the signed-in account (else the system user), then the
+        /// version label and buy link it decides.
+        /// </summary>
+        private void VerifyMembershipAtStart()
+        {
+            var s = BelmeTra.Common.Settings.BelmeTraSettings.Load();
+            if (s.HasValidToken && !string.IsNullOrEmpty(s.UserName)) m_username = s.UserName;
+            m_usernameid = string.IsNullOrEmpty(m_username) ? SystemInformation.UserName : m_username;
+            VerifyUser(Uri.EscapeDataString(m_usernameid));
+            InitialAndSaveUserInfo();
+        }
 
         private void VerifyUser(string RegisterUserId)
         {
@@ -484,6 +533,43 @@ namespace BraroVan.Document
             }
         }
 
+        /// <summary>Stages every third-party plugin the feed has a newer version of; the upgrades
+        /// apply at the next start. Returns how many were staged.</summary>
+        private async Task<int> StagePluginUpdatesAsync()
+        {
+            if (pluginRegistry == null || _upgradeUrls == null || _upgradeUrls.Count == 0) return 0;
+            var feed = await PluginUpdateService.FetchPluginManifestAsync(_upgradeUrls, System.Threading.CancellationToken.None);
+            var seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            int staged = 0;
+            foreach (var p in pluginRegistry.All)
+            {
+                if (p.Source != PluginSource.ThirdParty || string.IsNullOrEmpty(p.BaseDirectory)) continue;
+                string id = Path.GetFileName(p.BaseDirectory);
+                if (!seen.Add(id) || !feed.TryGetValue(id, out var f)) continue;
+                if (!Version.TryParse(f.Ver, out var offered) || (Version.TryParse(p.Version, out var have) && offered <= have)) continue;
+                if (await PluginUpdateService.UpgradeOneAsync(f.Url, pluginRegistry.EditorConfigPath, System.Threading.CancellationToken.None)) staged++;
+            }
+            return staged;
+        }
+
+        private void ShowPluginUpdateReady(int count)
+        {
+            _pluginUpdateStaged = true;
+            statusUpdate.Text = string.Format(Strings.Plugin_Update_Ready_Format, count);
+            statusUpdate.Visible = true;
+        }
+
+        private void statusUpdate_Click(object sender, EventArgs e)
+        {
+            if (HostUpdateService.HasStagedUpdate)
+            {
+                if (MessageBox.Show(this, Strings.Update_Restart_Confirm, Strings.Update_Restart_Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                    HostUpdateService.ApplyAndRestart();
+            }
+            else if (_pluginUpdateStaged && MessageBox.Show(this, Strings.Plugin_Install_Restart_Confirm, Strings.Update_Restart_Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                Application.Restart();
+        }
+
         private void mainHelp_Click(object sender, EventArgs e)
         {
             string m_uiLang = System.Globalization.CultureInfo.CurrentUICulture.Name
@@ -589,7 +675,7 @@ namespace BraroVan.Document
                     }
 
                     m_nodedata.Add("FolderOrder", 1);
-                    m_nodedata.Add("FilePath", path);
+                    m_nodedata.Add("FolderPath", path);
                     int m_id = BraroVan.Common.BusinessClass.Instance.TableFolder.Insert(m_nodedata, true);
                     _copyNode = treeView1.SelectedNode;
                     if (m_id > 0)
@@ -649,7 +735,7 @@ namespace BraroVan.Document
                 string m_account = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
                 if (!string.IsNullOrEmpty(m_account))
                 {
-                    string m_domain = m_account.Substring(0, m_account.IndexOf("\\"));
+                    string m_domain = m_account.IndexOf("\\") < 0 ? "" : m_account.Substring(0, m_account.IndexOf("\\"));
                     string m_user = m_account.Substring(m_account.IndexOf("\\") + 1);
                 }
                 Environment.Exit(1);

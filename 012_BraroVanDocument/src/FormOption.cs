@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
 using BelmeTra.Common;
-using BraroVan.Common.Utility;
 using BraroVan.Document.Properties;
 
 namespace BraroVan.Document
@@ -81,7 +80,7 @@ namespace BraroVan.Document
             }
             else
             {
-                if (Directory.Exists(txtFolder.Text) == true)
+                if (Directory.Exists(txtFolder.Text) == false)
                 {
                     int result = BelmeTra.Common.CommonUtility.CreateNewDirectory(txtFolder.Text); // 建立新目錄
                     // A negative result keeps the previous root and leaves the dialog open.
