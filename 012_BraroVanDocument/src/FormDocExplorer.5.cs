@@ -261,6 +261,43 @@ namespace BraroVan.Document
             catch (Exception) { }
         }
 
+        /// <summary>Folder menu: import a bookmarks file as .url files under the selected folder.</summary>
+        private void InstallBookmarkMenus()
+        {
+            try
+            {
+                var item = new ToolStripMenuItem(Strings.FirstRun_BookmarksFolder);
+                item.Click += (s, e) =>
+                {
+                    TreeNode target = treeView1.SelectedNode;
+                    if (target == null || IsExpired()) return;
+                    using (var dlg = new Editor.FormBookmarkImport())
+                    {
+                        if (dlg.ShowDialog(this) != DialogResult.OK || dlg.SelectedRoot == null) return;
+                        string baseDir = string.IsNullOrEmpty(DocNodeData.DocRootFolder) ? Application.StartupPath : DocNodeData.DocRootFolder;
+                        string path = Path.Combine(baseDir, "Bookmarks", SanitizeFileName(dlg.SelectedRoot.Name));
+                        WriteBookmarkFiles(dlg.SelectedRoot, path);
+                        AddFilesToTreeView(target, path, target.Nodes.Count, ".url");
+                        textBox1.Text = string.Format(Strings.ImportFolders_Done_Format, dlg.SelectedRoot.TotalItemCount);
+                    }
+                };
+                contextMenuStrip2.Items.Add(item);
+            }
+            catch (Exception) { }
+        }
+
+        /// <summary>Main menu: the import-folders wizard.</summary>
+        private void InstallImportFoldersMenu()
+        {
+            try
+            {
+                var item = new ToolStripMenuItem(Strings.ImportFolders_MenuItem);
+                item.Click += (s, e) => ShowImportFoldersWizard();
+                contextMenuStrip1.Items.Add(item);
+            }
+            catch (Exception) { }
+        }
+
         // ---- New-file support: left-panel "New" cascade built from T_FileType ----
 
         private void InstallNewFileMenu()

@@ -11,6 +11,7 @@ using System.Data;
 
 
 using BraroVan.Document.Editor;
+using BraroVan.Document.Editor.ChartForm;
 using System.Linq;
 using BraroVan.Common;
 using System.Drawing.Imaging;
