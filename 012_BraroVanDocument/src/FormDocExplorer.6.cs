@@ -9,12 +9,8 @@ using System.Runtime.Versioning;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using BraroVan.Common.AdoNet;
-using BraroVan.Common.Utility.Text;
-using BraroVan.Common.WinForm;
-using BraroVan.Document.Config;
 using BraroVan.Document.Editor;
 using BraroVan.Document.Editor.ChartForm;
-using BraroVan.Document.Finders;
 using BraroVan.Document.Properties;
 using BraroVan.Document.WinForm;
 using BraroVan.Document.Services;
@@ -486,7 +482,7 @@ public partial class FormDocExplorer : Form, IForm, IHostFileShare
             return;
         try
         {
-            Db.Update("UPDATE T_File SET SharePermission = '" + perm + "' WHERE FileId = " + fdd.Id);
+            BusinessDbClass.SetFileShareGroup(fdd.Id, "default", perm);
         }
         catch
         {

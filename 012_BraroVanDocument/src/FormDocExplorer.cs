@@ -13,8 +13,6 @@ using BraroVan.Document.Editor;
 using BraroVan.Document.WinForm;
 using BraroVan.Common;
 using BraroVan.Common.AdoNet;
-using BraroVan.Common.Utility;
-using BraroVan.Document.Utility;
 using BraroVan.Document.Properties;
 using Microsoft.Web.WebView2.WinForms;
 using Microsoft.Web.WebView2.Core;
@@ -439,6 +437,7 @@ namespace BraroVan.Document
                         option.ShowDialog();
                     }
                 }
+                Program.OpenDatabase(BraroVan.Document.Editor.DocNodeData.DocRootFolder);
 
                 InitializeComponent();
                 try { this.Icon = BraroVan.Document.Properties.Resources.AppIcon; } catch { }
@@ -522,6 +521,83 @@ namespace BraroVan.Document
                 // left only partly set up.
                 MessageBox.Show("Error:" + ex.ToString());
             }
+        }
+
+        // Load: registers the node menus, reads the editor registry (built-ins and plugins),
+        // creates the editors in the right pane, then fills the tree from the database.
+        private void FormDataDoc_Load(object sender, EventArgs e) {
+            try {
+                BraroVan.Document.Editor.DocNodeData.MenuList["Main"] = contextMenuStrip1;
+                BraroVan.Document.Editor.DocNodeData.MenuList["Folder"] = contextMenuStrip2;
+                BraroVan.Document.Editor.DocNodeData.MenuList["File"] = contextMenuStrip3;
+
+                PluginStartupActions.ApplyPending();   // removals and staged upgrades from the last session
+                pluginRegistry = new PluginRegistry();
+                pluginRegistry.Load(System.IO.Path.Combine(Application.StartupPath, "editorConfig.xml"));
+                editor.ReadEditFromXmlDoc(pluginRegistry.ComposeMergedXml());
+                pluginRegistry.ApplyBaseDirectories(editor);
+                editor.LoadAssembly();
+                editor.AddControl(panEditorBody.Controls);
+                editor.AddExtraImagesIcon(imageList1);
+                editor.AttachSaveFunction(FormDocExplorer_OnSaveDisk, FormDocExplorer_OnSaveDb);
+                foreach (ToolStripMenuItem mi in editor.GetMenusForAdding().Values) {
+                    mi.Click += NewFromEditorMenu_Click;
+                    contextMenuStrip2.Items.Add(mi);
+                }
+
+                _getInfoUrls = ConfigUrls("GetInfoUrls");
+                _upgradeUrls = ConfigUrls("UpgradeUrls");
+                m_helpurl = BelmeTra.Common.CommonUtility.GetValueFromConfig("HelpUrl");
+
+                LoadInitDocFromDb();
+            }
+            catch (System.Exception ex) {
+                MessageBox.Show("Error:" + ex.ToString());
+            }
+            CloseStartupSplash();
+        }
+
+        // An editor's "new" item (named "<type icon>__<editor id>"): a folder type whose editor is a
+        // form adds the folder through that form; any other type creates a new file.
+        private void NewFromEditorMenu_Click(object sender, EventArgs e) {
+            var mi = (ToolStripMenuItem)sender;
+            string type = mi.Name.Split(new[] { "__" }, StringSplitOptions.None)[0];
+            m_document = editor[type];
+            if (m_document == null || treeView1.SelectedNode == null) return;
+            m_editor = m_document.Editor((string)mi.Tag);
+            ClassInfo m_class = m_editor == null ? null : editor.GetClass(m_editor.AssemblyId, m_editor.ClassId);
+            if (!m_document.IsFolder || m_class?.EditForm == null || m_class.Editor == null) {
+                CreateNewFileNode(m_document.GetFileFilter(), m_document.GetFirstExtension(), type);
+                return;
+            }
+            TreeNode parent = treeView1.SelectedNode;
+            m_class.Editor.CurrentNode = null;
+            m_class.Editor.ProjectId = BraroVan.Document.Editor.DocNodeData.ProjectId;
+            m_class.Editor.ParentId = (parent.Tag as BraroVan.Document.Editor.DocNodeData)?.Id ?? 0;
+            m_class.EditForm.ShowDialog(this);
+            if (!m_class.Editor.Succeed) return;
+            TreeNode made = m_class.Editor.CurrentNode;
+            TreeNode node = BusinessDbClass.GengerateOneTreeNode(((BraroVan.Document.Editor.DocNodeData)made.Tag).Id, made.Text,
+                parent.Nodes.Count, "", made.ToolTipText, m_document.EditName);
+            parent.Nodes.Add(node);
+            treeView1.SelectedNode = node;
+        }
+
+        // An appSettings value holding URLs separated by ';'.
+        private static List<string> ConfigUrls(string key) {
+            return new List<string>(BelmeTra.Common.CommonUtility.GetValueFromConfig(key)
+                .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        // Editors' "save to database": the text becomes the file's content row.
+        private void FormDocExplorer_OnSaveDb(object m_sender, string m_content) {
+            var m_editor = m_sender as BraroVan.Document.Editor.IEditorInterface;
+            var m_item = m_editor?.TreeNodeFileInfo ?? treeView1.SelectedNode?.Tag as BraroVan.Document.Editor.FileDocNodeData;
+            if (m_item == null || m_item.Id < 1) return;
+            BraroVan.Common.BusinessClass.Instance.TableFileContent.Delete("FileId=" + m_item.Id);
+            BusinessDbClass.InsertFileContentInfoToDatabase(m_item.Id, m_content);
+            if (m_editor != null) m_editor.HasChanged = false;
+            MessageBox.Show(Strings.SaveSuccess_Message, Strings.SaveSuccess_Title);
         }
 
         private void ShareFirstRunSetup(object sender, EventArgs e) {

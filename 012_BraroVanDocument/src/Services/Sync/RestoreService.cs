@@ -52,7 +52,7 @@ namespace BraroVan.Document.Services.Sync
     /// user. Used to recover after losing the machine: sign in, pick a restore folder, run, then point the app at it.
     /// <para/>
     /// The database is downloaded to a staging file and promoted only when the next run finds
-    /// <c>GarriRex.sqlite.restore-pending</c> in SystemData — the SQLite provider keeps a
+    /// <c>NexiUni.sqlite.restore-pending</c> in SystemData — the SQLite provider keeps a
     /// pooled connection open against the live file, so overwriting it in place while the app is running
     /// would be both unsafe and useless (the old data is already cached in memory). The restore
     /// therefore takes effect on restart. Local file paths in the restored database are rewritten to the
@@ -89,7 +89,7 @@ namespace BraroVan.Document.Services.Sync
                 // connection pool while the app runs.
                 string pending = RestorePendingPathFor(systemDataDir);
                 if (!File.Exists(pending)) return;
-                string live = Path.Combine(systemDataDir, "GarriRex.sqlite");
+                string live = Path.Combine(systemDataDir, BraroVan.Common.AdoNet.Db.SqliteFileName);
                 // Keep the previous database one restore deep in case the user changed their mind.
                 try { if (File.Exists(live)) File.Copy(live, live + ".pre-restore", overwrite: true); } catch { }
                 // If this copy fails the pending file stays, so the next launch tries again; the
@@ -103,7 +103,7 @@ namespace BraroVan.Document.Services.Sync
         }
 
         private static string RestorePendingPathFor(string systemDataDir)
-            => Path.Combine(systemDataDir, "GarriRex.sqlite" + PendingSuffix);
+            => Path.Combine(systemDataDir, BraroVan.Common.AdoNet.Db.SqliteFileName + PendingSuffix);
 
         /// <summary>
         /// Returns ok=false with zero files for missing input or a missing backup database; a
@@ -128,7 +128,7 @@ namespace BraroVan.Document.Services.Sync
                 // restore, so the method stops here.
                 using var s = await provider.DownloadAsync("/manifest/skywalker.db", ct).ConfigureAwait(false);
                 using var fs = new FileStream(tmpDb, FileMode.Create, FileAccess.Write, FileShare.None);
-                await s.CopyToAsync(fs, ct).ConfigureAwait(false);
+                await s.CopyToAsync(fs, 81920, ct).ConfigureAwait(false);
             }
             catch (Exception ex) { return (false, "Could not find a backup for this account: " + ex.GetBaseException().Message, 0); }
 
@@ -167,7 +167,7 @@ namespace BraroVan.Document.Services.Sync
                         Directory.CreateDirectory(Path.GetDirectoryName(localFull)!);
                         using (var s = await provider.DownloadAsync(r.RemotePath!, ct).ConfigureAwait(false))
                         using (var fs = new FileStream(localFull, FileMode.Create, FileAccess.Write, FileShare.None))
-                            await s.CopyToAsync(fs, ct).ConfigureAwait(false);
+                            await s.CopyToAsync(fs, 81920, ct).ConfigureAwait(false);
 
                         using var upd = conn.CreateCommand();
                         // The stored path becomes the relative restored path, and the row is
@@ -214,7 +214,8 @@ namespace BraroVan.Document.Services.Sync
         /// </summary>
         private static bool IsInsideFolder(string rootFull, string full)
         {
-            string r = Path.GetRelativePath(rootFull, full);
+            string r = Uri.UnescapeDataString(new Uri(rootFull.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)
+                .MakeRelativeUri(new Uri(full)).ToString()).Replace('/', Path.DirectorySeparatorChar);
             return r != "." && r != ".."
                 && !r.StartsWith(".." + Path.DirectorySeparatorChar, StringComparison.Ordinal)
                 && !r.StartsWith(".." + Path.AltDirectorySeparatorChar, StringComparison.Ordinal)
