@@ -29,6 +29,8 @@ public partial class FormBookmarkImport : Form
         ApplyLocalizedLabels();
         PopulateSources();
         UpdateButtons();
+        // A typed or pasted path enables Load as a browsed one does.
+        txtPath.TextChanged += (s, e) => UpdateButtons();
     }
 
     /// <summary>
