@@ -296,4 +296,29 @@ namespace BraroVan.Tests
             Assert.Contains("Sourdough bread", config.GetProperty("prompt").GetString());
         }
     }
+
+    /// <summary>Rules the editor jobs rest on.</summary>
+    public class EditorRuleTests
+    {
+        [Fact]
+        public void FamilyDescriptionCountsOnlyWhenItNamesARelative()
+        {
+            var boot = new BraroVan.Document.Editor.Chart.Ai.ChartBootstrap();
+            System.Text.Json.JsonElement Ai(string text) => System.Text.Json.JsonDocument.Parse("{\"description\":\"" + text + "\"}").RootElement;
+            Assert.True(boot.HasParsedContent(Ai("my father John, my sisters Anna and Bella")));
+            Assert.False(boot.HasParsedContent(Ai("we like hiking")));
+            Assert.False(boot.HasParsedContent(System.Text.Json.JsonDocument.Parse("{\"myName\":\"Tom\"}").RootElement));
+        }
+
+        [Fact]
+        public void MainMenuRepeatsItsLoopPerPageAndMarksTheCurrentOne()
+        {
+            var folder = new TreeNode("site");
+            foreach (string n in new[] { "home", "news", "shop" })
+                folder.Nodes.Add(new TreeNode(n) { Tag = new FileDocNodeData(0, n, 0, n + ".webtag", "") });
+            string menu = new WebPageControl().GenerateMainMenu(folder, folder, folder.Nodes[1],
+                "<ul>{LOOP}<li class=\"{FIRST}{LAST}\">{LINK}{CURRENT}<li class=\"on\">{NAME}{END}</ul>");
+            Assert.Equal("<ul><li class=\"first\"><a href=\"home.html\">home</a><li class=\"on\">news<li class=\"last\"><a href=\"shop.html\">shop</a></ul>", menu);
+        }
+    }
 }
