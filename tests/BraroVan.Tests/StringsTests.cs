@@ -10,7 +10,7 @@ public class StringsTests
     // Argument counts of the callers' string.Format calls where they are not 1.
     private static readonly Dictionary<string, int> ArgCounts = new Dictionary<string, int>
     {
-        ["ShareDiag_Unreachable_Format"] = 2, ["ShareDiag_Unknown_Format"] = 2, ["Backup_Summary_Format"] = 2,
+        ["ShareDiag_Unreachable_Format"] = 2, ["ShareDiag_Unknown_Format"] = 2, ["Backup_Summary_Format"] = 4,
         ["PluginManager_UpgradeConfirm_Format"] = 2, ["AiSettings_PullBtn_Format"] = 2, ["AiSettings_Pulling_Format"] = 2,
         ["AiSettings_Usage_Format"] = 3, ["AiSummary_Status_Format"] = 2, ["Auth_Period_Format"] = 2, ["Rte_RowColFormat"] = 2,
         ["Search_FoundFormat"] = 2, ["PluginManager_Install_Installed_Format"] = 2, ["PluginManager_Install_Upgraded_Format"] = 2,
