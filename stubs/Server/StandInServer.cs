@@ -24,7 +24,8 @@ public sealed partial class StandInServer : IDisposable
         Port = port;
         StateDir = Path.GetFullPath(stateDir);
         Directory.CreateDirectory(StateDir);
-        foreach (int p in new[] { port }.Concat(extraPorts)) _listener.Prefixes.Add("http://127.0.0.1:" + p + "/");
+        foreach (int p in new[] { port }.Concat(extraPorts))
+            foreach (string host in new[] { "127.0.0.1", "localhost" }) _listener.Prefixes.Add("http://" + host + ":" + p + "/");
         AddAuthRoutes();
         AddBackupRoutes();
         AddPhotoRoutes();
@@ -73,6 +74,7 @@ public sealed partial class StandInServer : IDisposable
         finally
         {
             try { ctx.Response.Close(); } catch { }
+            Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + req.Method + " " + req.Path + " " + ctx.Response.StatusCode);
         }
     }
 

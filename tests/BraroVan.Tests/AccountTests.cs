@@ -1,6 +1,7 @@
 using BelmeTra.Common.Settings;
 using BraroVan.Document;
 using BraroVan.Document.Services;
+using BraroVan.License;
 using Xunit;
 
 namespace BraroVan.Tests;
