@@ -40,10 +40,21 @@ public sealed class StandInServerFixture : IDisposable
     public void Dispose() => Server.Dispose();
 }
 
-public class ServerTests : IClassFixture<StandInServerFixture>
+/// <summary>Each route through the program's own client class, with a fresh config folder pointed at the server.</summary>
+[Collection("AppData")]
+public class ServerTests : IClassFixture<StandInServerFixture>, IDisposable
 {
     private readonly StandInServerFixture _f;
-    public ServerTests(StandInServerFixture f) => _f = f;
+    private readonly string? _prevConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+
+    public ServerTests(StandInServerFixture f)
+    {
+        _f = f;
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "srv-" + Guid.NewGuid().ToString("N"))).FullName);
+        new BelmeTra.Common.Settings.BelmeTraSettings { AuthApiUrl = f.Url, ApiBaseUrl = f.Url, AccessToken = f.SignIn() }.Save();
+    }
+
+    public void Dispose() => Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _prevConfig);
 
     [Fact]
     public async Task SignIn_GivesTokenAndKey_TrialIsRefused()
@@ -141,5 +152,69 @@ public class ServerTests : IClassFixture<StandInServerFixture>
             Assert.Equal("success", steps.Last());
             Assert.Contains("llama3.2:3b", await LocalAiDetector.ListInstalledModelsAsync());
         }
+    }
+    [Fact]
+    public async Task SiteWizard_ProjectSitePageLayoutPreviewDomains()
+    {
+        using var c = new BraroVan.Document.Editor.SiteWizardClient();
+        int project = await c.EnsureProjectAsync("Web", default);
+        Assert.Equal(project, await c.EnsureProjectAsync("Web", default));
+        long site = await c.CreateSiteAsync("Bakery", "bread", null, project, default);
+        long page = await c.CreatePageAsync(site, "Home", "home", default);
+        var layout = await c.GenerateLayoutAsync(site, page, "A small bakery. We bake bread daily.", default);
+        Assert.True(layout.Success, layout.Error);
+        Assert.Equal("We bake bread daily.", layout.Raw.GetProperty("layout").GetProperty("sections")[0].GetProperty("text").GetString());
+        string preview = await c.PublishPreviewAsync(site, "bakery.com", default);
+        Assert.Contains("A small bakery.", BraroVan.Common.Utility.Instance.GetInfoFromWeb(preview));
+        Assert.All(await c.CheckDomainAsync("bakery", default), d => Assert.True(d.Available));
+        Assert.Equal("Pending", (await c.FulfillDomainAsync(site, "bakery.com", default)).status);
+        Assert.Contains(await c.CheckDomainAsync("bakery", default), d => d.Fqdn == "bakery.com" && !d.Available);
+    }
+
+    [Fact]
+    public async Task PluginFeed_ListsTheFolderPackages_AndInstallsOne()
+    {
+        string src = Directory.CreateDirectory(Path.Combine(_f.Server.StateDir, "pkgsrc")).FullName;
+        File.WriteAllText(Path.Combine(src, "plugin.xml"), "<plugin id='notes2' name='Notes' version='2.0'><fileType><notes2 docType='Filter_Text'/></fileType></plugin>");
+        Directory.CreateDirectory(Path.Combine(_f.Server.StateDir, "plugins"));
+        System.IO.Compression.ZipFile.CreateFromDirectory(src, Path.Combine(_f.Server.StateDir, "plugins", "notes2.zip"));
+        var feed = await PluginUpdateService.FetchPluginManifestAsync(new List<string> { _f.Url + "/plugins/smart-config.xml" }, default);
+        Assert.Equal("2.0", feed["notes2"].Ver);
+        string cfg = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "editorConfig.xml");
+        Assert.True(await PluginUpdateService.UpgradeOneAsync(feed["notes2"].Url, cfg, default), PluginUpdateService.LastStatus);
+        Assert.True(File.Exists(Path.Combine(PluginPaths.GetPluginFolder("notes2"), "plugin.xml")));
+    }
+
+    [Fact]
+    public async Task Weather_GeocodesAndForecasts()
+    {
+        File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(_f.Server.StateDir, "weather")).FullName, "places.csv"), "Oslo;59.91;10.75;Norway\n");
+        var cfg = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
+        cfg.AppSettings.Settings.Remove("WeatherApiUrl");
+        cfg.AppSettings.Settings.Add("WeatherApiUrl", _f.Url);
+        cfg.Save(System.Configuration.ConfigurationSaveMode.Modified);
+        System.Configuration.ConfigurationManager.RefreshSection("appSettings");
+        Assert.True(await WeatherService.RefreshAsync(new DashboardSettings { WeatherLocation = "Oslo" }, default));
+        var w = WeatherService.Cached;
+        Assert.Equal("Oslo", w.Location);
+        Assert.Equal(5, w.Daily.Count);
+        Assert.True(w.Daily.All(d => d.Max > d.Min));
+    }
+
+    [Fact]
+    public async Task News_FeedItemsCuratedByTheAiEndpoint()
+    {
+        string news = Directory.CreateDirectory(Path.Combine(_f.Server.StateDir, "news")).FullName;
+        File.WriteAllText(Path.Combine(news, "a.txt"), "Harbour bridge reopens\nThe harbour bridge reopened after repairs. Traffic is flowing.");
+        new BraroVan.Common.Ai.AiSettings
+        {
+            Enabled = true, ActiveProfile = "S", ApiUrl = _f.Url + "/v1/chat/completions", ApiKey = "k", Model = "m",
+            Profiles = new List<BraroVan.Common.Ai.AiProfile> { new BraroVan.Common.Ai.AiProfile { Name = "S", Kind = "server" } }
+        }.Save();
+        var s = new DashboardSettings { NewsAiCurate = true, NewsAiTranslate = false, NewsSources = new List<NewsSource> { new NewsSource { Label = "Local", Url = _f.Url + "/news/rss" } } };
+        Assert.True(await NewsService.RefreshAsync(s, default));
+        var item = Assert.Single(Assert.Single(NewsService.Cached.Groups).Items);
+        Assert.Equal("Harbour bridge reopens", item.Headline);
+        Assert.Equal("The harbour bridge reopened after repairs.", item.Summary);
     }
 }
