@@ -532,7 +532,7 @@ namespace BraroVan.Document
                 BraroVan.Document.Editor.DocNodeData.MenuList["File"] = contextMenuStrip3;
 
                 pluginRegistry = new PluginRegistry();
-                pluginRegistry.Load(System.IO.Path.Combine(Application.StartupPath, "editorConfig.xml"));
+                pluginRegistry.Load(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "editorConfig.xml"));
                 editor.ReadEditFromXmlDoc(pluginRegistry.ComposeMergedXml());
                 pluginRegistry.ApplyBaseDirectories(editor);
                 editor.LoadAssembly();

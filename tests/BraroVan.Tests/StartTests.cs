@@ -21,9 +21,10 @@ namespace BraroVan.Tests
 
         static TreeView StartAndLoad(out FormDocExplorer form)
         {
+            // Load runs as when the window first shows; showing it would also start the share
+            // prompt of the Shown event.
             form = new FormDocExplorer();
-            form.Show();
-            Application.DoEvents();
+            typeof(FormDocExplorer).GetMethod("FormDataDoc_Load", Any).Invoke(form, new object[] { form, System.EventArgs.Empty });
             return (TreeView)typeof(FormDocExplorer).GetField("treeView1", Any).GetValue(form);
         }
 
@@ -48,14 +49,12 @@ namespace BraroVan.Tests
             Assert.Contains("event", types);
             Assert.Contains("records", types);
             string project = tree.Nodes[0].Text;
-            first.Close();
             first.Dispose();
 
             tree = StartAndLoad(out var second);
             Assert.Single(tree.Nodes);
             Assert.Equal(project, tree.Nodes[0].Text);
             Assert.Single(tree.Nodes[0].Nodes.Cast<TreeNode>(), n => n.Text == Str("Home_Folder_Features"));
-            second.Close();
             second.Dispose();
         }
 
