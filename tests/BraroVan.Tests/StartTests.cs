@@ -59,6 +59,33 @@ namespace BraroVan.Tests
         }
 
         [Fact]
+        public void ImportedSourceFolderComesInWithItsSubfoldersAndFiles()
+        {
+            string config = NewRoot(), root = NewRoot(), src = NewRoot();
+            System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            Directory.CreateDirectory(Path.Combine(config, "GarriRex"));
+            File.WriteAllText(Path.Combine(config, "GarriRex", "docroot.txt"), root);
+            Directory.CreateDirectory(Path.Combine(src, "sub"));
+            File.WriteAllText(Path.Combine(src, "a.txt"), "a");
+            File.WriteAllText(Path.Combine(src, "sub", "b.txt"), "b");
+            TreeView tree = StartAndLoad(out var form);
+
+            var sources = new System.Collections.Generic.List<BraroVan.Document.WinForm.FormFirstRunImport.ImportSource>
+            {
+                new BraroVan.Document.WinForm.FormFirstRunImport.ImportSource { Path = src, Kind = BraroVan.Document.WinForm.FormFirstRunImport.ImportSourceKind.LocalFolder }
+            };
+            typeof(FormDocExplorer).GetMethod("RunSourceImports", Any).Invoke(form, new object[] { tree.Nodes[0], sources });
+
+            TreeNode imported = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == Path.GetFileName(src));
+            Assert.Equal(new[] { "sub", "a.txt" }, imported.Nodes.Cast<TreeNode>().Select(n => n.Text));
+            Assert.Equal("b.txt", imported.Nodes[0].Nodes[0].Text);
+            int subId = ((DocNodeData)imported.Nodes[0].Tag).Id;
+            var rows = BraroVan.Common.AdoNet.Db.GetDataTable("SELECT FileName FROM T_File WHERE FolderId = @f", ("f", (object)subId));
+            Assert.Equal("b.txt", rows.Rows[0]["FileName"]);
+            form.Dispose();
+        }
+
+        [Fact]
         public void AStagedRestoreBecomesTheDatabaseTheProgramOpens()
         {
             string root = NewRoot(), systemData = Path.Combine(root, "SystemData");
