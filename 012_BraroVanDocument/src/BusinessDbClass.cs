@@ -471,7 +471,7 @@ namespace BraroVan.Document
                 {
                     BraroVan.Common.AdoNet.Db.Update(
                         "INSERT INTO T_SyncProvider (Kind, DisplayName, CredMode, Flavor, Mode, Enabled) "
-                        + "VALUES ('s3', 'GarriRex Backup', 'managed', 'b2', 'backup', 0)");
+                        + "VALUES ('s3', 'NexiUni Backup', 'managed', 'b2', 'backup', 0)");
                 }
             }
             catch { }
@@ -707,7 +707,7 @@ namespace BraroVan.Document
         /// </summary>
         /// <param name="node">generated node</param>
         /// <param name="m_folderid">folder Id in the database</param>
-        private static void GetFileInfoFromDatabase(TreeNode node, int m_folderid, int m_newfolderid)
+        internal static void GetFileInfoFromDatabase(TreeNode node, int m_folderid, int m_newfolderid)
         {
             if (node == null || node.Tag == null) return;
 
@@ -1472,7 +1472,10 @@ namespace BraroVan.Document
                 // Prefer the document root folder over the executable folder.
                 if (!string.IsNullOrWhiteSpace(Editor.DocNodeData.DocRootFolder)) m_sourcefolder = Editor.DocNodeData.DocRootFolder;
                 string m_aboutdbname = BraroVan.Common.AdoNet.Db.SqliteFileName;
-                System.IO.File.Copy(System.IO.Path.Combine(m_sourcefolder, m_aboutdbname), System.IO.Path.Combine(m_rootfolder, m_aboutdbname), true);
+                // The database sits in SystemData under the root; the backup gets the same layout,
+                // so its folder opens as a document root.
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(m_rootfolder, "SystemData"));
+                System.IO.File.Copy(System.IO.Path.Combine(m_sourcefolder, "SystemData", m_aboutdbname), System.IO.Path.Combine(m_rootfolder, "SystemData", m_aboutdbname), true);
                 // After a successful copy, DocRootFolder points at the backup folder, so later
                 // GetFullPath calls resolve there.
                 BraroVan.Document.Editor.DocNodeData.DocRootFolder = m_rootfolder;
@@ -1484,9 +1487,9 @@ namespace BraroVan.Document
         {
             if (_parent.Tag is BraroVan.Document.Editor.DocNodeData dd)
             {
-                // The root's int Tag ends the recursion with "", so the result starts with a
-                // backslash, for example "\a\b".
-                return GetParentId(_parent.Parent) + "\\" + dd.FilePath;
+                // The root's int Tag ends the recursion with "", so the result is the chain of
+                // folder paths below the root, for example "a\b".
+                return System.IO.Path.Combine(GetParentId(_parent.Parent), dd.FilePath);
             }
             else return "";
         }
@@ -1506,7 +1509,7 @@ namespace BraroVan.Document
                 }
             }
 
-            string path = "belmetra\\" + m_photopath;
+            string path = System.IO.Path.Combine("belmetra", m_photopath);
             // Without a document root, the album path is resolved under the application startup
             // folder.
             if (string.IsNullOrEmpty(BraroVan.Document.Editor.DocNodeData.DocRootFolder))
@@ -1527,7 +1530,7 @@ namespace BraroVan.Document
                 _backupForm.label1.Text = Strings.Prog_CopyAlbum;
                 Application.DoEvents();
 
-                string str = System.IO.Path.Combine(m_rootpath, "belmetra\\" + m_photopath);
+                string str = System.IO.Path.Combine(m_rootpath, "belmetra", m_photopath);
                 CreateDirectory(str);
 
                 CopyLocalPhotos(path, str);
@@ -1614,7 +1617,7 @@ namespace BraroVan.Document
 
                 // The target is relative, made of the parent path plus the source file name. It is
                 // stored as the file's new FilePath.
-                string tovariable = m_parentpath + "\\" + System.IO.Path.GetFileName(_FolderTag.FilePath);
+                string tovariable = System.IO.Path.Combine(m_parentpath, System.IO.Path.GetFileName(_FolderTag.FilePath));
 
                 if (_FolderTag as BraroVan.Document.Editor.FileDocNodeData != null)
                 {
@@ -1639,7 +1642,7 @@ namespace BraroVan.Document
                 else
                 {
                     // if it is the folder change its path and
-                    OneDepthFilesCopy(tn, m_parentpath + "\\" + _FolderTag.FileName);
+                    OneDepthFilesCopy(tn, System.IO.Path.Combine(m_parentpath, _FolderTag.FileName));
                     dbInstance.TableFile.Update("update T_Folder set FolderPath='" + tovariable.Replace("'", "''") + "' where FolderID=" + _FolderTag.Id.ToString());
                 }
             }
