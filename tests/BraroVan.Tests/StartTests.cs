@@ -8,6 +8,8 @@ using Xunit;
 
 namespace BraroVan.Tests
 {
+    // Moves the per-user config folder (XDG_CONFIG_HOME) and rebinds Db: runs with the other such tests.
+    [Collection("AppData")]
     public class StartTests
     {
         const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
