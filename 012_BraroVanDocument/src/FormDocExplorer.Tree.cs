@@ -147,6 +147,7 @@ namespace BraroVan.Document
                 GetEditorBasedOnFileType(m_file);
                 DisplayDifferentImageBasedOnSaveType(m_file.SaveType);
                 UpdateFileDescHeader(m_file);
+                statusFileType.Text = m_document == null ? Strings.Status_UnknownType : m_document.DocType;
                 statusFileSize.Text = string.Format(Strings.Status_FileSize_BytesFormat, m_file.FileSize);
                 statusModifyDate.Text = m_file.ModifiedDate.ToShortDateString();
                 string m_full = DocNodeData.GetFullPath(m_file.FilePath);
