@@ -321,6 +321,17 @@ namespace BraroVan.Tests
                 });
                 Assert.Equal(first, p.Tree.Nodes[0].Text);
 
+                // The empty project is deleted from the same dialog, which stays open.
+                Form open = null;
+                Answering(() => Click(p.Form, "mainOpenProject_Click"), f =>
+                {
+                    open = f;
+                    var box = (ComboBox)Get(f, "comboBox1");
+                    box.SelectedIndex = box.Items.Cast<DataRowView>().ToList().FindIndex(r => (string)r["ProjectName"] == "Second");
+                    f.BeginInvoke(new System.Action(() => ((Button)Get(f, "butDelete")).PerformClick()));
+                }, f => { Press(DialogResult.Yes)(f); open.BeginInvoke(new System.Action(open.Close)); });
+                Assert.Equal(0L, System.Convert.ToInt64(Scalar("SELECT COUNT(*) FROM T_Project WHERE ProjectName='Second'")));
+
                 Answering(() => Click(p.Form, "mainSaveAsProject_Click"), f =>
                 {
                     var dlg = (FormNewProject)f;
@@ -337,21 +348,21 @@ namespace BraroVan.Tests
         }
 
         [Fact]
-        public void SearchFindsAWordInsideAnImportedFileAndATermWithADot()
+        public void SearchFindsWordsInsideImportedFilesAndATermWithADot()
         {
             using (var p = new Program())
             {
                 TreeNode a = p.Node(p.Import(), "a.txt");
                 FileIndexWorker.Start().Kick();
-                for (int i = 0; i < 100 && Db.GetDataTable("SELECT FileId FROM T_File_fts WHERE T_File_fts MATCH 'zebra'").Rows.Count == 0; i++)
+                for (int i = 0; i < 100 && Db.GetDataTable("SELECT FileId FROM T_File_fts WHERE T_File_fts MATCH 'zebra OR delta'").Rows.Count < 2; i++)
                     System.Threading.Thread.Sleep(100);
-                foreach (string q in new[] { "zebra", "alpha.beta" })
+                foreach (var (q, hit) in new[] { ("zebra", "a.txt"), ("alpha.beta", "a.txt"), ("delta", "d.docx") })
                 {
                     Call(p.Form, "OpenSearchWithQuery", q, true);
                     var search = Application.OpenForms.OfType<FormSearch>().Last();
                     var results = (ListView)Get(search, "lvResults");
                     for (int i = 0; i < 50 && results.Items.Count == 0; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(100); }
-                    Assert.Contains(results.Items.Cast<ListViewItem>(), it => it.Text == "a.txt");
+                    Assert.Contains(results.Items.Cast<ListViewItem>(), it => it.Text == hit);
                     search.Close();
                 }
             }
