@@ -8,8 +8,8 @@ namespace BraroVan.Document
 {
     /// <summary>
     /// Modeless progress window for imports, tree loads and album downloads. DisplayMessages holds
-    /// six texts: folder progress ({0} of {1}), file progress ({0} of {1}), the working message, the
-    /// counting message, the folder count ({0}) and the file count ({0}).
+    /// six texts: the folder progress and file progress labels (shown as "label: n / total"), the
+    /// working message, the counting message, and the folder and file count labels ("label: n").
     /// </summary>
     public class FormImportMessage : Form
     {
@@ -73,7 +73,7 @@ namespace BraroVan.Document
         {
             set
             {
-                labFolder.Text = string.Format(Message(0), value, FolderNum);
+                labFolder.Text = Message(0) + ": " + value + " / " + FolderNum;
                 barFolder.Value = (int)Math.Max(0, Math.Min(barFolder.Maximum, value));
                 Pump();
             }
@@ -84,7 +84,7 @@ namespace BraroVan.Document
         {
             set
             {
-                labFile.Text = string.Format(Message(1), value, FilesNum);
+                labFile.Text = Message(1) + ": " + value + " / " + FilesNum;
                 barFile.Value = (int)Math.Max(0, Math.Min(barFile.Maximum, value));
                 Pump();
             }
@@ -100,8 +100,8 @@ namespace BraroVan.Document
             FilesNum = 0;
             if (!string.IsNullOrEmpty(m_folder) && Directory.Exists(m_folder))
                 Count(m_folder);
-            labFolder.Text = string.Format(Message(4), FolderNum);
-            labFile.Text = string.Format(Message(5), FilesNum);
+            labFolder.Text = Message(4) + ": " + FolderNum;
+            labFile.Text = Message(5) + ": " + FilesNum;
             ResetProgressMax();
             Pump();
         }
