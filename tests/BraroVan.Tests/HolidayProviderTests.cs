@@ -2,6 +2,9 @@ using System.Globalization;
 using BraroVan.Document.Editor;
 using Xunit;
 
+// WinForms under Mono and the shared per-user config folder and database do not take parallel test classes.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BraroVan.Tests
 {
     public class HolidayProviderTests
