@@ -176,7 +176,12 @@ namespace BraroVan.Document
             m_class.Actor.EditorInfo = m_document;
             m_class.Actor.Display();
 
-            if (m_file != null) m_document.AttachContextMenus(contextMenuStrip3);
+            if (m_file != null)
+            {
+                m_document.AttachContextMenus(contextMenuStrip3);
+                m_document.OnContextMenuClicked -= DocumentMenu_Clicked;
+                m_document.OnContextMenuClicked += DocumentMenu_Clicked;
+            }
             ShowEditorInPanel(m_class.EditControl, m_file != null && EditorWantsDescHeader(m_document));
 
             foreach (DisplayedFileHistory m_old in _history.Values) m_old.IsCurrent = false;
@@ -187,6 +192,27 @@ namespace BraroVan.Document
                 IsCurrent = true,
                 FileType = m_file != null ? m_file.ImageKey : m_tag?.SaveType ?? ""
             };
+        }
+
+        // A viewer or editor item that AttachContextMenus put on the file menu: the selected file
+        // is shown in that class's control, or its edit form is opened.
+        private void DocumentMenu_Clicked(object m_sender, string m_key)
+        {
+            ClassInfo m_class = (m_sender as ViewerInfo)?.TheClass;
+            FileDocNodeData m_file = treeView1.SelectedNode?.Tag as FileDocNodeData;
+            if (m_class == null || m_file == null) return;
+            if (m_class.Actor != null && m_class.EditControl != null)
+            {
+                m_class.Actor.TreeNodeFileInfo = m_file;
+                m_class.Actor.EditorInfo = m_document;
+                m_class.Actor.Display();
+                ShowEditorInPanel(m_class.EditControl, EditorWantsDescHeader(m_document));
+            }
+            else if (m_class.EditForm != null)
+            {
+                if (m_class.Editor != null) m_class.Editor.CurrentNode = treeView1.SelectedNode;
+                m_class.EditForm.ShowDialog(this);
+            }
         }
 
         private void ShowTextInPanel(string m_text)

@@ -208,6 +208,7 @@ namespace BraroVan.Tests
         {
             using (var p = new Program())
             {
+                File.WriteAllText(Path.Combine(p.Docs, "e.htm"), "<p><b>echo</b></p>");
                 TreeNode folder = p.Import();
                 var body = (Panel)Get(p.Form, "panEditorBody");
                 foreach (TreeNode n in folder.Nodes)
@@ -227,6 +228,13 @@ namespace BraroVan.Tests
                 desc.Text = "my note";
                 Call(p.Form, "txtFileDesc_Leave", null, System.EventArgs.Empty);
                 Assert.Equal("my note", Scalar("SELECT FileDesc FROM T_File WHERE FileId=@id", ("id", FileId(a))));
+
+                // The html type's "edit source" item, attached to the file menu, shows the source.
+                TreeNode e = p.Node(folder, "e.htm");
+                p.Select(e);
+                Call(p.Form, "DisplayDocumentContent", e);
+                ((ContextMenuStrip)Get(p.Form, "contextMenuStrip3")).Items["e_html"].PerformClick();
+                Assert.Contains("<b>echo</b>", ((IEditorInterface)body.Controls.Cast<Control>().First(c => c.Visible)).TextContent);
             }
         }
 
