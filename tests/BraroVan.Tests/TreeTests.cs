@@ -285,6 +285,12 @@ namespace BraroVan.Tests
                 Click(p.Form, "toolStripMenuFileName_Click");
                 Assert.Equal(new[] { "apple", "b.png", "d.docx", "sub" }, folder.Nodes.Cast<TreeNode>().Select(n => n.Text));
                 Assert.Equal(1, System.Convert.ToInt32(Scalar("SELECT FileOrder FROM T_File WHERE FileId=@id", ("id", FileId(folder.Nodes[0])))));
+                Click(p.Form, "menuSortBySize_Click");
+                var sizes = folder.Nodes.Cast<TreeNode>().Select(n => (n.Tag as FileDocNodeData)?.FileSize).Where(x => x != null).ToList();
+                Assert.Equal(sizes.OrderBy(x => x), sizes);
+                Click(p.Form, "menuSortByType_Click");
+                Click(p.Form, "menuSortByDate_Click");
+                Assert.Equal(4, folder.Nodes.Count);
             }
         }
 
