@@ -43,7 +43,7 @@ namespace BraroVan.Document
             m_import.SetMessageInfoWindow(false, Strings.Import_Counting_Message);
             m_import.Show(this);
             m_import.CalculateFoldersFiles(m_folder);
-            if (MessageBox.Show(this, string.Format(Strings.Import_Confirm_Format, m_folder),
+            if (MessageBox.Show(this, string.Format(Strings.Import_Confirm_Format, m_import.FolderNum, m_import.FilesNum, m_folder),
                     Strings.Confirm_Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
             {
                 m_import.Hide();
@@ -153,7 +153,7 @@ namespace BraroVan.Document
                 string m_full = DocNodeData.GetFullPath(m_file.FilePath);
                 if (m_file.SaveType == "disk" && m_full.Length > 0 && !File.Exists(m_full))
                 {
-                    ShowTextInPanel(Strings.OpenFile_NotFound_Message + Environment.NewLine + m_full);
+                    ShowTextInPanel(string.Format(Strings.OpenFile_NotFound_Message, m_full));
                     return;
                 }
             }
@@ -163,7 +163,7 @@ namespace BraroVan.Document
             if (m_class == null || m_class.Actor == null || m_class.EditControl == null)
             {
                 if (m_file == null) ShowFolderListView(m_node);
-                else ShowTextInPanel(Strings.Status_NotSupported_FileType);
+                else ShowTextInPanel(string.Format(Strings.Status_NotSupported_FileType, m_file.FileExt));
                 return;
             }
 
