@@ -6,6 +6,9 @@ using System.Globalization;
 using System.Reflection;
 using BraroVan.Common.AdoNet;
 using BraroVan.Document;
+using BraroVan.Document.Editor;
+using BraroVan.Document.Properties;
+using Microsoft.Web.WebView2.WinForms;
 using BraroVan.Document.Services;
 using BraroVan.Document.WinForm;
 using Pabo.Calendar;
@@ -13,24 +16,58 @@ using Xunit;
 
 namespace BraroVan.Tests
 {
-    [Collection("Database")]
-    public class HomeTests : IDisposable
+    [Collection("AppData")]
+    public class HomeTests
     {
-        // Tests that save dashboard settings put the user's own file back afterwards.
-        private readonly byte[] _savedSettings = File.Exists(DashboardSettings.SettingsPath) ? File.ReadAllBytes(DashboardSettings.SettingsPath) : null;
+        const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+        // Dashboard and AI settings of each test live in a fresh config folder, not the user's.
+        private readonly string _config = Temp();
 
-        public void Dispose()
+        public HomeTests()
         {
-            if (_savedSettings != null) File.WriteAllBytes(DashboardSettings.SettingsPath, _savedSettings);
-            else File.Delete(DashboardSettings.SettingsPath);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _config);
+            Directory.CreateDirectory(Path.Combine(_config, "GarriRex"));
         }
 
-        private static string NewDatabase()
+        private static string Temp() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "home-" + Guid.NewGuid().ToString("N"))).FullName;
+
+        private static void NewDatabase()
         {
-            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "home-" + Guid.NewGuid().ToString("N"))).FullName;
-            Db.SetDatabasePath = dir;
+            Db.SetDatabasePath = Temp();
             BusinessDbClass.EnsureSchemaMigrations();
-            return dir;
+        }
+
+        /// <summary>Starts the main window on a new document root, as a first start does.</summary>
+        private FormDocExplorer StartExplorer()
+        {
+            File.WriteAllText(Path.Combine(_config, "GarriRex", "docroot.txt"), Temp());
+            var form = new FormDocExplorer();
+            form.Show();
+            PumpUntil(() => HomeView(form)?.DisplayedText.Length > 0);
+            return form;
+        }
+
+        private static WebView2 HomeView(FormDocExplorer f) => (WebView2)typeof(FormDocExplorer).GetField("_homeView", Any).GetValue(f);
+
+        private static void PumpUntil(Func<bool> done)
+        {
+            for (var end = DateTime.Now.AddSeconds(20); !done() && DateTime.Now < end; Thread.Sleep(20)) Application.DoEvents();
+        }
+
+        /// <summary>Answers the modal dialogs: types the quick event and closes message boxes.</summary>
+        private static Timer AnswerDialogs(string quickEvent)
+        {
+            var t = new Timer { Interval = 100 };
+            t.Tick += (s, e) =>
+            {
+                foreach (var f in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (f is FormQuickEvent q && q.Visible) { q.Controls.OfType<TextBox>().Single().Text = quickEvent; q.DialogResult = DialogResult.OK; }
+                    else if (f.GetType().Name == "MessageBoxForm") f.Close();
+                }
+            };
+            t.Start();
+            return t;
         }
 
         /// <summary>Answers every request on a free loopback port with what the test computes from it.</summary>
@@ -136,6 +173,95 @@ namespace BraroVan.Tests
             list.Items[0].Selected = true;
             typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { EventArgs.Empty });
             Assert.Equal(1, opened);
+        }
+    
+        [Fact]
+        public void HomePageOpensAtStartAndAfterHomeShowWithProjectDocumentsAndEvents()
+        {
+            using var dialogs = AnswerDialogs("");
+            using var form = StartExplorer();
+            Db.ExecuteNonQuery("INSERT INTO T_File (FolderId, FileName, FileExt) VALUES (0, 'minutes.txt', '.txt')");
+            Db.ExecuteNonQuery("INSERT INTO T_Event (FolderId, EventDate, EventType, Description) VALUES (0, @d, '0', 'Team lunch')", ("d", DateTime.Today.AddDays(2)));
+            var menu = (MenuStrip)typeof(FormDocExplorer).GetField("menuStrip1", Any).GetValue(form);
+            ((ToolStripMenuItem)menu.Items[0]).DropDownItems[0].PerformClick();
+            PumpUntil(() => HomeView(form).DisplayedText.Contains("Team lunch"));
+
+            string text = HomeView(form).DisplayedText;
+            Assert.Contains("Team lunch", text);
+            Assert.Contains(HomeDashboard.CenterName(), text);
+            Assert.Contains("minutes.txt", text);
+            HomeView(form).CoreWebView2.SimulateWebMessage("{\"action\":\"ribbonToggle\",\"collapsed\":true}");
+            Assert.True(DashboardSettings.Load().RibbonCollapsed);
+            form.Close();
+        }
+
+        [Fact]
+        public void QuickEventTypedAsTextLandsInTheEventsAndOnTheHomePage()
+        {
+            var day = DateTime.Today.AddDays(3);
+            using var ai = new Served(r => "{\"choices\":[{\"message\":{\"content\":\"{\\\"date\\\":\\\"" + day.ToString("yyyy-MM-dd")
+                + "\\\",\\\"time\\\":\\\"10:00\\\",\\\"title\\\":\\\"Dentist\\\",\\\"location\\\":\\\"\\\"}\"}}]}");
+            File.WriteAllText(BraroVan.Common.Ai.AiSettings.SettingsPath, "{\"Enabled\":true,\"ActiveProfile\":\"Local\",\"Profiles\":[{\"Name\":\"Local\","
+                + "\"Kind\":\"local\",\"ApiUrl\":\"" + ai.Url + "v1/chat/completions\",\"Model\":\"m\"}]}");
+            using var dialogs = AnswerDialogs("Dentist in three days at ten");
+            using var form = StartExplorer();
+            // The calendar folder the event goes to, made as the program makes folders (the test
+            // host has no editor registry beside its start path, so the first start adds none).
+            var tree = (TreeView)typeof(FormDocExplorer).GetField("treeView1", Any).GetValue(form);
+            tree.Nodes[0].Nodes.Add((TreeNode)typeof(FormDocExplorer).GetMethod("GenerateOneTreeNodeAndSaveToDB", Any)
+                .Invoke(form, new object[] { "Calendar", 0, "", 0, "event", "" }));
+
+            HomeView(form).CoreWebView2.SimulateWebMessage("{\"action\":\"addEvent\"}");
+            PumpUntil(() => HomeView(form).DisplayedText.Contains("Dentist (10:00)"));
+
+            Assert.Contains("Dentist (10:00)", HomeView(form).DisplayedText);
+            var row = Db.GetDataTable("SELECT EventDate FROM T_Event WHERE Description = 'Dentist (10:00)'");
+            Assert.Equal(day, DateTime.Parse(row.Rows[0][0].ToString()));
+            form.Close();
+        }
+
+        [Fact]
+        public void DashboardSettingsSaveAndHistoryListsTodaysCapture()
+        {
+            NewDatabase();
+            DocNodeData.DocRootFolder = Temp();
+            Db.ExecuteNonQuery("INSERT INTO T_File (FolderId, FileName, FileExt) VALUES (0, 'minutes.txt', '.txt')");
+            using (var f = new FormDashboardSettings())
+            {
+                f.Show();
+                ((ComboBox)typeof(FormDashboardSettings).GetField("_cmbUnits", Any).GetValue(f)).SelectedIndex = 1;
+                f.Controls.OfType<Button>().Single(b => b.Text == Strings.Dash_Save).PerformClick();
+            }
+            Assert.True(DashboardSettings.Load().IsImperial);
+
+            DashboardArchive.CaptureToday();
+            using var h = new FormDashboardHistory();
+            var items = (ListView)typeof(FormDashboardHistory).GetField("_lvItems", Any).GetValue(h);
+            Assert.Contains(items.Items.Cast<ListViewItem>(), i => i.SubItems[2].Text == "minutes.txt");
+        }
+
+        [Fact]
+        public void WeatherCitiesDialogTakesATypedCityOnOk()
+        {
+            using var f = new FormWeatherCities(new List<string> { "Oslo" });
+            f.Show();
+            f.Controls.OfType<TextBox>().Single().Text = "Bergen";
+            f.Controls.OfType<Button>().Single(b => b.DialogResult == DialogResult.OK).PerformClick();
+            Assert.Equal(new[] { "Oslo", "Bergen" }, f.Cities);
+        }
+
+        [Fact]
+        public void FirstRunWizardOffersTheDefaultSourcesAndReturnsTheCheckedOne()
+        {
+            using var w = new FormFirstRunImport(firstRun: true);
+            w.Show();
+            var list = (CheckedListBox)typeof(FormFirstRunImport).GetField("lstSources", Any).GetValue(w);
+            Assert.Equal(4, list.Items.Count);
+            Assert.Contains(w.Controls.OfType<LinkLabel>(), l => l.Text == Strings.FirstRun_RestoreOnline);
+            list.SetItemChecked(list.Items.Cast<FormFirstRunImport.ImportSource>().ToList().FindIndex(x => x.DisplayName == Strings.FirstRun_MyDocuments), true);
+            ((Button)typeof(FormFirstRunImport).GetField("btnImport", Any).GetValue(w)).PerformClick();
+            Assert.True(w.Accepted);
+            Assert.Equal(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), w.SelectedSources.Single().Path);
         }
     }
 }
