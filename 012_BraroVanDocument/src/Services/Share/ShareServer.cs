@@ -1,12 +1,9 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
-
-[assembly: InternalsVisibleTo("BraroVan.Tests")]
 
 namespace BraroVan.Document.Services.Share
 {

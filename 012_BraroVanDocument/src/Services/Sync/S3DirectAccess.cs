@@ -157,7 +157,8 @@ namespace BraroVan.Document.Services.Sync
             req.Headers.Add("x-amz-content-sha256", UnsignedPayload);
 
             const string signedHeaders = "host;x-amz-content-sha256;x-amz-date";
-            string canonical = method.Method + "\n" + path + "\n" + qs + "\n" +
+            // The path is signed as it goes on the wire (the Uri may have unescaped some characters).
+            string canonical = method.Method + "\n" + uri.AbsolutePath + "\n" + qs + "\n" +
                 "host:" + host + "\nx-amz-content-sha256:" + UnsignedPayload + "\nx-amz-date:" + amzDate + "\n\n" +
                 signedHeaders + "\n" + UnsignedPayload;
             string scope = day + "/" + _region + "/s3/aws4_request";

@@ -47,6 +47,8 @@ namespace BraroVan.Document.Services.Sync
                 // Cancellation is checked per entry, so a pass stops between files rather than in
                 // the middle of a download.
                 if (ctx.Ct.IsCancellationRequested) break;
+                // The backup's database snapshot and extras under /manifest are not documents.
+                if (("/" + (e.Path ?? "").TrimStart('/') + "/").StartsWith("/manifest/", StringComparison.OrdinalIgnoreCase)) continue;
                 // Subfolders are recursed depth-first. An exception on one file is swallowed so
                 // the rest of the walk continues, and that file adds nothing to the count.
                 if (e.IsDirectory) done += WalkAndReconcile(ctx, e.Path);
