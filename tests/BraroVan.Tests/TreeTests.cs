@@ -208,6 +208,7 @@ namespace BraroVan.Tests
         {
             using (var p = new Program())
             {
+                File.WriteAllText(Path.Combine(p.Docs, "e.htm"), "<p><b>echo</b></p>");
                 TreeNode folder = p.Import();
                 var body = (Panel)Get(p.Form, "panEditorBody");
                 foreach (TreeNode n in folder.Nodes)
@@ -227,6 +228,13 @@ namespace BraroVan.Tests
                 desc.Text = "my note";
                 Call(p.Form, "txtFileDesc_Leave", null, System.EventArgs.Empty);
                 Assert.Equal("my note", Scalar("SELECT FileDesc FROM T_File WHERE FileId=@id", ("id", FileId(a))));
+
+                // The html type's "edit source" item, attached to the file menu, shows the source.
+                TreeNode e = p.Node(folder, "e.htm");
+                p.Select(e);
+                Call(p.Form, "DisplayDocumentContent", e);
+                ((ContextMenuStrip)Get(p.Form, "contextMenuStrip3")).Items["e_html"].PerformClick();
+                Assert.Contains("<b>echo</b>", ((IEditorInterface)body.Controls.Cast<Control>().First(c => c.Visible)).TextContent);
             }
         }
 
@@ -277,6 +285,12 @@ namespace BraroVan.Tests
                 Click(p.Form, "toolStripMenuFileName_Click");
                 Assert.Equal(new[] { "apple", "b.png", "d.docx", "sub" }, folder.Nodes.Cast<TreeNode>().Select(n => n.Text));
                 Assert.Equal(1, System.Convert.ToInt32(Scalar("SELECT FileOrder FROM T_File WHERE FileId=@id", ("id", FileId(folder.Nodes[0])))));
+                Click(p.Form, "menuSortBySize_Click");
+                var sizes = folder.Nodes.Cast<TreeNode>().Select(n => (n.Tag as FileDocNodeData)?.FileSize).Where(x => x != null).ToList();
+                Assert.Equal(sizes.OrderBy(x => x), sizes);
+                Click(p.Form, "menuSortByType_Click");
+                Click(p.Form, "menuSortByDate_Click");
+                Assert.Equal(4, folder.Nodes.Count);
             }
         }
 
@@ -321,6 +335,17 @@ namespace BraroVan.Tests
                 });
                 Assert.Equal(first, p.Tree.Nodes[0].Text);
 
+                // The empty project is deleted from the same dialog, which stays open.
+                Form open = null;
+                Answering(() => Click(p.Form, "mainOpenProject_Click"), f =>
+                {
+                    open = f;
+                    var box = (ComboBox)Get(f, "comboBox1");
+                    box.SelectedIndex = box.Items.Cast<DataRowView>().ToList().FindIndex(r => (string)r["ProjectName"] == "Second");
+                    f.BeginInvoke(new System.Action(() => ((Button)Get(f, "butDelete")).PerformClick()));
+                }, f => { Press(DialogResult.Yes)(f); open.BeginInvoke(new System.Action(open.Close)); });
+                Assert.Equal(0L, System.Convert.ToInt64(Scalar("SELECT COUNT(*) FROM T_Project WHERE ProjectName='Second'")));
+
                 Answering(() => Click(p.Form, "mainSaveAsProject_Click"), f =>
                 {
                     var dlg = (FormNewProject)f;
@@ -337,21 +362,21 @@ namespace BraroVan.Tests
         }
 
         [Fact]
-        public void SearchFindsAWordInsideAnImportedFileAndATermWithADot()
+        public void SearchFindsWordsInsideImportedFilesAndATermWithADot()
         {
             using (var p = new Program())
             {
                 TreeNode a = p.Node(p.Import(), "a.txt");
                 FileIndexWorker.Start().Kick();
-                for (int i = 0; i < 100 && Db.GetDataTable("SELECT FileId FROM T_File_fts WHERE T_File_fts MATCH 'zebra'").Rows.Count == 0; i++)
+                for (int i = 0; i < 100 && Db.GetDataTable("SELECT FileId FROM T_File_fts WHERE T_File_fts MATCH 'zebra OR delta'").Rows.Count < 2; i++)
                     System.Threading.Thread.Sleep(100);
-                foreach (string q in new[] { "zebra", "alpha.beta" })
+                foreach (var (q, hit) in new[] { ("zebra", "a.txt"), ("alpha.beta", "a.txt"), ("delta", "d.docx") })
                 {
                     Call(p.Form, "OpenSearchWithQuery", q, true);
                     var search = Application.OpenForms.OfType<FormSearch>().Last();
                     var results = (ListView)Get(search, "lvResults");
                     for (int i = 0; i < 50 && results.Items.Count == 0; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(100); }
-                    Assert.Contains(results.Items.Cast<ListViewItem>(), it => it.Text == "a.txt");
+                    Assert.Contains(results.Items.Cast<ListViewItem>(), it => it.Text == hit);
                     search.Close();
                 }
             }
