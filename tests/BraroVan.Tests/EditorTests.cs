@@ -55,6 +55,8 @@ namespace BraroVan.Tests
             File.WriteAllText(Path.Combine(config, "GarriRex", "docroot.txt"), root);
             new BelmeTraSettings { AuthApiUrl = f.Url, ApiBaseUrl = f.Url, AccessToken = f.SignIn(), TokenExpiresAt = DateTime.UtcNow.AddHours(1) }.Save();
             typeof(BusinessDbClass).GetField("_schemaMigrated", Any).SetValue(null, false);
+            // Viewers post their page loads to the current context; Pump runs them on this thread.
+            SynchronizationContext.SetSynchronizationContext(new PumpContext());
             _form = new FormDocExplorer();
             _form.Show();
             Application.DoEvents();
@@ -66,9 +68,22 @@ namespace BraroVan.Tests
             _form.Close();
             _form.Dispose();
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _prevConfig);
+            // The next database opened in this process gets its schema migrations again.
+            typeof(BusinessDbClass).GetField("_schemaMigrated", Any).SetValue(null, false);
         }
 
         internal static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, Any).GetValue(o);
+
+        /// <summary>
+        /// Keeps posted work for Pump. Mono's WinForms context sends to the process's first UI thread,
+        /// which need not be the one a test runs on.
+        /// </summary>
+        private sealed class PumpContext : SynchronizationContext
+        {
+            private readonly System.Collections.Concurrent.ConcurrentQueue<Action> _work = new System.Collections.Concurrent.ConcurrentQueue<Action>();
+            public override void Post(SendOrPostCallback d, object state) => _work.Enqueue(() => d(state));
+            public void Run() { while (_work.TryDequeue(out Action a)) a(); }
+        }
 
         /// <summary>Runs the message loop until the condition holds or the time is up.</summary>
         internal static bool Pump(Func<bool> until, int ms = 15000)
@@ -76,6 +91,7 @@ namespace BraroVan.Tests
             var sw = Stopwatch.StartNew();
             while (!until() && sw.ElapsedMilliseconds < ms)
             {
+                (SynchronizationContext.Current as PumpContext)?.Run();
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
