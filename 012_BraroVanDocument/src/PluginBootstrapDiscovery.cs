@@ -23,9 +23,11 @@ internal static class PluginBootstrapDiscovery
     public static List<Entry> Discover()
     {
         var entries = new List<Entry>();
+        // Several registry ids can name one DLL; its bootstraps are listed once, under the first id.
+        var seen = new HashSet<Assembly>();
         foreach (var info in EditorList.Instance.LoadedAssemblies)
         {
-            if (info.TheAssembly == null) continue;
+            if (info.TheAssembly == null || !seen.Add(info.TheAssembly)) continue;
             Type[] types;
             try { types = info.TheAssembly.GetTypes(); }
             catch (ReflectionTypeLoadException ex) { types = ex.Types; }
