@@ -27,6 +27,8 @@ public class AiTests : IClassFixture<StandInServerFixture>, IDisposable
         _f = f;
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_dir, "config"));
         Db.SetDatabasePath = _dir;
+        // The migrations run once per process; each test here has its own database.
+        typeof(BusinessDbClass).GetField("_schemaMigrated", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         BusinessDbClass.EnsureSchemaMigrations();
     }
 
