@@ -45,7 +45,7 @@ namespace BraroVan.Document
                 // that case every derived path (plugins, state, license) moves with it.
                 var roaming = Environment.GetFolderPath(
                     Environment.SpecialFolder.ApplicationData);
-                if (!string.IsNullOrEmpty(roaming) && Directory.Exists(roaming))
+                if (!string.IsNullOrEmpty(roaming) && (Directory.Exists(roaming) || Directory.CreateDirectory(roaming).Exists))
                     return Path.Combine(roaming, CompanyFolder);
                 return Path.Combine(AppDir, "config");
             }
