@@ -46,6 +46,9 @@ internal class FormAiBootstrap : Form
         else
             MinimumSize = new System.Drawing.Size(MinimumSize.Width, compact);
         ClientSize = new System.Drawing.Size(ClientSize.Width, target);
+        // Mono keeps a multiline box's minimum height while the dialog is compact, so the anchored
+        // preview would grow back past y=510 over the Generate button: its edges are set again.
+        if (visible) RepositionPreview(_selected?.Descriptor?.ShowExamplesField ?? true);
     }
 
 
