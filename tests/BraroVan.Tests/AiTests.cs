@@ -116,6 +116,30 @@ public class AiTests : IClassFixture<StandInServerFixture>, IDisposable
     }
 
     [Fact]
+    public void Worker_FailedImageIsListed_RetryDescribesIt()
+    {
+        var s = AiSettings.Load();
+        s.Enabled = true;
+        s.ApiUrl = "http://127.0.0.1:" + StandInServerFixture.FreePort() + "/v1/chat/completions";   // nothing listens
+        s.Save();
+        DocNodeData.DocRootFolder = _dir;
+        using (var bmp = new Bitmap(40, 30)) { using (var g = Graphics.FromImage(bmp)) g.Clear(Color.Blue); bmp.Save(Path.Combine(_dir, "sky.png")); }
+        Db.ExecuteNonQuery("INSERT INTO T_File (FileName, FilePath, FileExt) VALUES ('sky.png', 'sky.png', '.png')");
+
+        var w = FileSummaryWorker.Start();
+        w.Kick();
+        for (int i = 0; i < 100 && w.FailedCount == 0; i++) Thread.Sleep(200);
+        Assert.Equal("sky.png", Assert.Single(w.GetFailedSnapshot()).FileName);
+
+        UseServer();
+        w.RetryAll();
+        string Desc() => Db.GetDataTable("SELECT FileDesc FROM T_File").Rows[0][0] as string;
+        for (int i = 0; i < 100 && !(Desc() ?? "").Contains("blue"); i++) Thread.Sleep(200);
+        Assert.Contains("blue", Desc());
+        Assert.Equal(0, w.FailedCount);
+    }
+
+    [Fact]
     public void Usage_TotalsPerProviderAndModel_WithTheProfileCost()
     {
         var s = AiSettings.Load();
