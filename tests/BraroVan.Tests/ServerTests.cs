@@ -175,7 +175,7 @@ public class ServerTests : IClassFixture<StandInServerFixture>, IDisposable
     public async Task PluginFeed_ListsTheFolderPackages_AndInstallsOne()
     {
         string src = Directory.CreateDirectory(Path.Combine(_f.Server.StateDir, "pkgsrc")).FullName;
-        File.WriteAllText(Path.Combine(src, "plugin.xml"), "<plugin id='notes2' name='Notes' version='2.0'><fileType><notes2 docType='Filter_Text'/></fileType></plugin>");
+        File.WriteAllText(Path.Combine(src, "plugin.xml"), "<plugin id='notes2' name='Notes' version='2.0'><assembly><name id='notes2asm' filename='Notes2.dll'/></assembly><fileType><notes2 docType='Filter_Text'><editor assemblyid='notes2asm'/></notes2></fileType></plugin>");
         Directory.CreateDirectory(Path.Combine(_f.Server.StateDir, "plugins"));
         System.IO.Compression.ZipFile.CreateFromDirectory(src, Path.Combine(_f.Server.StateDir, "plugins", "notes2.zip"));
         var feed = await PluginUpdateService.FetchPluginManifestAsync(new List<string> { _f.Url + "/plugins/smart-config.xml" }, default);
@@ -189,11 +189,9 @@ public class ServerTests : IClassFixture<StandInServerFixture>, IDisposable
     public async Task Weather_GeocodesAndForecasts()
     {
         File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(_f.Server.StateDir, "weather")).FullName, "places.csv"), "Oslo;59.91;10.75;Norway\n");
-        var cfg = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
-        cfg.AppSettings.Settings.Remove("WeatherApiUrl");
-        cfg.AppSettings.Settings.Add("WeatherApiUrl", _f.Url);
-        cfg.Save(System.Configuration.ConfigurationSaveMode.Modified);
-        System.Configuration.ConfigurationManager.RefreshSection("appSettings");
+        // WeatherService reads its address from the config file (WeatherApiUrl): answer there.
+        using var srv = new StandInServer.StandInServer(new Uri(System.Configuration.ConfigurationManager.AppSettings["WeatherApiUrl"]).Port, _f.Server.StateDir);
+        srv.Start();
         Assert.True(await WeatherService.RefreshAsync(new DashboardSettings { WeatherLocation = "Oslo" }, default));
         var w = WeatherService.Cached;
         Assert.Equal("Oslo", w.Location);
