@@ -142,7 +142,7 @@ public class ServerTests : IClassFixture<StandInServerFixture>, IDisposable
         // LocalAiDetector talks to Ollama's fixed local port; the test needs it free.
         StandInServer.StandInServer ollama;
         try { ollama = new StandInServer.StandInServer(11434, Path.Combine(_f.Server.StateDir, "ollama-port")); ollama.Start(); }
-        catch (HttpListenerException) { return; }
+        catch (Exception e) when (e is HttpListenerException || e is SocketException) { return; }
         using (ollama)
         {
             var (up, _) = await LocalAiDetector.ProbeOllamaAsync();
