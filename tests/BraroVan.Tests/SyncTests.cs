@@ -127,10 +127,17 @@ public class SyncTests : IClassFixture<StandInServerFixture>, IDisposable
         File.SetLastWriteTimeUtc(remote, DateTime.UtcNow.AddMinutes(1));
         SyncWorker.Instance.Kick();
         Until(() => File.ReadAllText(Path.Combine(_root, "Work", "a.txt")) == "two, edited elsewhere");
-        // The database snapshot the backup keeps is not pulled in as a document.
-        Until(() => File.Exists(Path.Combine(mirror, "acct", "manifest", "skywalker.db")));
+        // A file another device put there comes into Group shared and, once indexed, goes back to
+        // the same remote path; the backup's database snapshot is not pulled in as a document.
+        Directory.CreateDirectory(Path.Combine(mirror, "acct", "Other"));
+        File.WriteAllText(Path.Combine(mirror, "acct", "Other", "b.txt"), "theirs");
         SyncWorker.Instance.Kick();
-        Thread.Sleep(1500);
+        Until(() => Db.GetDataTable("SELECT FileId FROM T_File WHERE RemotePath = '/Other/b.txt'").Rows.Count == 1);
+        Db.Update("UPDATE T_File SET ContentHash = 'h-theirs' WHERE RemotePath = '/Other/b.txt'");
+        SyncWorker.Instance.Kick();
+        Until(() => Convert.ToString(Db.GetDataTable("SELECT RemoteHash FROM T_File WHERE FileName = 'b.txt'").Rows[0][0]) == "h-theirs");
+        Assert.Equal("/Other/b.txt", Db.GetDataTable("SELECT RemotePath FROM T_File WHERE FileName = 'b.txt'").Rows[0][0]);
+        Assert.True(File.Exists(Path.Combine(mirror, "acct", "manifest", "skywalker.db")));
         Assert.Empty(Db.GetDataTable("SELECT FileId FROM T_File WHERE FileName = 'skywalker.db'").Rows);
     }
 

@@ -561,12 +561,15 @@ namespace BraroVan.Document.Services
                 try
                 {
                     folderTable = Db.GetDataTable(
-                        "SELECT FolderName, ParentFolder FROM T_Folder WHERE FolderId = " + id);
+                        "SELECT FolderName, ParentFolder, FolderType FROM T_Folder WHERE FolderId = " + id);
                 }
                 catch { break; }
                 if (folderTable == null || folderTable.Rows.Count == 0) break;
                 // Folders with empty names are skipped rather than producing "//".
                 var name = Sanitise(SafeStr(folderTable.Rows[0]["FolderName"]));
+                // The Group shared root stands for the remote root itself (SyncPullReconciler mirrors
+                // remote folders below it), so a pulled file goes back to the path it came from.
+                if (string.Equals(SafeStr(folderTable.Rows[0]["FolderType"]), "groupshared", StringComparison.OrdinalIgnoreCase)) name = "";
                 if (!string.IsNullOrEmpty(name)) chain.Add(name);
                 var parent = SafeInt(folderTable.Rows[0]["ParentFolder"]);
                 if (parent == id) break; // self-loop safeguard

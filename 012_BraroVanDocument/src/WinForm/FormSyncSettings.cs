@@ -83,8 +83,10 @@ namespace BraroVan.Document.WinForm
 
             Load += delegate
             {
-                // Runs on Load rather than in the constructor, so splitMain.Width is the docked
-                // width and not the designer default.
+                // Runs on Load rather than in the constructor, after a layout pass, so
+                // splitMain.Width is the docked width and not the designer default (Mono docks
+                // only after Load otherwise).
+                PerformLayout();
                 SetupSplitterLayout();
                 Reload();
             };
