@@ -533,7 +533,7 @@ namespace BraroVan.Document
 
                 PluginStartupActions.ApplyPending();   // removals and staged upgrades from the last session
                 pluginRegistry = new PluginRegistry();
-                pluginRegistry.Load(System.IO.Path.Combine(Application.StartupPath, "editorConfig.xml"));
+                pluginRegistry.Load(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "editorConfig.xml"));
                 editor.ReadEditFromXmlDoc(pluginRegistry.ComposeMergedXml());
                 pluginRegistry.ApplyBaseDirectories(editor);
                 editor.LoadAssembly();
