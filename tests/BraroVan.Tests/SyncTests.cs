@@ -197,6 +197,19 @@ public class SyncTests : IClassFixture<StandInServerFixture>, IDisposable
     }
 
     [Fact]
+    public void BackupStatus_ListsTheFilesNotYetBackedUp()
+    {
+        UseProvider("folder", Temp("sync-mirror"), "");
+        Assert.True(SyncWorker.BackupFileNow(AddFile("done.txt", "x")).ok);
+        AddFile("waiting.txt", "y");
+        using var form = new FormBackupStatus();
+        form.Show();
+        Application.DoEvents();
+        var list = (ListView)typeof(FormBackupStatus).GetField("_list", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(form)!;
+        Assert.Equal("waiting.txt", Assert.Single(list.Items.Cast<ListViewItem>()).Text);
+    }
+
+    [Fact]
     public void SyncSettings_OpensOnTheSeededManagedBackupAsS3()
     {
         Db.Update("DELETE FROM T_SyncProvider");

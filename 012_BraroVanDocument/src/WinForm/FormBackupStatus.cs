@@ -58,10 +58,11 @@ namespace BraroVan.Document.WinForm
             }
             catch (Exception) { t = null; }
 
-            int backedUp = 0, pending = 0, errors = 0;
+            int total = 0, backedUp = 0, pending = 0, errors = 0;
             DateTime last = DateTime.MinValue;
             foreach (DataRow r in t?.Rows ?? new DataTable().Rows)
             {
+                total++;
                 string status = Convert.ToString(r["SyncStatus"]);
                 string hash = Convert.ToString(r["ContentHash"]);
                 if (DateTime.TryParse(Convert.ToString(r["LastSyncedAt"]), out var when) && when > last) last = when;
@@ -76,7 +77,7 @@ namespace BraroVan.Document.WinForm
                 item.SubItems.Add(Convert.ToString(r["SyncErrorMsg"]));
                 _list.Items.Add(item);
             }
-            _summary.Text = string.Format(Strings.Backup_Summary_Format, backedUp, pending + errors) + "   " +
+            _summary.Text = string.Format(Strings.Backup_Summary_Format, backedUp, total, pending, errors) + "   " +
                 (SyncWorker.IsSignedIn()
                     ? (last == DateTime.MinValue ? "" : string.Format(Strings.Backup_Last_Format, last.ToLocalTime().ToString("yyyy-MM-dd HH:mm")))
                     : Strings.Backup_NotSignedIn);
