@@ -17,7 +17,7 @@ public class StringsTests
         ["Reconcile_Summary_Format"] = 2, ["Share_SharedByTooltip_Format"] = 2, ["Bookmark_LoadedSummary_Format"] = 2,
         ["MediaPlayer_LoadError_Format"] = 0, ["BelmeTra_AlbumPhotos_Header_Format"] = 2, ["BelmeTra_Photo_Delete_PartialFail_Format"] = 2,
         ["BelmeTra_Photo_Move_PartialFail_Format"] = 2, ["BelmeTra_Slideshow_Position_Format"] = 2, ["BelmeTra_SaveAs_OutputSize_Format"] = 2,
-        ["BelmeTra_StatusFormat"] = 3, ["Status_LineColumn_Format"] = 2,
+        ["BelmeTra_StatusFormat"] = 3, ["Status_LineColumn_Format"] = 2, ["Import_Confirm_Format"] = 3,
         ["AiUsage_ServerTotal_Format"] = 4, ["AiUsage_LocalTotal_Format"] = 4,
     };
 
