@@ -29,11 +29,15 @@ namespace BraroVan.Tests
             Directory.CreateDirectory(Path.Combine(_config, "GarriRex"));
         }
 
+        /// <summary>Lets the next new database get the schema migrations, which run once per process.</summary>
+        private static void AllowMigrations() => typeof(BusinessDbClass).GetField("_schemaMigrated", Any).SetValue(null, false);
+
         private static string Temp() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "home-" + Guid.NewGuid().ToString("N"))).FullName;
 
         private static void NewDatabase()
         {
             Db.SetDatabasePath = Temp();
+            AllowMigrations();
             BusinessDbClass.EnsureSchemaMigrations();
         }
 
@@ -41,6 +45,7 @@ namespace BraroVan.Tests
         private FormDocExplorer StartExplorer()
         {
             File.WriteAllText(Path.Combine(_config, "GarriRex", "docroot.txt"), Temp());
+            AllowMigrations();
             var form = new FormDocExplorer();
             form.Show();
             PumpUntil(() => HomeView(form)?.DisplayedText.Length > 0);
@@ -52,6 +57,13 @@ namespace BraroVan.Tests
         private static void PumpUntil(Func<bool> done)
         {
             for (var end = DateTime.Now.AddSeconds(20); !done() && DateTime.Now < end; Thread.Sleep(20)) Application.DoEvents();
+        }
+
+        /// <summary>Waits for a refresh while pumping the window messages its continuations may need.</summary>
+        private static T Wait<T>(Task<T> task)
+        {
+            PumpUntil(() => task.IsCompleted);
+            return task.Result;
         }
 
         /// <summary>Answers the modal dialogs: types the quick event and closes message boxes.</summary>
@@ -103,7 +115,7 @@ namespace BraroVan.Tests
         }
 
         [Fact]
-        public async Task WeatherGeocodesTheCityThenReadsCurrentAndDailyForecast()
+        public void WeatherGeocodesTheCityThenReadsCurrentAndDailyForecast()
         {
             using var srv = new Served(r => r.Url.AbsolutePath == "/v1/search"
                 ? "{\"results\":[{\"name\":\"Oslo\",\"latitude\":59.91,\"longitude\":10.75,\"country\":\"Norway\"}]}"
@@ -112,7 +124,7 @@ namespace BraroVan.Tests
                 ConfigurationManager.AppSettings.Get("WeatherApiUrl") + "/");
             var s = new DashboardSettings { WeatherLocation = "oslo", Units = "imperial" };
 
-            Assert.True(await WeatherService.RefreshAsync(s, default));
+            Assert.True(Wait(WeatherService.RefreshAsync(s, default)));
 
             var w = WeatherService.Cached;
             Assert.Equal("Oslo", w.Location);
@@ -124,7 +136,7 @@ namespace BraroVan.Tests
         }
 
         [Fact]
-        public async Task NewsReadsRssAndAtomSourcesIntoGroups()
+        public void NewsReadsRssAndAtomSourcesIntoGroups()
         {
             using var srv = new Served(r => r.Url.AbsolutePath == "/rss"
                 ? "<rss version='2.0'><channel><title>Daily</title><item><title>Bridge opens</title><link>http://a.test/1</link>"
@@ -138,7 +150,7 @@ namespace BraroVan.Tests
                 new NewsSource { Label = "Off", Url = srv.Url + "off", Enabled = false },
             } };
 
-            Assert.True(await NewsService.RefreshAsync(s, default));
+            Assert.True(Wait(NewsService.RefreshAsync(s, default)));
 
             var g = NewsService.Cached.Groups;
             Assert.Equal(new[] { "Daily", "Tech" }, g.Select(x => x.Title));
