@@ -1643,7 +1643,7 @@ namespace BraroVan.Document
                 {
                     // if it is the folder change its path and
                     OneDepthFilesCopy(tn, System.IO.Path.Combine(m_parentpath, _FolderTag.FileName));
-                    dbInstance.TableFile.Update("update T_Folder set FolderPath='" + tovariable.Replace("'", "''") + "' where FolderID=" + _FolderTag.Id.ToString());
+                    dbInstance.TableFile.Update("update T_Folder set FolderPath='" + tovariable.Replace("'", "''") + "' where FolderID=" + ((BraroVan.Document.Editor.DocNodeData)tn.Tag).Id.ToString());
                 }
             }
         }

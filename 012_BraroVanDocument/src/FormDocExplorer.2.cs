@@ -875,7 +875,7 @@ public partial class FormDocExplorer : System.Windows.Forms.Form, IForm, IHostFi
             @"{\rtf1\ansi\deff0{\fonttbl{\f0 Segoe UI;}}" +
             @"\f0\fs28\b NexiUni - Release Notes\b0\par" +
             @"\fs18\i " + date + @"\i0\fs20\par" +
-            @"\parWelcome to NexiUni! Here is what this release brings.\par" +
+            @"\par Welcome to NexiUni! Here is what this release brings.\par" +
             @"\par\b What you can do\b0\par" +
             @"\bullet  Keep documents, photos, notes and your calendar in one place.\par" +
             @"\bullet  Build a website with the guided NexiUni AirWeb wizard.\par" +
@@ -886,7 +886,7 @@ public partial class FormDocExplorer : System.Windows.Forms.Form, IForm, IHostFi
             @"\bullet  Import your files from the top Import menu.\par" +
             @"\bullet  Sign in or register (free) from the Account menu to unlock premium features.\par" +
             @"\bullet  Right-click any folder to add notes, calendars and more.\par" +
-            @"\par" +
+            @"\par " +
             @"Thanks for trying NexiUni. Use the Support and Feedback page any time to reach us.\par" +
             @"}";
     }

@@ -81,6 +81,7 @@ namespace BraroVan.Document
             Array.Sort(m_subdirs, StringComparer.OrdinalIgnoreCase);
             foreach (string m_dir in m_subdirs)
             {
+                if (Services.IgnoreFilter.ShouldIgnore(m_dir)) continue;
                 AddFilesToTreeView(m_folder, m_dir, m_folder.Nodes.Count, m_filter);
             }
 
@@ -88,6 +89,7 @@ namespace BraroVan.Document
             Array.Sort(m_files, StringComparer.OrdinalIgnoreCase);
             foreach (string m_file in m_files)
             {
+                if (Services.IgnoreFilter.ShouldIgnore(m_file)) continue;
                 string m_imagekey = GetFileImagekey(m_file);
                 TreeNode m_filenode = BusinessDbClass.GengerateOneTreeNode(0, Path.GetFileName(m_file), m_folder.Nodes.Count,
                     m_file, m_file, m_imagekey, Path.GetExtension(m_file), 0);
@@ -160,6 +162,7 @@ namespace BraroVan.Document
         {
             using (FormOption m_option = new FormOption())
                 m_option.ShowDialog();
+            if (LocalizationService.RestartPending) Application.Restart();
         }
 
         private void toolMenuItemCopy_Click(object sender, EventArgs e)
@@ -205,6 +208,8 @@ namespace BraroVan.Document
             int m_id = BraroVan.Common.BusinessClass.Instance.TableFile.CopyDataRow(node1.Id);
             BraroVan.Common.BusinessClass.Instance.TableFile.Update("UPDATE T_File set FolderId=" +
                 ((DocNodeData)m_target.Tag).Id.ToString() + " WHERE FileId=" + m_id.ToString());
+            BraroVan.Common.BusinessClass.Instance.TableFile.Update(new Dictionary<string, object> {
+                { "FileId", m_id }, { "FilePath", m_newPath }, { "FileName", m_file_name } });
             TreeNode node_file = new TreeNode(m_file_name);
 
             node_file.ToolTipText = m_source.ToolTipText;

@@ -301,11 +301,12 @@ namespace BraroVan.Document
                     ? string.Format(BraroVan.Document.Properties.Strings.AiSummary_Status_FormatRemaining, _summaryBatchDone, _summaryBatchTotal, p.Remaining)
                     : string.Format(BraroVan.Document.Properties.Strings.AiSummary_Status_Format, _summaryBatchDone, _summaryBatchTotal));
                 panSummaryProgress.Visible = true;
-                // The selected file's header shows its new description at once.
-                if (treeView1.SelectedNode?.Tag is FileDocNodeData f && f.Id == p.FileId)
+                // The file's node takes its new description, selected or not; the selected file's
+                // header shows it at once.
+                if (FindFileNode(treeView1.Nodes, p.FileId)?.Tag is FileDocNodeData f)
                 {
                     f.Description = p.Description;
-                    txtFileDesc.Text = p.Description;
+                    if (treeView1.SelectedNode?.Tag == f) txtFileDesc.Text = p.Description;
                 }
                 // Caught up with nothing failed: the band hides after a moment.
                 if (p.Remaining == 0 && (FileSummaryWorker.Instance?.FailedCount ?? 0) == 0)

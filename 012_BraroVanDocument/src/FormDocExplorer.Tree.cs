@@ -175,6 +175,7 @@ namespace BraroVan.Document
             }
             m_class.Actor.EditorInfo = m_document;
             m_class.Actor.Display();
+            m_class.Actor.HasChanged = false;
 
             if (m_file != null)
             {

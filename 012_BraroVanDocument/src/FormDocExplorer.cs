@@ -567,7 +567,7 @@ namespace BraroVan.Document
             m_editor = m_document.Editor((string)mi.Tag);
             ClassInfo m_class = m_editor == null ? null : editor.GetClass(m_editor.AssemblyId, m_editor.ClassId);
             if (!m_document.IsFolder || m_class?.EditForm == null || m_class.Editor == null) {
-                CreateNewFileNode(m_document.GetFileFilter(), m_document.GetFirstExtension(), type);
+                if (CreateNewFileNode(m_document.GetFileFilter(), m_document.GetFirstExtension(), type)) ShowNewNode();
                 return;
             }
             TreeNode parent = treeView1.SelectedNode;
@@ -577,10 +577,13 @@ namespace BraroVan.Document
             m_class.EditForm.ShowDialog(this);
             if (!m_class.Editor.Succeed) return;
             TreeNode made = m_class.Editor.CurrentNode;
-            TreeNode node = BusinessDbClass.GengerateOneTreeNode(((BraroVan.Document.Editor.DocNodeData)made.Tag).Id, made.Text,
-                parent.Nodes.Count, "", made.ToolTipText, m_document.EditName);
-            parent.Nodes.Add(node);
-            treeView1.SelectedNode = node;
+            if (CreateNewTreeNodeForNewFile(made, !(made?.Tag is BraroVan.Document.Editor.FileDocNodeData))) ShowNewNode();
+        }
+
+        // The node just added and selected is shown as a click shows it.
+        private void ShowNewNode() {
+            BraroVan.Document.Editor.DocNodeData.CurrentNode = treeView1.SelectedNode;
+            DisplayDocumentContent(treeView1.SelectedNode);
         }
 
         // An appSettings value holding URLs separated by ';'.

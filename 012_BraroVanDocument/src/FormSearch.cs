@@ -768,6 +768,14 @@ namespace BraroVan.Document
             // Reposition close button on resize.
             this.panBottom.Resize += (s, e) =>
                 this.btnClose.Location = new System.Drawing.Point(this.panBottom.Width - this.btnClose.Width - 12, 3);
+            // Search and Stop keep to the panel's real right edge (Mono took their anchors from the
+            // panel's default width), and the keyword box ends before them.
+            this.panTop.Resize += (s, e) =>
+            {
+                this.btnStop.Left = this.panTop.Width - this.btnStop.Width - 12;
+                this.btnSearch.Left = this.btnStop.Left - this.btnSearch.Width - 6;
+                this.txtKeyword.Width = this.btnSearch.Left - this.txtKeyword.Left - 8;
+            };
 
             this.panBottom.ResumeLayout(false);
             this.panBottom.PerformLayout();

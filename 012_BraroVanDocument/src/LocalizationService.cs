@@ -34,6 +34,10 @@ namespace BraroVan.Document
             Thread.CurrentThread.CurrentUICulture = new CultureInfo(cultureName);
         }
 
+        /// <summary>Set when the user accepted a restart; the caller of the Options dialog restarts
+        /// once the dialog has closed, so this process ends.</summary>
+        public static bool RestartPending { get; private set; }
+
         /// <summary>Saves the choice and offers a restart, since open windows keep their texts.</summary>
         public static void ChangeLanguage(string cultureName, Form owner)
         {
@@ -41,7 +45,7 @@ namespace BraroVan.Document
             if (MessageBox.Show(owner, Strings.LanguageChange_RestartPrompt, Strings.LanguageChange_Title,
                     MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                Application.Restart();
+                RestartPending = true;
             }
         }
     }

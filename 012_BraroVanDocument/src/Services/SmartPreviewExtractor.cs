@@ -10,7 +10,7 @@ namespace BraroVan.Document.Services
 {
     /// <summary>
     /// Plain-text preview of a document for the indexer, the summary worker and Compare: text files
-    /// are read as they are, Word/Excel/PowerPoint through OpenXml, PDF through PdfPig. Images,
+    /// are read as they are, RTF through a RichTextBox, Word/Excel/PowerPoint through OpenXml, PDF through PdfPig. Images,
     /// videos and other binaries give "". A missing file gives NOT_EXIST_FILE.
     /// </summary>
     public static class SmartPreviewExtractor
@@ -24,7 +24,7 @@ namespace BraroVan.Document.Services
         static readonly HashSet<string> _textExts = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
             ".txt", ".md", ".html", ".htm", ".xml", ".json", ".csv", ".log", ".css", ".js", ".ts", ".jsx", ".tsx",
-            ".py", ".cs", ".vb", ".yaml", ".yml", ".sql", ".sh", ".ps1", ".bat", ".cmd", ".ini", ".toml", ".rtf",
+            ".py", ".cs", ".vb", ".yaml", ".yml", ".sql", ".sh", ".ps1", ".bat", ".cmd", ".ini", ".toml",
             ".java", ".go", ".rb", ".php", ".kt", ".rs", ".swift", ".c", ".cpp", ".h", ".url"
         };
 
@@ -41,6 +41,7 @@ namespace BraroVan.Document.Services
             {
                 string text;
                 if (_textExts.Contains(ext)) text = ReadHead(full, maxChars);
+                else if (ext == ".rtf") text = RtfText(full);
                 else if (ext == ".docx" || ext == ".docm")
                 {
                     using (var doc = WordprocessingDocument.Open(full, false))
@@ -90,6 +91,15 @@ namespace BraroVan.Document.Services
             {
                 return string.Empty;
             }
+        }
+
+        // A RichTextBox takes the text out of the RTF. It is made on the UI thread when there is
+        // one: Mono's font code crashes when a worker measures text while the window paints.
+        static string RtfText(string full)
+        {
+            Func<string> read = () => { using (var rtb = new RichTextBox { Rtf = File.ReadAllText(full) }) return rtb.Text; };
+            Form ui = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+            return ui != null && ui.InvokeRequired ? (string)ui.Invoke(read) : read();
         }
 
         static string ReadHead(string full, int maxChars)
