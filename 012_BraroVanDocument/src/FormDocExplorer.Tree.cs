@@ -151,7 +151,8 @@ namespace BraroVan.Document
                 statusFileSize.Text = string.Format(Strings.Status_FileSize_BytesFormat, m_file.FileSize);
                 statusModifyDate.Text = m_file.ModifiedDate.ToShortDateString();
                 string m_full = DocNodeData.GetFullPath(m_file.FilePath);
-                if (m_file.SaveType == "disk" && m_full.Length > 0 && !File.Exists(m_full))
+                // A node of a folder type (a photo album) keeps no file on disk.
+                if (m_file.SaveType == "disk" && m_document?.IsFolder != true && m_full.Length > 0 && !File.Exists(m_full))
                 {
                     ShowTextInPanel(string.Format(Strings.OpenFile_NotFound_Message, m_full));
                     return;
