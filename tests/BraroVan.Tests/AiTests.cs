@@ -93,7 +93,7 @@ public class AiTests : IClassFixture<StandInServerFixture>, IDisposable
     }
 
     [Fact]
-    public void Worker_DescribesATextFileAndAnImage_LeavesTrashedAndIgnoredFiles()
+    public void Worker_DescribesATextFileAnRtfFileAndAnImage_LeavesTrashedAndIgnoredFiles()
     {
         UseServer();
         DocNodeData.DocRootFolder = _dir;
@@ -101,16 +101,18 @@ public class AiTests : IClassFixture<StandInServerFixture>, IDisposable
         using (var bmp = new Bitmap(40, 30)) { using (var g = Graphics.FromImage(bmp)) g.Clear(Color.Blue); bmp.Save(Path.Combine(_dir, "sky.png")); }
         File.WriteAllText(Path.Combine(_dir, "old.txt"), "Trashed.");
         File.WriteAllText(Path.Combine(_dir, "Thumbs.db"), "Ignored.");
-        foreach (var (name, deleted) in new[] { ("report.txt", ""), ("sky.png", ""), ("old.txt", "2026-01-01"), ("Thumbs.db", "") })
+        File.WriteAllText(Path.Combine(_dir, "minutes.rtf"), @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Minutes of the \b board\b0  meeting.\par}");
+        foreach (var (name, deleted) in new[] { ("report.txt", ""), ("sky.png", ""), ("old.txt", "2026-01-01"), ("Thumbs.db", ""), ("minutes.rtf", "") })
             Db.ExecuteNonQuery("INSERT INTO T_File (FileName, FilePath, FileExt, DeletedAt) VALUES (@n, @n, @e, @d)",
                 ("n", name), ("e", Path.GetExtension(name)), ("d", deleted));
 
         FileSummaryWorker.Start().Kick();
         string Desc(string name) => Db.GetDataTable("SELECT FileDesc FROM T_File WHERE FileName=@n", ("n", name)).Rows[0][0] as string;
-        for (int i = 0; i < 150 && (string.IsNullOrEmpty(Desc("report.txt")) || string.IsNullOrEmpty(Desc("sky.png"))); i++) Thread.Sleep(200);
+        for (int i = 0; i < 150 && (string.IsNullOrEmpty(Desc("report.txt")) || string.IsNullOrEmpty(Desc("sky.png")) || string.IsNullOrEmpty(Desc("minutes.rtf"))); i++) Thread.Sleep(200);
 
         Assert.Equal("Quarterly sales rose by four percent in the north.", Desc("report.txt"));
         Assert.Contains("blue", Desc("sky.png"));
+        Assert.Equal("Minutes of the board meeting.", Desc("minutes.rtf").Trim());   // the RTF's text, not its markup
         Assert.True(string.IsNullOrEmpty(Desc("old.txt")));
         Assert.True(string.IsNullOrEmpty(Desc("Thumbs.db")));
     }

@@ -295,6 +295,20 @@ namespace BraroVan.Tests
         }
 
         [Fact]
+        public void NewPhotoAlbumFromTheFolderMenuIsStoredAndShown()
+        {
+            TreeNode folder = NewFolder("db", "Trips");
+            _tree.SelectedNode = folder;
+            WhenShown<AddBelmeTraNodeForm>(f => { Field<TextBox>(f, "txtTitle").Text = "Summer"; Field<Button>(f, "btnOk").PerformClick(); });
+            Field<ContextMenuStrip>(_form, "contextMenuStrip2").Items.OfType<ToolStripMenuItem>()
+                .Single(i => i.Text == BraroVan.Document.Properties.Strings.Editor_BelmeTra_NewMenu).PerformClick();
+            TreeNode album = Child(folder, "Summer");
+            Assert.Same(album, DocNodeData.CurrentNode);
+            Assert.Equal(folder.Tag is DocNodeData d ? d.Id : 0, Convert.ToInt32(Db.GetDataTable("select FolderId from T_File where FileId=@id", ("id", ((DocNodeData)album.Tag).Id)).Rows[0][0]));
+            Assert.True(Field<ViewerInfo>(_form, "m_viewer").TheClass.EditControl is BelmeTraAlbumControl shown && shown.Visible);
+        }
+
+        [Fact]
         public void AirWebFolderRunsTheSiteWizard()
         {
             TreeNode folder = NewFolder("airweb", "Bakery");

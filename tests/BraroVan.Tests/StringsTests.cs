@@ -1,4 +1,7 @@
+using System.Globalization;
 using System.Reflection;
+using System.Resources;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace BraroVan.Tests;
@@ -39,6 +42,49 @@ public class StringsTests
             object[] args = Enumerable.Range(0, n).Select(i => (object)("<" + i + ">")).ToArray();
             string formatted = string.Format(value, args);
             Assert.All(args, a => Assert.Contains((string)a, formatted));
+        }
+    }
+
+    [Theory]
+    [InlineData("zh-CN", "保存更改", "确认")]
+    [InlineData("zh-TW", "儲存更改", "確認")]
+    public void ChineseTables_AnswerThroughTheStringsClasses_WithEveryEnglishKeyAndItsPlaceholders(string culture, string program, string editor)
+    {
+        var saved = Thread.CurrentThread.CurrentUICulture;
+        Thread.CurrentThread.CurrentUICulture = new CultureInfo(culture);
+        try
+        {
+            Assert.Equal(program, Assembly.Load("BraroVan.Document").GetType("BraroVan.Document.Properties.Strings", true)
+                .GetProperty("SaveFile_PromptModified_Title", BindingFlags.Public | BindingFlags.Static).GetValue(null));
+            Assert.Equal(editor, Assembly.Load("BraroVan.Document.Editor").GetType("BraroVan.Document.Editor.Properties.Strings", true)
+                .GetProperty("Confirm_Title", BindingFlags.Public | BindingFlags.Static).GetValue(null));
+        }
+        finally { Thread.CurrentThread.CurrentUICulture = saved; }
+
+        // Every table of each satellite assembly: the English texts (the forms' .Text entries) all
+        // have a translation with the same placeholders.
+        var placeholder = new Regex(@"\{\d+[^}]*\}");
+        string Marks(string text) => string.Join(" ", placeholder.Matches(text).Cast<Match>().Select(m => m.Value).OrderBy(m => m));
+        foreach (string name in new[] { "BraroVan.Document", "BraroVan.Document.Editor" })
+        {
+            Assembly main = Assembly.Load(name), satellite = main.GetSatelliteAssembly(new CultureInfo(culture));
+            string[] tables = satellite.GetManifestResourceNames();
+            Assert.Contains(tables, t => t.Contains(".Properties.Strings."));
+            foreach (string table in tables)
+            {
+                string baseName = table.Substring(0, table.Length - ("." + culture + ".resources").Length);
+                var translated = new ResourceManager(baseName, main).GetResourceSet(new CultureInfo(culture), true, false);
+                // The English table is read entry by entry: its pictures are not deserialized.
+                using (var english = new System.Resources.Extensions.DeserializingResourceReader(main.GetManifestResourceStream(baseName + ".resources")))
+                for (var e = english.GetEnumerator(); e.MoveNext();)
+                {
+                    string key = (string)e.Key;
+                    if (!baseName.EndsWith(".Strings") && !key.EndsWith(".Text")) continue;
+                    string text = (string)e.Value, local = translated.GetString(key);
+                    Assert.False(string.IsNullOrEmpty(local) && text.Length > 0, table + ": " + key + " has no translation");
+                    Assert.True(Marks(text) == Marks(local), table + ": " + key);
+                }
+            }
         }
     }
 }

@@ -193,6 +193,9 @@ namespace BraroVan.Tests
                     ((Button)Get(f, "btnSave")).PerformClick();
                 });
                 Assert.True(IgnoreFilter.ShouldIgnore(Path.Combine(p.Docs, "x.tmp")));
+                File.WriteAllText(Path.Combine(p.Docs, "x.tmp"), "scratch");
+                Assert.DoesNotContain(p.Import().Nodes.Cast<TreeNode>(), n => n.Text == "x.tmp");
+                Assert.Equal(0L, System.Convert.ToInt64(Scalar("SELECT COUNT(*) FROM T_File WHERE FilePath LIKE '%x.tmp'")));
                 Answering(() => Click(p.Form, "FileTypes_Click"), f =>
                 {
                     var grid = (DataGridView)Get(f, "_grid");
@@ -273,6 +276,9 @@ namespace BraroVan.Tests
                 Click(p.Form, "toolStripMenuPaste_Click");
                 Assert.Single(sub.Nodes);
                 Assert.Equal(((DocNodeData)sub.Tag).Id, Scalar("SELECT FolderId FROM T_File WHERE FileId=@id", ("id", FileId(sub.Nodes[0]))));
+                // The copy's row names the copied file, not the original.
+                Assert.Equal(Path.Combine(p.Docs, "Copy-apple.txt"), Scalar("SELECT FilePath FROM T_File WHERE FileId=@id", ("id", FileId(sub.Nodes[0]))));
+                Assert.True(File.Exists(Path.Combine(p.Docs, "Copy-apple.txt")));
 
                 // Ctrl+drop of a.txt on sub moves it into sub.
                 TreeNode a = p.Node(folder, "a.txt");
@@ -355,6 +361,8 @@ namespace BraroVan.Tests
                     ((Button)dlg.AcceptButton).PerformClick();
                 });
                 Assert.Equal("Copy", p.Tree.Nodes[0].Text);
+                // The imported folder's own row gets its backup path.
+                Assert.Equal(Path.Combine("Copy", Path.GetFileName(p.Docs)), Scalar("SELECT FolderPath FROM T_Folder WHERE FolderId=@id", ("id", ((DocNodeData)p.Imported.Tag).Id)));
                 Assert.True(File.Exists(Path.Combine(backup, "Copy", Path.GetFileName(p.Docs), "a.txt")));
                 Assert.True(File.Exists(Path.Combine(backup, "SystemData", Db.SqliteFileName)));
                 Assert.Equal(Path.Combine(backup, "Copy", Path.GetFileName(p.Docs), "a.txt"), DocNodeData.GetFullPath(((FileDocNodeData)p.Node(p.Imported, "a.txt").Tag).FilePath));

@@ -95,11 +95,16 @@ namespace BraroVan.Document.Services
 
         // A RichTextBox takes the text out of the RTF. It is made on the UI thread when there is
         // one: Mono's font code crashes when a worker measures text while the window paints.
+        // Elsewhere the WinForms context the control installs is taken off again, so a worker's
+        // awaits don't post to a thread that never pumps.
         static string RtfText(string full)
         {
             Func<string> read = () => { using (var rtb = new RichTextBox { Rtf = File.ReadAllText(full) }) return rtb.Text; };
             Form ui = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
-            return ui != null && ui.InvokeRequired ? (string)ui.Invoke(read) : read();
+            if (ui != null && ui.InvokeRequired) return (string)ui.Invoke(read);
+            var context = System.Threading.SynchronizationContext.Current;
+            try { return read(); }
+            finally { System.Threading.SynchronizationContext.SetSynchronizationContext(context); }
         }
 
         static string ReadHead(string full, int maxChars)
