@@ -304,7 +304,7 @@ namespace BraroVan.Tests
                 .Single(i => i.Text == BraroVan.Document.Properties.Strings.Editor_BelmeTra_NewMenu).PerformClick();
             TreeNode album = Child(folder, "Summer");
             Assert.Same(album, DocNodeData.CurrentNode);
-            Assert.Equal(folder.Tag is DocNodeData d ? d.Id : 0, Convert.ToInt32(Db.GetDataTable("select FolderId from T_File where FileId=@id", ("id", ((DocNodeData)album.Tag).Id)).Rows[0][0]));
+            Assert.Equal(((DocNodeData)folder.Tag).Id, Convert.ToInt32(Db.GetDataTable("select FolderId from T_File where FileId=@id", ("id", ((DocNodeData)album.Tag).Id)).Rows[0][0]));
             Assert.True(Field<ViewerInfo>(_form, "m_viewer").TheClass.EditControl is BelmeTraAlbumControl shown && shown.Visible);
         }
 
