@@ -224,6 +224,8 @@ namespace BraroVan.Document
             {
                 var lbl = new ToolStripLabel(Strings.QuickSearch_Label) { Alignment = ToolStripItemAlignment.Right };
                 _quickSearchBox = new ToolStripTextBox("quickSearch") { Alignment = ToolStripItemAlignment.Right, AutoSize = false, Size = new Size(200, 22), ToolTipText = Strings.QuickSearch_Tooltip };
+                // Mono lays a fixed-size box out at its control's preferred width, which is 0.
+                _quickSearchBox.TextBox.MinimumSize = _quickSearchBox.Size;
                 _quickSearchBox.KeyDown += (s, e) =>
                 {
                     // SuppressKeyPress stops the Enter key from beeping or reaching the menu. The

@@ -177,6 +177,7 @@ namespace BraroVan.Document
             m_class.Actor.EditorInfo = m_document;
             m_class.Actor.Display();
             m_class.Actor.HasChanged = false;
+            (m_class.Actor as TextEditorControl)?.EnableSaveButton();
 
             if (m_file != null)
             {
