@@ -55,8 +55,6 @@ namespace BraroVan.Tests
             File.WriteAllText(Path.Combine(config, "GarriRex", "docroot.txt"), root);
             new BelmeTraSettings { AuthApiUrl = f.Url, ApiBaseUrl = f.Url, AccessToken = f.SignIn(), TokenExpiresAt = DateTime.UtcNow.AddHours(1) }.Save();
             typeof(BusinessDbClass).GetField("_schemaMigrated", Any).SetValue(null, false);
-            // Viewers post their page loads to the current context; Pump runs them on this thread.
-            SynchronizationContext.SetSynchronizationContext(new PumpContext());
             _form = new FormDocExplorer();
             _form.Show();
             Application.DoEvents();
@@ -75,23 +73,14 @@ namespace BraroVan.Tests
         internal static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, Any).GetValue(o);
 
         /// <summary>
-        /// Keeps posted work for Pump. Mono's WinForms context sends to the process's first UI thread,
-        /// which need not be the one a test runs on.
+        /// Runs the message loop until the condition holds or the time is up. Work a test starts must
+        /// end in it: xunit waits for what was posted during a test, and after the test nothing pumps.
         /// </summary>
-        private sealed class PumpContext : SynchronizationContext
-        {
-            private readonly System.Collections.Concurrent.ConcurrentQueue<Action> _work = new System.Collections.Concurrent.ConcurrentQueue<Action>();
-            public override void Post(SendOrPostCallback d, object state) => _work.Enqueue(() => d(state));
-            public void Run() { while (_work.TryDequeue(out Action a)) a(); }
-        }
-
-        /// <summary>Runs the message loop until the condition holds or the time is up.</summary>
         internal static bool Pump(Func<bool> until, int ms = 15000)
         {
             var sw = Stopwatch.StartNew();
             while (!until() && sw.ElapsedMilliseconds < ms)
             {
-                (SynchronizationContext.Current as PumpContext)?.Run();
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
@@ -305,7 +294,9 @@ namespace BraroVan.Tests
             TreeNode album = Child(folder, "Summer");
             Assert.Same(album, DocNodeData.CurrentNode);
             Assert.Equal(((DocNodeData)folder.Tag).Id, Convert.ToInt32(Db.GetDataTable("select FolderId from T_File where FileId=@id", ("id", ((DocNodeData)album.Tag).Id)).Rows[0][0]));
-            Assert.True(Field<ViewerInfo>(_form, "m_viewer").TheClass.EditControl is BelmeTraAlbumControl shown && shown.Visible);
+            var shown = Assert.IsType<BelmeTraAlbumControl>(Field<ViewerInfo>(_form, "m_viewer").TheClass.EditControl);
+            Assert.True(shown.Visible);
+            Assert.True(Pump(() => shown.DocumentLoaded), shown.StatusText);
         }
 
         [Fact]
