@@ -382,10 +382,10 @@ namespace BraroVan.Common.AdoNet
 
                         DbParameter param = command.CreateParameter();
                         param.ParameterName = "@" + kv.Key.ColumnName;
-                        if (kv.Key.DataType == typeof(System.DateTime))
+                        if (kv.Key.DataType == typeof(System.DateTime) && kv.Value != null && !(kv.Value is DBNull))
                             param.Value = System.DateTime.Parse(kv.Value.ToString());
                         else
-                            param.Value = kv.Value;
+                            param.Value = kv.Value ?? DBNull.Value;
                         param.Direction = ParameterDirection.Input;
                         param.SourceColumn = kv.Key.ColumnName;
                         param.DbType = GetReaderMethod(kv.Key);
@@ -444,7 +444,7 @@ namespace BraroVan.Common.AdoNet
         private static object GetColumnParameterValue(DataColumn column, object m_val)
         {
             if (column.DataType == typeof(System.DateTime))
-                return System.DateTime.Parse(m_val.ToString()).ToShortDateString();
+                return m_val == null || m_val is DBNull ? (object)DBNull.Value : (m_val is System.DateTime ? m_val : System.DateTime.Parse(m_val.ToString()));
             if (column.DataType == typeof(string))
             {
                 string s = m_val?.ToString();
