@@ -142,7 +142,13 @@ namespace BraroVan.Common
         /// <returns></returns>
         public DataRow SelectById(string m_id)
         {
+            ClearParameters();
+            this[KeyName] = m_id;
             DataRow m_row = Db.SelectById(TableName, FieldValues, KeyName);
+            if (m_row == null)
+            {
+                return null;
+            }
 
             foreach (DataColumn m_col in m_row.Table.Columns)
             {
@@ -167,6 +173,10 @@ namespace BraroVan.Common
         public DataRow SelectBySql(string m_sql)
         {
             DataRow m_row = Db.GetDataRow(m_sql);
+            if (m_row == null)
+            {
+                return null;
+            }
 
             foreach (DataColumn m_col in m_row.Table.Columns)
             {
