@@ -275,9 +275,10 @@ namespace BraroVan.Common
         }
         public string VerifyUsername_procedure(string m_username, string m_email, string m_password, ref string m_role, int m_connectIndex)
         {
+            SqlDataAdapter adapter = null;
             try
             {
-                SqlDataAdapter adapter = this.GetAdapter(m_connectIndex);
+                adapter = this.GetAdapter(m_connectIndex);
                 adapter.SelectCommand.CommandText = "sp_VerifyUserLogin";
                 adapter.SelectCommand.CommandType = CommandType.StoredProcedure;
                 string m_password2 = Utility.MD5Hash(m_password).ToLower();
@@ -314,6 +315,13 @@ namespace BraroVan.Common
                 m_error = ex.ToString();
                 m_role = "S";
                 return "";
+            }
+            finally
+            {
+                if (adapter != null)
+                {
+                    adapter.SelectCommand.Connection.Close();
+                }
             }
         }
         public bool UpdateLogout(string m_loginid)
