@@ -534,16 +534,20 @@ namespace BraroVan.Document.Editor.Chart.Ai
         }
 
         /// <summary>
-        /// Only some schema keys are hints. A result carrying only "sons", "daughters", "nephews",
-        /// "nieces" or grandmothers is not detected as structured.
+        /// Every schema key is a hint, so a result carrying any one schema field is detected as
+        /// structured.
         /// </summary>
         private static readonly string[] StructuredKeyHints = new string[]
         {
             "fatherName", "motherName",
             "sisters", "brothers",
+            "sons", "daughters",
             "spouseName", "myName",
             "paternalGrandfather", "maternalGrandfather",
+            "paternalGrandmother", "maternalGrandmother",
             "paternalUncles", "maternalUncles",
+            "paternalAunts", "maternalAunts",
+            "nephews", "nieces",
             "fatherInLaw", "motherInLaw",
             "spouseSiblings",
             "cousins", "stepRelations",
