@@ -384,8 +384,8 @@ internal static class FamilyTreeParser
         while (i < source.Length)
         {
             (string keyword, int keywordLen)? kw = FindKeywordStartingAt(source, i);
-            // Advances one char at a time, so keywords are matched inside words too (e.g. "son"
-            // inside "Johnson").
+            // Advances one char at a time; an English keyword inside a longer word (e.g. "son"
+            // inside "Johnson") is not matched.
             if (kw == null) { i++; continue; }
 
             string word = kw.Value.keyword;
@@ -437,6 +437,15 @@ internal static class FamilyTreeParser
 
             string name = ExtractNameAt(source, keywordEnd);
             if (string.IsNullOrEmpty(name)) { i = keywordEnd; continue; }
+
+            // A stored name that the text spells out past a kinship character (e.g. a name
+            // with 妹 in it) is taken whole, and the scan resumes after it.
+            string known = FindKnownNameAt(fam, source, keywordEnd, name);
+            if (known != null)
+            {
+                name = known;
+                keywordEnd = source.IndexOf(known, keywordEnd, StringComparison.Ordinal) + known.Length;
+            }
 
             // Falls back to the raw text when no stored name is a prefix of it; it may then be
             // added as a new entry.
@@ -496,6 +505,13 @@ internal static class FamilyTreeParser
                     source[endExclusive] == '\'')
                     continue;
 
+                // An English keyword counts only as a whole word, so "Johnson" or "mothers" is
+                // not read as "son" or "mother".
+                if (IsWordChar(candidate[0]) &&
+                    ((startIdx > 0 && IsWordChar(source[startIdx - 1])) ||
+                     (endExclusive < source.Length && IsWordChar(source[endExclusive]))))
+                    continue;
+
                 return (candidate, len);
             }
         }
@@ -506,6 +522,7 @@ internal static class FamilyTreeParser
     /// Pull the name immediately following a keyword. Skips any
     /// leading whitespace, stops at the first boundary character (see
     /// <see cref="NameBoundaryChars"/>) or at the next kinship keyword.
+    /// A single space between two word characters does not end the name.
     /// Length cap of 30 chars keeps a misparse from swallowing a whole
     /// prose run on a keyword followed by no boundary.
     /// </summary>
@@ -522,6 +539,13 @@ internal static class FamilyTreeParser
         for (int i = startIdx; i < tail; i++)
         {
             char c = source[i];
+            // A single space between word characters stays, so "John Smith" keeps the surname.
+            if (c == ' ' && i > startIdx && IsWordChar(source[i - 1]) &&
+                i + 1 < tail && IsWordChar(source[i + 1]))
+            {
+                sb.Append(c);
+                continue;
+            }
             if (NameBoundaryChars.Contains(c)) break;
             // Each position is checked for a keyword, so a name such as "Tom" after "son" stops at
             // the next kinship word; a name that itself contains a keyword (e.g. a Chinese name
@@ -548,6 +572,29 @@ internal static class FamilyTreeParser
         '及', '與', '与', '和', '跟', '另', '還', '还', '並', '并',
         '我', '他', '她', '你',
     };
+
+    /// <summary>
+    /// Returns the longest name already in a bucket that the source text
+    /// spells out in full at <paramref name="startIdx"/> (after leading
+    /// whitespace) and that runs on past <paramref name="name"/> where the
+    /// extraction stopped at a kinship character, or null.
+    /// </summary>
+    private static string FindKnownNameAt(ParsedFamily fam, string source, int startIdx, string name)
+    {
+        while (startIdx < source.Length && IsWhitespace(source[startIdx])) startIdx++;
+        int cut = startIdx + name.Length;
+        if (cut >= source.Length || NameBoundaryChars.Contains(source[cut])) return null;
+        string best = null;
+        foreach (string n in EnumerateAllNames(fam))
+        {
+            if (n == null || n.Length <= name.Length || (best != null && n.Length <= best.Length)) continue;
+            if (GetCategoryOf(fam, n) == null) continue;
+            if (startIdx + n.Length <= source.Length &&
+                string.CompareOrdinal(source, startIdx, n, 0, n.Length) == 0)
+                best = n;
+        }
+        return best;
+    }
 
     private static bool IsWhitespace(char c)
     {
