@@ -44,7 +44,14 @@ namespace BraroVan.Document.Editor
                 {
                     // The stored path is resolved to a full path and read as UTF-8. Setting Text
                     // raises TextChanged, which sets HasChanged and enables the save button.
-                    this.textBox1.Text = File.ReadAllText(DocNodeData.GetFullPath(TreeNodeFileInfo.FilePath),Encoding.UTF8);
+                    try
+                    {
+                        this.textBox1.Text = File.ReadAllText(DocNodeData.GetFullPath(TreeNodeFileInfo.FilePath),Encoding.UTF8);
+                    }
+                    catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                    {
+                        MessageBox.Show("该文件不存在", "停止", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    }
                 }
                 else
                 {
