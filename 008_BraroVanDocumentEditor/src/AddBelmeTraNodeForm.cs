@@ -93,7 +93,9 @@ public class AddBelmeTraNodeForm : Form, IFormEditor
             // Only a DocNodeData tag fills the boxes; any other tag leaves them as they were.
             if (_node.Tag is DocNodeData docData)
             {
-                txtTitle.Text = docData.FileName;
+                // A name stored with the ".ol" that the getter adds shows without it.
+                txtTitle.Text = docData.FileName?.EndsWith(".ol", StringComparison.OrdinalIgnoreCase) == true
+                    ? docData.FileName.Substring(0, docData.FileName.Length - 3) : docData.FileName;
                 txtDescription.Text = docData.Description;
             }
         }
