@@ -200,7 +200,8 @@ namespace BraroVan.Document.Editor
 					var outPath = this.txtFileName.Text.Trim();
 					// Create the target folder if needed. "." covers a path with no directory
 					// part.
-					Directory.CreateDirectory(Path.GetDirectoryName(outPath) ?? ".");
+					var outDir = Path.GetDirectoryName(outPath);
+					Directory.CreateDirectory(string.IsNullOrEmpty(outDir) ? "." : outDir);
 
 					var f = this.cmbFormat.SelectedItem as FormatItem;
 					var fmt = f?.Format ?? ImageFormat.Jpeg;
