@@ -68,6 +68,7 @@ internal sealed class SiteProfile
             sb.Append("I need a personal website for a ").Append(who).Append(". ");
             if (!string.IsNullOrWhiteSpace(Purpose)) sb.Append("Its main purpose is: ").Append(Purpose.Trim()).Append(". ");
             Add(sb, "About me", About);
+            Add(sb, "Also", Description);
             sb.Append("Please include an introduction, a section to show my work or background, and contact details.");
         }
         return sb.ToString();
