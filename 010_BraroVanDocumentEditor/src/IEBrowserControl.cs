@@ -30,6 +30,7 @@ namespace BraroVan.Document.Editor
         // WebView2 initialization State
         private bool _coreInitStarted = false;
         private bool _isLoaded = false;
+        private TaskCompletionSource<bool> _initDone;
 
         public void Create()
         {
@@ -79,7 +80,7 @@ namespace BraroVan.Document.Editor
             }
 
             // The continuation runs on the UI thread even if initialisation failed. A call made
-            // while the first initialisation is still awaiting gets a completed task at once.
+            // while the first initialisation is still awaiting waits for it to finish.
             EnsureInitAsync().ContinueWith(_ =>
             {
                 DisplayCore();
@@ -185,9 +186,15 @@ namespace BraroVan.Document.Editor
             // The flag is set before the await so that overlapping calls never start a second
             // initialisation.
             if (_coreInitStarted)
+            {
+                if (_initDone != null)
+                    await _initDone.Task;
                 return;
+            }
 
             _coreInitStarted = true;
+            var initDone = new TaskCompletionSource<bool>();
+            _initDone = initDone;
 
             try
             {
@@ -206,6 +213,10 @@ namespace BraroVan.Document.Editor
             {
                 // Failed to initialize
                 _coreInitStarted = false;
+            }
+            finally
+            {
+                initDone.TrySetResult(true);
             }
         }
 
