@@ -19,6 +19,7 @@ namespace BraroVan.Document.Editor
     public class OfficeControl : UserControl, IEditorInterface
     {
         private bool _coreInitStarted;
+        private Task? _initTask;
         private bool _isLoaded;
         private string? _tempHtmlPath;
 
@@ -183,10 +184,16 @@ namespace BraroVan.Document.Editor
 
         private async Task EnsureInitAsync()
         {
-            // One start per view. A second caller during a pending init returns at once with a
-            // finished task, so its continuation can run before the core exists.
-            if (_coreInitStarted) return;
+            // One start per view. A second caller during a pending init waits for that init to
+            // end before returning.
+            if (_coreInitStarted)
+            {
+                if (_initTask != null) await _initTask;
+                return;
+            }
             _coreInitStarted = true;
+            var initDone = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            _initTask = initDone.Task;
             try
             {
                 await webView.EnsureCoreWebView2Async();
@@ -200,6 +207,10 @@ namespace BraroVan.Document.Editor
                 // Clearing the flag after a failure lets a later Create or Display try again
                 // instead of staying blank.
                 _coreInitStarted = false;
+            }
+            finally
+            {
+                initDone.TrySetResult(true);
             }
         }
 
@@ -502,14 +513,15 @@ namespace BraroVan.Document.Editor
 
             sb.Append("<table>");
 
-            // Each row is padded to the largest cell count, so the table stays rectangular. Cells
-            // are placed in the order they are stored, not by their column reference. A row
-            // holding only A1 and C1 therefore renders as two adjacent cells, with the gap at the
-            // end.
+            // Each row is padded to the largest column count, so the table stays rectangular.
+            // Cells are placed by their column reference, so a row holding only A1 and C1 renders
+            // with an empty cell between them.
             int maxCol = 0;
             foreach (var r in sheetData.Elements<DocumentFormat.OpenXml.Spreadsheet.Row>())
             {
-                int c = r.Elements<DocumentFormat.OpenXml.Spreadsheet.Cell>().Count();
+                int c = 0;
+                foreach (var rc in r.Elements<DocumentFormat.OpenXml.Spreadsheet.Cell>())
+                    c = Math.Max(c + 1, GetColumnIndex(rc.CellReference?.Value));
                 if (c > maxCol) maxCol = c;
             }
 
@@ -519,6 +531,12 @@ namespace BraroVan.Document.Editor
                 int colCount = 0;
                 foreach (var cell in row.Elements<DocumentFormat.OpenXml.Spreadsheet.Cell>())
                 {
+                    int target = GetColumnIndex(cell.CellReference?.Value);
+                    while (colCount + 1 < target)
+                    {
+                        sb.Append("<td></td>");
+                        colCount++;
+                    }
                     sb.Append("<td>");
                     sb.Append(WebUtility.HtmlEncode(GetCellText(cell, sharedStrings)));
                     sb.Append("</td>");
@@ -533,6 +551,17 @@ namespace BraroVan.Document.Editor
             }
 
             sb.Append("</table>");
+        }
+
+        private static int GetColumnIndex(string? cellRef)
+        {
+            int col = 0;
+            foreach (char ch in cellRef ?? string.Empty)
+            {
+                if (!char.IsLetter(ch)) break;
+                col = col * 26 + (char.ToUpperInvariant(ch) - 'A' + 1);
+            }
+            return col;
         }
 
         private static string GetCellText(DocumentFormat.OpenXml.Spreadsheet.Cell cell, List<string> sharedStrings)
