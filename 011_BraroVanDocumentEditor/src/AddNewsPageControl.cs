@@ -221,7 +221,7 @@ namespace BraroVan.Document.Editor
                 CurrentWebPageControl.GetContentTemplate(CurrentNode, boxContent, true);
                 CurrentWebPageControl.GetContentTemplate(CurrentNode, boxList, false);
             }
-            if (contentEditorControl1 != null)
+            if (contentEditorControl1 != null && CurrentWebPageControl != null)
             {
                 CurrentWebPageControl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 tabControl2.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
@@ -328,7 +328,7 @@ namespace BraroVan.Document.Editor
             // The text is split on SepModel in order. For example, "A<!--$MOREMODEL-->B" adds "A"
             // and then "B". Recursion goes one level deeper per separator.
             int m_index = m_str.IndexOf(SepModel);
-            if (m_index > 0)
+            if (m_index >= 0)
             {
                 m_modelList.Add(m_str.Substring(0, m_index));
                 m_str = m_str.Substring(m_index + SepModel.Length);
