@@ -17,8 +17,8 @@ namespace BraroVan.Document.Editor
         private Button butOK;
         private Button butCancel;
         /// <summary>
-        /// Maps each TagId loaded from the database to true. Saving marks the ids still present as
-        /// false.
+        /// Maps each TagId loaded from the database or inserted by saving. Each save first marks
+        /// all ids true, then marks the ids still present as false.
         /// </summary>
         private Dictionary<int, bool> m_keys = new Dictionary<int, bool>();
 
@@ -59,6 +59,10 @@ namespace BraroVan.Document.Editor
         {
             Dictionary<string, object> args = new Dictionary<string, object>();
             int id = 0;
+            foreach (int key in new List<int>(m_keys.Keys))
+            {
+                m_keys[key] = true;
+            }
             foreach (DataRow row in m_set.Tables[0].Rows)
             {
                 // Reading a deleted row's fields throws, and its key stays true, so it is deleted
@@ -78,6 +82,7 @@ namespace BraroVan.Document.Editor
                     // Writing the new id back makes a second OK click update this row, not insert
                     // it again.
                     row["TagId"] = id;
+                    m_keys[id] = false;
                 }
                 else
                 {
@@ -92,13 +97,14 @@ namespace BraroVan.Document.Editor
                 args.Clear();
                 id = -1;
             }
-            // Keys still true were loaded at start but not found among the grid's remaining rows
-            // at save, so those tags are removed from the database.
-            foreach (KeyValuePair<int, bool> pair in m_keys)
+            // Keys still true were loaded or inserted earlier but not found among the grid's
+            // remaining rows at save, so those tags are removed from the database.
+            foreach (KeyValuePair<int, bool> pair in new List<KeyValuePair<int, bool>>(m_keys))
             {
                 if (pair.Value)
                 {
                     BusinessClass.Instance.TableWebTag.Delete("TagId=" + pair.Key.ToString());
+                    m_keys.Remove(pair.Key);
                 }
             }
             MessageBox.Show(Strings.SaveSuccess_Continue_Message, Strings.SaveSuccess_Title);
