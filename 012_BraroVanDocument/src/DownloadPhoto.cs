@@ -101,7 +101,8 @@ public class DownloadPhoto
                     var m_photoid = m_row.GetString("PhotoId");
                     var m_page = m_row.GetString("SmallImagePath");
 
-                    DownloadSmallPhotoFromOnline(m_rpath, m_page);
+                    // One failed photo does not stop the rest of the album.
+                    try { DownloadSmallPhotoFromOnline(m_rpath, m_page); } catch { }
                 }
             }
         }
