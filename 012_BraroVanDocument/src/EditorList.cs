@@ -246,6 +246,7 @@ public class EditorList
 
         foreach (XmlNode m_son in m_xmllist[0].ChildNodes)
         {
+            if (m_son.NodeType != XmlNodeType.Element) continue;
             AssemblyInfo m_info = new AssemblyInfo();
 
             foreach (XmlAttribute m_atr in m_son.Attributes)
@@ -260,6 +261,7 @@ public class EditorList
             {
                 foreach (XmlNode m_subson in m_son.ChildNodes)
                 {
+                    if (m_subson.NodeType != XmlNodeType.Element) continue;
                     ClassInfo m_classinfo = GetClassInfo(m_subson);
                     // A repeated class id inside one assembly throws here. Under
                     // ReadEditFromXmlDoc this aborts the rest of the load.
@@ -417,6 +419,7 @@ public class EditorList
 
             foreach (XmlNode m_son in m_node.ChildNodes)
             {
+                if (m_son.NodeType != XmlNodeType.Element) continue;
                 var m_info = new EditorControlClass();
 
                 m_info.EditName = m_son.Name;
@@ -469,6 +472,7 @@ public class EditorList
                     {
                         foreach (XmlNode m_subxml in m_subson.ChildNodes)
                         {
+                            if (m_subxml.NodeType != XmlNodeType.Element) continue;
                             var m_icon = new FileIconClass();
                             foreach (XmlAttribute m_subatr in m_subxml.Attributes)
                             {
