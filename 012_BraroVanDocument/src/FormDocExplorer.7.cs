@@ -398,6 +398,8 @@ namespace BraroVan.Document
                 return;
             }
 
+            for (TreeNode p = targetNode.Parent; p != null; p = p.Parent) if (p == draggedNode) { m_dropBegin = false; return; }
+
             try
             {
                 // The node is detached before either branch runs. The Insert below then uses
@@ -407,7 +409,7 @@ namespace BraroVan.Document
                 // This is an equality test, not a bit test. Only Ctrl alone (key state 8) moves
                 // the node into a folder. Ctrl with Shift or Alt gives a different value and falls
                 // through to the sibling reorder below.
-                if (targetData != null && e.KeyState == 8/*ctrl*/)    // 增加新節點
+                if (targetData != null && draggedNode.Tag is DocNodeData && e.KeyState == 8/*ctrl*/ && String.Compare(targetData.ItemType,"folder",true) == 0)    // 增加新節點
                 {
                     if (String.Compare(targetData.ItemType,"folder",true) == 0)
                     {
