@@ -113,6 +113,7 @@ namespace BraroVan.Document
             catch (Exception ee)
             {
                 Succeed = false;
+                MessageBox.Show(ee.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
