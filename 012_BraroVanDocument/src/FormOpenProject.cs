@@ -46,19 +46,21 @@ namespace BraroVan.Document
             {
                 m_id = (Int32)drv["ProjectId"];
                 Common.BusinessClass business = Common.BusinessClass.Instance;
-                // The chosen row is marked current before the open project is marked saved.
-                // Editor.DocNodeData.ProjectId changes only after both writes, so the second
+                // The open project is marked saved before the chosen row is marked current.
+                // Editor.DocNodeData.ProjectId changes only after both writes, so the first
                 // update still targets the previously open project.
-                business.TableProject.Update("UPDATE T_Project SET ProjectStatus='current' WHERE ProjectId=" + m_id.ToString());
                 business.TableProject.Update("UPDATE T_Project SET ProjectStatus='saved' WHERE ProjectId=" + Editor.DocNodeData.ProjectId.ToString());
+                business.TableProject.Update("UPDATE T_Project SET ProjectStatus='current' WHERE ProjectId=" + m_id.ToString());
                 Editor.DocNodeData.ProjectId = m_id;
                 // The dialog closes only when the switch succeeds; on any exception the catch
                 // keeps it open.
                 this.Close();
             }
-            catch
+            catch (Exception ex)
             {
-                // 忽略錯誤，保持當前狀態
+                // 保持當前狀態
+                m_id = -1;
+                MessageBox.Show(ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
