@@ -88,7 +88,7 @@ namespace BraroVan.Document
         {
             get
             {
-                // Any I/O error, including a failed mirror write, turns into null. Callers cannot
+                // Any read error turns into null. Callers cannot
                 // tell "unset" apart from "unreadable".
                 try
                 {
@@ -100,10 +100,13 @@ namespace BraroVan.Document
                     var legacy = ReadLegacyGartedor();
                     if (string.IsNullOrWhiteSpace(legacy)) return null;
 
-                    // The write goes to ConfigRoot without creating it first. If that folder is
-                    // missing the write throws, and the catch below returns null even though a
-                    // legacy value was found.
-                    WriteDocRootFile(legacy);   // one-time mirror so future reads use docroot.txt
+                    // ConfigRoot is created first; a failed mirror still returns the legacy value.
+                    try
+                    {
+                        Directory.CreateDirectory(ConfigRoot);
+                        WriteDocRootFile(legacy);   // one-time mirror so future reads use docroot.txt
+                    }
+                    catch { }
                     return legacy;
                 }
                 catch { return null; }
