@@ -36,6 +36,8 @@ namespace BraroVan.Document.Services
         /// <summary>Files whose file-summary / description generation failed — kept until the current program run ends (not persisted).</summary>
         private readonly List<FailedFile> _failed = new List<FailedFile>();
         private readonly object _failedLock = new object();
+        /// <summary>Attempt counts of files drained by <see cref="RetryAll"/>, so a new failure continues the count.</summary>
+        private readonly Dictionary<int, int> _priorAttempts = new Dictionary<int, int>();
         /// <summary>Files with this many failed attempts are no longer requeued by <see cref="RetryAll"/>; they stay in the list until program exit.</summary>
         private const int MaxAttemptsBeforeGiveUp = 3;
         /// <summary>After this many failures in a row we assume the AI service is unavailable and back off so we don't hammer it.</summary>
@@ -58,6 +60,7 @@ namespace BraroVan.Document.Services
                 // again.
                 drained = _failed.FindAll(f => f.Attempts < MaxAttemptsBeforeGiveUp).ToArray();
                 if (drained.Length == 0) return; // everything already at the cap — they stay in the list
+                foreach (var f in drained) _priorAttempts[f.FileId] = f.Attempts;
                 _failed.RemoveAll(f => f.Attempts < MaxAttemptsBeforeGiveUp);
             }
             // Requeue by clearing the file's persisted state so the worker picks it up again.
@@ -74,7 +77,7 @@ namespace BraroVan.Document.Services
                 // skips it. For example, a file failing on runs 1, 2 and 3 has Attempts = 3 and is
                 // kept.
                 if (existing != null) { existing.Attempts++; existing.LastAttempt = DateTime.UtcNow; existing.Error = error; }
-                else _failed.Add(new FailedFile { FileId = fileId, FileName = fileName, FilePath = filePath, Error = error, Attempts = 1, LastAttempt = DateTime.UtcNow });
+                else _failed.Add(new FailedFile { FileId = fileId, FileName = fileName, FilePath = filePath, Error = error, Attempts = (_priorAttempts.TryGetValue(fileId, out var prior) ? prior : 0) + 1, LastAttempt = DateTime.UtcNow });
             }
             FailedListChanged?.Invoke(this, EventArgs.Empty);
         }
