@@ -369,7 +369,7 @@ namespace BraroVan.Document.Services
                                   && (item.Link.StartsWith("http://") || item.Link.StartsWith("https://"));
                     sb.Append("<div class='nitem'>");
                     if (linked)
-                        sb.Append("<div class='nhead' onclick=\"openUrl('").Append(JsAttr(item.Link)).Append("')\">").Append(Enc(item.Headline)).Append("</div>");
+                        sb.Append("<div class='nhead' onclick=\"openUrl('").Append(JsAttr(item.Link.Replace("&", "&amp;"))).Append("')\">").Append(Enc(item.Headline)).Append("</div>");
                     else
                         sb.Append("<div class='nhead nolink'>").Append(Enc(item.Headline)).Append("</div>");
                     if (!string.IsNullOrWhiteSpace(item.Summary))
