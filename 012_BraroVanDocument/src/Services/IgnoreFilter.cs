@@ -201,8 +201,10 @@ namespace BraroVan.Document.Services
         {
             if (!p.HasSlash)
             {
-                // File- or dir-name pattern: check every segment (except the last one if dir-only).
+                // File- or dir-name pattern: check every segment (except the last one if dir-only);
+                // an anchored one ("/foo.txt") only the first.
                 int end = p.DirOnly ? segments.Length - 1 : segments.Length;
+                if (p.Anchored) end = Math.Min(end, 1);
                 for (int i = 0; i < end; i++)
                 {
                     if (p.BodyRegex.IsMatch(segments[i])) return true;
