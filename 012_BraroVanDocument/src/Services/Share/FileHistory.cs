@@ -79,8 +79,9 @@ namespace BraroVan.Document.Services.Share
                 if (v == null || !File.Exists(v.Path) || string.IsNullOrEmpty(targetFullPath)) return false;
                 // The live file is snapshotted before and after the copy, so a restore can itself
                 // be undone.
+                byte[] data = File.ReadAllBytes(v.Path);
                 Snapshot(fileId, targetFullPath, who + " (pre-restore)");
-                File.Copy(v.Path, targetFullPath, overwrite: true);
+                File.WriteAllBytes(targetFullPath, data);
                 Snapshot(fileId, targetFullPath, who + " (restored " + v.Utc.ToLocalTime().ToString("g") + ")");
                 return true;
             }
@@ -94,9 +95,9 @@ namespace BraroVan.Document.Services.Share
             try
             {
                 if (fileId <= 0 || string.IsNullOrEmpty(name)) return null;
-                // Separators and ".." are rejected so the name cannot leave this file's history
-                // folder.
-                if (name.IndexOfAny(new[] { '/', '\\' }) >= 0 || name.Contains("..")) return null;
+                // Separators, rooted names and ".." are rejected so the name cannot leave this
+                // file's history folder.
+                if (name.IndexOfAny(new[] { '/', '\\' }) >= 0 || name.Contains("..") || Path.IsPathRooted(name)) return null;
                 string p = Path.Combine(Root, fileId.ToString(), name);
                 return File.Exists(p) ? p : null;
             }
