@@ -106,7 +106,7 @@ namespace BraroVan.Document.Services.Sync
             => Path.Combine(systemDataDir, BraroVan.Common.AdoNet.Db.SqliteFileName + PendingSuffix);
 
         /// <summary>
-        /// Returns ok=false with zero files for missing input or a missing backup database; a
+        /// Returns ok=false with zero files for missing input or a missing or unreadable backup database; a
         /// failure on a single file is reported through progress and does not stop the run.
         /// </summary>
         public static async Task<(bool ok, string message, int filesRestored)> RestoreAsync(
@@ -133,7 +133,13 @@ namespace BraroVan.Document.Services.Sync
             catch (Exception ex) { return (false, "Could not find a backup for this account: " + ex.GetBaseException().Message, 0); }
 
             // Which files does the backup know about? (Loaded, then the file closed so we can write it.)
-            List<FileRow> rows = ReadFileRows(tmpDb);
+            List<FileRow> rows;
+            try { rows = ReadFileRows(tmpDb); }
+            catch (Exception ex)
+            {
+                try { File.Delete(tmpDb); } catch { }
+                return (false, "The downloaded backup database could not be read: " + ex.GetBaseException().Message, 0);
+            }
             // total covers only rows with a remote path that are not deleted, as ReadFileRows
             // selects them.
             int total = rows.Count, done = 0, okFiles = 0;
@@ -224,7 +230,7 @@ namespace BraroVan.Document.Services.Sync
 
         /// <summary>
         /// Opened before the update loop; the pools are cleared so that no pooled handle keeps the
-        /// file locked. Any error yields an empty list, and the restore then downloads no files.
+        /// file locked. Any error is passed to the caller, and the restore then stops without staging.
         /// </summary>
         private static List<FileRow> ReadFileRows(string dbPath)
         {
@@ -240,7 +246,6 @@ namespace BraroVan.Document.Services.Sync
                 using var rd = cmd.ExecuteReader();
                 while (rd.Read()) list.Add(new FileRow { FileId = rd.IsDBNull(0) ? 0 : rd.GetInt64(0), RemotePath = rd.IsDBNull(1) ? null : rd.GetString(1), FileName = rd.IsDBNull(2) ? null : rd.GetString(2) });
             }
-            catch (Exception) { }
             finally { Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools(); }
             return list;
         }
