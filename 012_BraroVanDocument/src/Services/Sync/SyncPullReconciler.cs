@@ -94,7 +94,7 @@ namespace BraroVan.Document.Services.Sync
                     Db.Update("UPDATE T_File SET SyncStatus = 'conflict', " +
                               "  SyncErrorMsg = 'Remote changed after a local edit', " +
                               "  RemoteEtag = '" + Esc(entry.ETag) + "', " +
-                              "  LastSyncedAt = '" + Esc(DateTime.UtcNow.ToString("o")) + "' " +
+                              "  LastSyncedAt = '" + Esc(existing.LastSyncedAt) + "' " +
                               "WHERE FileId = " + existing.FileId);
                     return 1;
                 }
@@ -247,7 +247,7 @@ namespace BraroVan.Document.Services.Sync
                     return folderId > 0;
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { return false; }
 
             // Create one. Disk path: <DocRoot>/GroupShared.
             try
