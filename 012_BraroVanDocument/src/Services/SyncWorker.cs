@@ -179,8 +179,8 @@ namespace BraroVan.Document.Services
                     : "  AND ShareGroup IS NOT NULL AND ShareGroup <> '' ";
                 // Picks rows that are dirty or never mirrored, newest FileId first. Each processed
                 // row is stamped RemoteHash = ContentHash, or stamped "error" or "ignored", but
-                // only the synced stamp takes a row out of this filter. Error and ignored rows
-                // come back on every pass.
+                // only the synced and ignored stamps take a row out of this filter. Error rows
+                // come back on every pass, ordered after the other rows.
                 table = Db.GetDataTable(
                     "SELECT FileId, FileName, FilePath, FolderId, ContentHash, " +
                     "       RemoteHash, RemotePath, " +
@@ -191,7 +191,7 @@ namespace BraroVan.Document.Services
                     "  AND (DeletedAt IS NULL OR DeletedAt = '') " +
                     // dirty OR orphan: local file exists but mirror copy is missing (manual deletion)
                     "  AND (RemoteHash IS NULL OR RemoteHash = '' OR RemoteHash <> ContentHash) " +
-                    "ORDER BY FileId DESC");
+                    "ORDER BY CASE WHEN SyncStatus = 'error' THEN 1 ELSE 0 END, FileId DESC");
             }
             catch (Exception) { return 0; }
 
@@ -227,7 +227,7 @@ namespace BraroVan.Document.Services
                     // "ignored" locally (no cross-device flapping on the next reconcile).
                     if (IgnoreFilter.ShouldIgnore(dbPath) || IgnoreFilter.ShouldIgnore(localFull))
                     {
-                        MarkStatus(fileId, "ignored", null, null, null);
+                        MarkStatus(fileId, "ignored", contentHash, null, null);
                         processed++;
                         continue;
                     }
