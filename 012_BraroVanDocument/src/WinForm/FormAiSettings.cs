@@ -433,7 +433,8 @@ namespace BraroVan.Document.WinForm
             // blank.
             txtApiUrl.Text = string.IsNullOrEmpty(_settings.ApiUrl) ? "https://api.openai.com/v1/chat/completions" : _settings.ApiUrl;
             txtModel.Text = string.IsNullOrEmpty(_settings.Model) ? "gpt-4o-mini" : _settings.Model;
-            txtVisionModel.Text = string.IsNullOrEmpty(_settings.VisionModel) ? "qwen2.5vl:7b" : _settings.VisionModel;
+            txtVisionModel.Text = !string.IsNullOrEmpty(_settings.VisionModel) ? _settings.VisionModel
+                : string.IsNullOrEmpty(_settings.ApiUrl) ? "gpt-4o-mini" : "qwen2.5vl:7b";
             // NumericUpDown.Value throws outside Minimum..Maximum, so the stored value is clamped
             // into the designer range of 0..5000. For example 9000 becomes 5000.
             numShortThreshold.Value = Math.Min(numShortThreshold.Maximum, Math.Max(numShortThreshold.Minimum, _settings.ShortContentSkipThreshold));
