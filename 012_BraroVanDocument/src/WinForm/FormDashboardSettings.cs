@@ -402,8 +402,9 @@ namespace BraroVan.Document.WinForm
 
                 if (dlg.ShowDialog(this) != DialogResult.OK) return null;
 
-                // 确定生效的源：选中了候选项就用候选（目录项或关键词搜索项）；否则用 URL 框（贴 RSS 地址）。
-                if (list.SelectedIndex >= 0 && list.SelectedIndex < matches.Count)
+                // 确定生效的源：选中了候选项且 URL 框仍是该候选的地址就用候选（目录项或关键词搜索项）；否则用 URL 框（贴 RSS 地址）。
+                if (list.SelectedIndex >= 0 && list.SelectedIndex < matches.Count
+                    && string.Equals((txtU.Text ?? "").Trim(), (matches[list.SelectedIndex].Url ?? "").Trim(), StringComparison.Ordinal))
                 {
                     var m = matches[list.SelectedIndex];
                     return new NewsSource { Label = m.Name, Url = m.Url, Enabled = true };
