@@ -85,7 +85,11 @@ public class FormFileTypes : Form
     {
         DataTable? dt = null;
         try { dt = Db.GetDataTable("SELECT Extension, DisplayName, DefaultName, TemplateKind, TemplateText, TemplateBlob, SortOrder, Enabled, OpenExternal FROM T_FileType ORDER BY SortOrder, FileTypeId"); }
-        catch (Exception) { }
+        catch (Exception ex)
+        {
+            MessageBox.Show(this, ex.Message, BraroVan.Document.Properties.Strings.FileTypes_Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            _btnSave.Enabled = false;
+        }
         if (dt == null) return;
         foreach (DataRow row in dt.Rows)
         {
