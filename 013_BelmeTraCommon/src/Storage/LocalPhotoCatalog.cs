@@ -7,7 +7,7 @@ namespace BelmeTra.Common.Storage;
 
 /// <summary>
 /// SQLite catalog of local photos waiting to upload. State values used here: 0 pending, 2
-/// uploading, 3 succeeded, 4 permanently failed. Claims read 0, 1 and 4.
+/// uploading, 3 succeeded, 4 permanently failed. Claims read 0 and 1.
 /// </summary>
 public sealed class LocalPhotoCatalog : IDisposable
 {
@@ -273,7 +273,7 @@ public sealed class LocalPhotoCatalog : IDisposable
                 sel.CommandText = """
                         SELECT RowId, FilePath, FileSize, ModifiedUtc, Sha256, TargetAlbumId, ServerPhotoId, State, LastError, UploadedAtUtc, AttemptCount, NextAttemptUtc
                         FROM Photos
-                        WHERE State IN (0, 1, 4)
+                        WHERE State IN (0, 1)
                           AND TargetAlbumId IS NOT NULL
                           AND AttemptCount < $max
                           AND (NextAttemptUtc IS NULL OR NextAttemptUtc <= $now)
