@@ -102,7 +102,10 @@ namespace BelmeTra.Common.Upload
             {
                 // The loop can end by itself on auth expiry or a fault, so clearing IsRunning here
                 // lets a later Start launch a new loop.
-                IsRunning = false;
+                lock (_lock)
+                {
+                    if (_cts != null && _cts.Token == ct) IsRunning = false;
+                }
             }
         }
 
