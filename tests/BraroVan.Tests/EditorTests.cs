@@ -329,6 +329,8 @@ namespace BraroVan.Tests
             Assert.True(boot.HasParsedContent(Ai("my father John, my sisters Anna and Bella")));
             Assert.False(boot.HasParsedContent(Ai("we like hiking")));
             Assert.False(boot.HasParsedContent(System.Text.Json.JsonDocument.Parse("{\"myName\":\"Tom\"}").RootElement));
+            Assert.True(boot.HasParsedContent(System.Text.Json.JsonDocument.Parse("{\"sons\":[\"Tom\"]}").RootElement));
+            Assert.Contains("John Smith", boot.RenderPreview(System.Text.Json.JsonDocument.Parse("{\"fatherName\":\"John Smith\",\"description\":\"my father John Smith\"}").RootElement));
         }
 
         [Fact]

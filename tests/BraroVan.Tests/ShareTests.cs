@@ -45,6 +45,12 @@ public class ShareTests
             Assert.Equal("[]", await ShareClient.FetchHistoryAsync(ep, "rw"));
             Assert.True(await ShareClient.SendRevokeAsync(ep, "devA", "rw"));
             Assert.Equal("devA:rw", revoked);
+
+            // With the history full, the oldest version is still the one restored.
+            int fileId = new Random().Next(100000, int.MaxValue);
+            for (int i = 0; i < 30; i++) { File.WriteAllText(owned, "v" + i); FileHistory.Snapshot(fileId, owned, "Ann"); Thread.Sleep(2); }
+            Assert.True(FileHistory.Restore(fileId, FileHistory.List(fileId).Last(), owned, "Ann"));
+            Assert.Equal("v0", File.ReadAllText(owned));
         }
         finally { server.Stop(); }
     }

@@ -118,6 +118,9 @@ public class SyncTests : IClassFixture<StandInServerFixture>, IDisposable
         string mirror = Temp("sync-mirror");
         UseProvider("folder", mirror, "acct");
         int id = AddFile("a.txt", "one");
+        // Newer ignored files fill no batch ahead of it.
+        Db.ExecuteNonQuery("INSERT INTO T_IgnorePattern (Pattern) VALUES ('*.tmp')");
+        for (int i = 0; i < 25; i++) AddFile("scratch" + i + ".tmp", "s" + i);
         SyncWorker.Start().Kick();
         Until(() => Convert.ToString(Row(id)["SyncStatus"]) == "synced");
         string remote = Path.Combine(mirror, "acct", "Work", "a.txt");
@@ -194,6 +197,12 @@ public class SyncTests : IClassFixture<StandInServerFixture>, IDisposable
         Assert.Equal(1, files);
         Assert.Equal("kept", File.ReadAllText(Path.Combine(empty, "Work", "keep.txt")));
         Assert.True(File.Exists(Path.Combine(empty, "SystemData", Db.SqliteFileName + ".restore-pending")));
+
+        string junk = Temp("sync-junk"), other = Temp("sync-restore");
+        Directory.CreateDirectory(Path.Combine(junk, "manifest"));
+        File.WriteAllText(Path.Combine(junk, "manifest", "skywalker.db"), "not a database");
+        Assert.False((await RestoreService.RestoreAsync(new FolderSyncProvider(junk, ""), other, null, default)).ok);
+        Assert.False(File.Exists(Path.Combine(other, "SystemData", Db.SqliteFileName + ".restore-pending")));
     }
 
     [Fact]

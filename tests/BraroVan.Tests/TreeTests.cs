@@ -189,10 +189,12 @@ namespace BraroVan.Tests
             {
                 Answering(() => Click(p.Form, "Ignore_Click"), f =>
                 {
-                    ((TextBox)Get(f, "txtPatterns")).Text = "*.tmp";
+                    ((TextBox)Get(f, "txtPatterns")).Text = "*.tmp" + Environment.NewLine + "/root.log";
                     ((Button)Get(f, "btnSave")).PerformClick();
                 });
                 Assert.True(IgnoreFilter.ShouldIgnore(Path.Combine(p.Docs, "x.tmp")));
+                Assert.True(IgnoreFilter.ShouldIgnore("root.log"));
+                Assert.False(IgnoreFilter.ShouldIgnore("sub/root.log"));
                 File.WriteAllText(Path.Combine(p.Docs, "x.tmp"), "scratch");
                 Assert.DoesNotContain(p.Import().Nodes.Cast<TreeNode>(), n => n.Text == "x.tmp");
                 Assert.Equal(0L, System.Convert.ToInt64(Scalar("SELECT COUNT(*) FROM T_File WHERE FilePath LIKE '%x.tmp'")));
