@@ -28,8 +28,7 @@ namespace BraroVan.Common
         }
         private SqlConnection GetConnection(int d)
         {
-            SqlConnection conn = new SqlConnection() { ConnectionString = m_connectList[d] };
-            return conn;
+            return new SqlConnection() { ConnectionString = m_connectList[d] };
         }
         private SqlDataAdapter GetAdapter()
         {

@@ -729,8 +729,7 @@ public static class TreeNodesSortedClass
         }
         else if (OrderWay == OrderMethod.Date)
         {
-            int m_setdata = DateTime.Compare(x.ModifiedDate, y.ModifiedDate);
-            return m_setdata;
+            return DateTime.Compare(x.ModifiedDate, y.ModifiedDate);
         }
         else if (OrderWay == OrderMethod.Type)
         {

@@ -470,9 +470,7 @@ namespace BraroVan.Common.AdoNet
                     break;
             }
             command.CommandText = text;
-            Object rt = command.ExecuteScalar();
-            int retid = int.Parse(rt.ToString());
-            return retid;
+            return int.Parse(command.ExecuteScalar().ToString());
         }
 
         /// <summary>
