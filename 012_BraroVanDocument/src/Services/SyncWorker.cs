@@ -166,7 +166,7 @@ namespace BraroVan.Document.Services
         private int ProcessBatch(ISyncProvider provider, bool backup)
         {
             if (provider == null) return 0;
-            // pick up fresh .skyignore edits before this pass
+            // pick up fresh ignore-rule edits before this pass
             try { IgnoreFilter.Reload(); } catch { }
             DataTable table;
             try
@@ -223,7 +223,7 @@ namespace BraroVan.Document.Services
                         continue;
                     }
 
-                    // .skyignore — a path the user chose to keep off the server. Settle it as
+                    // An ignore rule — a path the user chose to keep off the server. Settle it as
                     // "ignored" locally (no cross-device flapping on the next reconcile).
                     if (IgnoreFilter.ShouldIgnore(dbPath) || IgnoreFilter.ShouldIgnore(localFull))
                     {
