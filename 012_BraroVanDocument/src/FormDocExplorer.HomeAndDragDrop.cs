@@ -398,7 +398,16 @@ namespace BraroVan.Document
                 return;
             }
 
-            for (TreeNode p = targetNode.Parent; p != null; p = p.Parent) if (p == draggedNode) { m_dropBegin = false; return; }
+            // A drop inside the dragged node's own subtree is ignored too; the node would be
+            // detached together with its target.
+            for (TreeNode p = targetNode.Parent; p != null; p = p.Parent)
+            {
+                if (p == draggedNode)
+                {
+                    m_dropBegin = false;
+                    return;
+                }
+            }
 
             try
             {
