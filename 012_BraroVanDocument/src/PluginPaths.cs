@@ -100,11 +100,10 @@ namespace BraroVan.Document
                     var legacy = ReadLegacyGartedor();
                     if (string.IsNullOrWhiteSpace(legacy)) return null;
 
-                    // ConfigRoot is created first; a failed mirror still returns the legacy value.
+                    // EnsureCreated makes ConfigRoot first; a failed mirror still returns the legacy value.
                     try
                     {
-                        Directory.CreateDirectory(ConfigRoot);
-                        WriteDocRootFile(legacy);   // one-time mirror so future reads use docroot.txt
+                        if (EnsureCreated()) WriteDocRootFile(legacy);   // one-time mirror so future reads use docroot.txt
                     }
                     catch { }
                     return legacy;
