@@ -416,22 +416,18 @@ namespace BraroVan.Document
                 draggedNode.Remove();
                 DocNodeData targetData = targetNode.Tag as DocNodeData;
                 // This is an equality test, not a bit test. Only Ctrl alone (key state 8) moves
-                // the node into a folder. Ctrl with Shift or Alt gives a different value and falls
-                // through to the sibling reorder below.
-                if (targetData != null && draggedNode.Tag is DocNodeData && e.KeyState == 8/*ctrl*/ && String.Compare(targetData.ItemType,"folder",true) == 0)    // 增加新節點
+                // the node into a folder. Ctrl with Shift or Alt gives a different value, and like
+                // a target that is no folder falls through to the sibling reorder below.
+                if (targetData != null && draggedNode.Tag is DocNodeData draggedData && e.KeyState == 8/*ctrl*/ && String.Compare(targetData.ItemType,"folder",true) == 0)    // 增加新節點
                 {
-                    if (String.Compare(targetData.ItemType,"folder",true) == 0)
+                    targetNode.Nodes.Add(draggedNode);
+                    if (String.Compare(draggedData.ItemType,"folder",true) == 0)
                     {
-                        targetNode.Nodes.Add(draggedNode);
-                        DocNodeData draggedData = draggedNode.Tag as DocNodeData;
-                        if (String.Compare(draggedData.ItemType,"folder",true) == 0)
-                        {
-                            BusinessClass.Instance.TableFolder.Update("update T_Folder set ParentFolder=" + targetData.Id.ToString() + " where FolderId=" + draggedData.Id.ToString());
-                        }
-                        else
-                        {
-                            BusinessClass.Instance.TableFolder.Update("update T_File set FolderId=" + targetData.Id.ToString() + " where FileId=" + draggedData.Id.ToString());
-                        }
+                        BusinessClass.Instance.TableFolder.Update("update T_Folder set ParentFolder=" + targetData.Id.ToString() + " where FolderId=" + draggedData.Id.ToString());
+                    }
+                    else
+                    {
+                        BusinessClass.Instance.TableFolder.Update("update T_File set FolderId=" + targetData.Id.ToString() + " where FileId=" + draggedData.Id.ToString());
                     }
                 }
                 else
