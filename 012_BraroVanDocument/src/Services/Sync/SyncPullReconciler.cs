@@ -91,10 +91,10 @@ namespace BraroVan.Document.Services.Sync
                     WriteConflictCopy(ctx, entry, folderId, diskDir);
                     // Storing the new etag makes the next pass see a match and return early. The
                     // same remote version is not copied again until the server changes it.
+                    // LastSyncedAt is left as it was, so the local edit still counts then.
                     Db.Update("UPDATE T_File SET SyncStatus = 'conflict', " +
                               "  SyncErrorMsg = 'Remote changed after a local edit', " +
-                              "  RemoteEtag = '" + Esc(entry.ETag) + "', " +
-                              "  LastSyncedAt = '" + Esc(existing.LastSyncedAt) + "' " +
+                              "  RemoteEtag = '" + Esc(entry.ETag) + "' " +
                               "WHERE FileId = " + existing.FileId);
                     return 1;
                 }
