@@ -23,7 +23,7 @@ namespace BraroVan.Document.Editor
         {
             lock (_gate)
             {
-                return _map.TryGetValue(typeof(T), out var s) ? (T)s : (T)null;
+                return _map.TryGetValue(typeof(T), out var s) ? (T)s : null;
             }
         }
 

@@ -644,10 +644,10 @@ namespace BraroVan.Document
 
             // Background loader mode: skip Show()/Hide() so the MsgForm
             // never appears. The tree construction still runs in full.
-            if (!SuppressLoadUi) ((Control)MsgForm).Show();
+            if (!SuppressLoadUi) MsgForm.Show();
             // Top-level folders are inserted with ParentFolder 0 when copying.
             AddSonFolderNodesBaseOnDatabaseTable(folder_tables, node, 0);
-            if (!SuppressLoadUi) ((Control)MsgForm).Hide();
+            if (!SuppressLoadUi) MsgForm.Hide();
         }
 
         /// <summary>

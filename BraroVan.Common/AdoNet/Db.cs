@@ -186,7 +186,7 @@ namespace BraroVan.Common.AdoNet
             {
                 var prm = command.CreateParameter();
                 prm.ParameterName = "@" + key;
-                prm.Value = value ?? (object)DBNull.Value;
+                prm.Value = value ?? DBNull.Value;
                 prm.Direction = ParameterDirection.Input;
                 command.Parameters.Add(prm);
             }

@@ -105,7 +105,7 @@ namespace BraroVan.Document.Services
                     // parsed.
                     using (var resp = await _http.GetAsync(OllamaBase + "/api/version", HttpCompletionOption.ResponseHeadersRead, cts.Token).ConfigureAwait(false))
                     {
-                        if (!resp.IsSuccessStatusCode) return (false, (string)null);
+                        if (!resp.IsSuccessStatusCode) return (false, null);
                         string body = await resp.Content.ReadAsStringAsync().ConfigureAwait(false);
                         string version = null;
                         try
@@ -124,7 +124,7 @@ namespace BraroVan.Document.Services
             }
             catch
             {
-                return (false, (string)null);
+                return (false, null);
             }
         }
 

@@ -298,7 +298,7 @@ namespace BraroVan.Document.WinForm
             _settings.Units = _cmbUnits.SelectedIndex == 1 ? "imperial" : "metric";
             // Auto is saved as null, which the later `??` turns into the UI culture language.
             _settings.Language = _cmbLanguage.SelectedIndex == 2 ? "zh"
-                : _cmbLanguage.SelectedIndex == 1 ? "en" : (string)null;
+                : _cmbLanguage.SelectedIndex == 1 ? "en" : null;
             _settings.NewsAiCurate = _chkCurate.Checked;
             _settings.NewsAiTranslate = _chkTranslate.Checked;
             _settings.NewsAiSummary = _chkSummary.Checked;
