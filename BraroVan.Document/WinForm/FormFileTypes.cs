@@ -124,9 +124,9 @@ public class FormFileTypes : Form
         _grid.EndEdit();
         try
         {
-            // Every existing row is deleted before any insert, and each statement runs separately,
-            // so a failure partway through leaves the table holding only the rows inserted so far.
-            Db.Update("DELETE FROM T_FileType");
+            // The delete and every insert run as one transaction, so a failure partway through
+            // leaves the table as it was.
+            var sql = new System.Text.StringBuilder("DELETE FROM T_FileType; ");
             var seq = 0;
             foreach (DataGridViewRow row in _grid.Rows)
             {
@@ -153,11 +153,25 @@ public class FormFileTypes : Form
                 if (!int.TryParse(Convert.ToString(row.Cells["SortOrder"].Value), out var order)) order = seq;
                 var enabled = row.Cells["Enabled"].Value is bool b && b;
                 var openExt = row.Cells["OpenExternal"].Value is bool be ? be : true; // 默认外部打开
-                Db.Update("INSERT INTO T_FileType (Extension, DisplayName, DefaultName, TemplateKind, TemplateText, TemplateBlob, SortOrder, Enabled, OpenExternal) VALUES ('"
+                sql.Append("INSERT INTO T_FileType (Extension, DisplayName, DefaultName, TemplateKind, TemplateText, TemplateBlob, SortOrder, Enabled, OpenExternal) VALUES ('"
                     + Esc(ext) + "', '" + Esc(name) + "', '" + Esc(defName) + "', '" + Esc(kind) + "', "
                     + (string.IsNullOrEmpty(text) ? "NULL" : "'" + Esc(text!) + "'") + ", "
                     + (string.IsNullOrEmpty(blob) ? "NULL" : "'" + Esc(blob!) + "'") + ", " + order + ", " + (enabled ? 1 : 0)
-                    + ", " + (openExt ? 1 : 0) + ")");
+                    + ", " + (openExt ? 1 : 0) + "); ");
+            }
+            using (var conn = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + Db.CurrentDbFile))
+            {
+                conn.Open();
+                using (var tx = conn.BeginTransaction())
+                {
+                    using (var cmd = conn.CreateCommand())
+                    {
+                        cmd.Transaction = tx;
+                        cmd.CommandText = sql.ToString();
+                        cmd.ExecuteNonQuery();
+                    }
+                    tx.Commit();
+                }
             }
         }
         catch (Exception ex)
