@@ -1004,7 +1004,7 @@ namespace BraroVan.Document
             if (string.IsNullOrEmpty(group))
             {
                 setClause = "ShareGroup = NULL, SharePermission = NULL, SharedBy = NULL, "
-                          + "SharedByName = NULL, SharedAt = NULL";
+                          + "SharedByName = NULL, SharedAt = NULL, ShareToken = NULL";
             }
             else
             {
@@ -1016,6 +1016,7 @@ namespace BraroVan.Document
                           + "SharedByName = '" + ShareEsc(d) + "', "
                           + "SharedAt = COALESCE(NULLIF(SharedAt, ''), '"
                           + ShareEsc(DateTime.UtcNow.ToString("o")) + "'), "
+                          + "ShareToken = COALESCE(NULLIF(ShareToken, ''), lower(hex(randomblob(16)))), "
                           + "RemoteHash = ''";
             }
 
