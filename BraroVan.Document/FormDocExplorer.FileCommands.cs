@@ -93,6 +93,8 @@ namespace BraroVan.Document
                     return false;
                 }
                 this.m_document = this.editor[m_fileInfo.ImageKey];
+                // No editor from an earlier call or folder stays in use for this file.
+                m_editor = null;
 
                 if (this.m_document != null)
                 {
@@ -605,15 +607,14 @@ namespace BraroVan.Document
 
                 int m_id = 0;
 
-                // URL entries store their address as FilePath. Other files store FileName in that
-                // column.
+                // URL entries store their address as FilePath, other files their path.
                 if (m_imageKey == "url")
                 {
                     m_id = SaveNewFileToDatabase(m_fileInfo.FilePath, Path.GetExtension(m_fileInfo.FilePath), m_fileInfo.FileName, m_fileInfo.Description, m_imageKey);
                 }
                 else
                 {
-                    m_id = SaveNewFileToDatabase(m_fileInfo.FileName, Path.GetExtension(m_fileInfo.FilePath), m_fileInfo.FileName, m_fileInfo.Description, m_imageKey);
+                    m_id = SaveNewFileToDatabase(m_fileInfo.FilePath, Path.GetExtension(m_fileInfo.FilePath), m_fileInfo.FileName, m_fileInfo.Description, m_imageKey);
                 }
                 m_fileInfo.FileExt = Path.GetExtension(m_fileInfo.FilePath);
                 m_fileInfo.ImageKey = m_imageKey;
