@@ -610,13 +610,13 @@ namespace BraroVan.Document
             catch (Exception) { }
         }
 
-        // Reconcile the SELECTED folder's SUBTREE against its folder on disk: import NEW files (not yet in
-        // T_File), delete MISSING ones (in T_File but removed from disk).
+        // Reconcile the right-clicked (else the selected) folder's SUBTREE against its folder on disk:
+        // import NEW files (not yet in T_File), delete MISSING ones (in T_File but removed from disk).
         private void ReconcileFolder_Click(object sender, EventArgs e)
         {
             try
             {
-                TreeNode folderNode = treeView1.SelectedNode;
+                TreeNode folderNode = _ctxFolderNode ?? treeView1.SelectedNode;
                 if (folderNode == null || !(folderNode.Tag is DocNodeData folderData)
                     || !string.Equals(folderData.ItemType, "folder", StringComparison.OrdinalIgnoreCase)) return;
 
@@ -629,11 +629,11 @@ namespace BraroVan.Document
 
                 string rootNorm = Document.WinForm.FormDiskReconcile.Normalize(diskRoot);
 
-                // Build the subtree snapshot: tracked-by-normalized-disk-path (selected node + descendants)
+                // Build the subtree snapshot: tracked-by-normalized-disk-path (folder node + descendants)
                 // and a normalized-disk-path -> existing tree folder node map so we can attach imports.
                 var tracked = new Dictionary<string, int>();
                 var trackedNode = new Dictionary<int, TreeNode>();
-                // The root is seeded so that imports directly in the selected folder resolve to
+                // The root is seeded so that imports directly in this folder resolve to
                 // folderNode without creating a new folder.
                 var folderByDisk = new Dictionary<string, TreeNode>() { [rootNorm] = folderNode };
                 CollectReconcileSubtree(folderNode, rootNorm, tracked, trackedNode, folderByDisk);
@@ -661,7 +661,7 @@ namespace BraroVan.Document
                     {
                         try
                         {
-                            // This builds any missing folder chain between the selected root and
+                            // This builds any missing folder chain between the reconciled root and
                             // the file's directory and records it in folderByDisk, so later
                             // imports in the same directory reuse it. A null result skips this
                             // file only.
