@@ -217,9 +217,8 @@ namespace BraroVan.Document.Services
                     if (string.IsNullOrEmpty(localFull) || !File.Exists(localFull))
                     {
                         MarkError(fileId, "Local file not found");
-                        // Counted as processed, so the loop stays on the short 5 s cadence even
-                        // though nothing was uploaded.
-                        processed++;
+                        // Not counted as processed, like any other failed file, so a missing file
+                        // holds back neither the pull nor the snapshot nor the idle sleep.
                         continue;
                     }
 
