@@ -644,8 +644,8 @@ public static class TreeNodesSortedClass
 {
     public static void InitStatus()
     {
-        // false means the next request for that method sorts. true means it reverses the current
-        // order.
+        // false means the next request for that method sorts. true means a repeat on the same
+        // folder reverses the current order.
         m_orderStatus[OrderMethod.Name] = false;
         m_orderStatus[OrderMethod.Date] = false;
         m_orderStatus[OrderMethod.Size] = false;
@@ -707,6 +707,9 @@ public static class TreeNodesSortedClass
     static List<TreeNode> nd = new List<TreeNode>();
 
     static Dictionary<OrderMethod, bool> m_orderStatus = new Dictionary<OrderMethod, bool>();
+
+    /// <summary>The node whose children were ordered last.</summary>
+    static TreeNode m_lastSorted;
 
     public delegate int FolderComparer(DocNodeData x, DocNodeData y);
 
@@ -827,10 +830,9 @@ public static class TreeNodesSortedClass
             nd.Add(n);
         }
 
-        // Asking for the same method twice reverses the list instead of sorting it again. Every
-        // method's flag is independent, so switching between methods and back can reverse rather
-        // than sort.
-        if (m_orderStatus[OrderWay])
+        // Asking for the same method twice in a row on the same folder reverses the list instead
+        // of sorting it again. Any other request sorts.
+        if (m_orderStatus[OrderWay] && m_lastSorted == m_node)
         {
             nd.Reverse();
             m_orderStatus[OrderWay] = false;
@@ -869,8 +871,10 @@ public static class TreeNodesSortedClass
                 }
                 return 1;
             });
+            InitStatus();
             m_orderStatus[OrderWay] = true;
         }
+        m_lastSorted = m_node;
 
         // Nodes are rebuilt from nd, and only nodes tagged with DocNodeData are added back. Other
         // children are removed from the tree.
