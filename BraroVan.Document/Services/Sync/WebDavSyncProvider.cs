@@ -291,7 +291,7 @@ namespace BraroVan.Document.Services.Sync
                     DateTime modUtc = DateTime.MinValue;
                     // An unparseable or missing date leaves MinValue; a missing length leaves size
                     // 0.
-                    if (System.DateTime.TryParse(lm, out var t)) modUtc = t.ToUniversalTime();
+                    if (System.DateTime.TryParse(lm, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var t)) modUtc = t.ToUniversalTime();
                     string name = href.TrimEnd('/');
                     int slash = name.LastIndexOf('/');
                     // The name is the last segment with any trailing slash removed, so folders get
