@@ -21,8 +21,10 @@ namespace BraroVan.Document
         /// both non-null and otherwise does nothing.
         /// </summary>
         private static UpdateInfo? _staged;
+        /// <summary>True once the staged release has been downloaded.</summary>
+        private static bool _downloaded;
 
-        public static bool HasStagedUpdate => _staged is not null;
+        public static bool HasStagedUpdate => _staged is not null && _downloaded;
 
         /// <summary>读取当前安装的版本号（用于设置弹窗显示）。</summary>
         public static string? GetInstalledVersion()
@@ -55,10 +57,11 @@ namespace BraroVan.Document
                 if (!mgr.IsInstalled) return null;
                 var info = await mgr.CheckForUpdatesAsync().ConfigureAwait(false);
                 if (info is null) return null;
-                // Stores the manager and release before anything is downloaded, so HasStagedUpdate
-                // turns true after a check alone.
+                // Stores the manager and release before anything is downloaded; HasStagedUpdate
+                // stays false until DownloadStagedAsync has fetched it.
                 _mgr = mgr;
                 _staged = info;
+                _downloaded = false;
                 return info.TargetFullRelease?.Version?.ToString();
             }
             catch (Exception)
@@ -79,6 +82,7 @@ namespace BraroVan.Document
             // Unlike the other members, this call is not wrapped in a try, so download failures
             // reach the caller.
             await mgr.DownloadUpdatesAsync(info, null, default).ConfigureAwait(false);
+            _downloaded = true;
         }
 
         /// <summary>
@@ -104,7 +108,7 @@ namespace BraroVan.Document
                 await mgr.DownloadUpdatesAsync(info, null, ct).ConfigureAwait(false);
                 // Stored only after the download succeeds, so a cancelled or failed download
                 // leaves any earlier staged release in place.
-                _mgr = mgr; _staged = info;
+                _mgr = mgr; _staged = info; _downloaded = true;
                 return info.TargetFullRelease?.Version?.ToString();
             }
             catch (OperationCanceledException)
