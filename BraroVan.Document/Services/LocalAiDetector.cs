@@ -23,7 +23,7 @@ namespace BraroVan.Document.Services
         public long VramBytes;
         public List<string> InstalledModels = new List<string>();
 
-        /// <summary>True when ≥8 GB VRAM, or when Ollama is running with under 6 GB VRAM. Used to flip the
+        /// <summary>True when ≥8 GB VRAM. Used to flip the
         /// "Recommended" badge in the UI and decide the default provider.</summary>
         public bool LocalRecommended;
 
@@ -282,18 +282,17 @@ namespace BraroVan.Document.Services
         private static void ApplyRecommendation(LocalAiInfo info)
         {
             double vramGb = info.VramGB;
-            // A running Ollama server with under 6 GB, including 0 when VRAM couldn't be read,
-            // gets the 7b tier. A running server with 6–8 GB falls to the 3b branch below.
-            if (vramGb >= 8 || (info.OllamaRunning && vramGb < 6))
+            // 8 GB and up gets the 7b tier. 6–8 GB, or a running Ollama server with less
+            // (including 0 when VRAM couldn't be read), gets the 3b tier.
+            if (vramGb >= 8)
             {
                 info.LocalViable = true;
-                // Whenever the first branch is taken this is always true, because one of the two
-                // conditions must hold.
+                // Whenever the first branch is taken this is always true.
                 info.LocalRecommended = vramGb >= 8 || info.OllamaRunning;
                 info.RecommendedModel = "qwen2.5:7b";
                 info.RecommendedVisionModel = "qwen2.5vl:7b";
             }
-            else if (vramGb >= 6)
+            else if (vramGb >= 6 || info.OllamaRunning)
             {
                 info.LocalViable = true;
                 info.LocalRecommended = false;
