@@ -76,6 +76,13 @@ public class AiTests : IClassFixture<StandInServerFixture>, IDisposable
         Assert.Equal("Server", s.ActiveProfile);
         Assert.Equal(("k1", _f.Url + "/v1/chat/completions"), (s.ApiKey, s.ApiUrl));
         Assert.Equal("http://localhost:11434/v1/chat/completions", s.Profiles.Single(p => p.Kind == "local").ApiUrl);
+
+        // A running Ollama on a 4 GB graphics card is offered the small models.
+        const string adapter = @"SYSTEM\CurrentControlSet\Control\Class\{4d36e968-e325-11ce-bfc1-08002be10318}\0000";
+        using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(adapter))
+            key.SetValue("HardwareInformation.qwMemorySize", 4L << 30, Microsoft.Win32.RegistryValueKind.QWord);
+        try { Assert.Equal("llama3.2:3b", LocalAiDetector.DetectAsync().Result.RecommendedModel); }
+        finally { Microsoft.Win32.Registry.LocalMachine.DeleteSubKey(adapter); }
     }
 
     [Fact]
@@ -174,10 +181,12 @@ public class AiTests : IClassFixture<StandInServerFixture>, IDisposable
 
         using var form = (Form)Activator.CreateInstance(asm.GetType("BraroVan.Document.WinForm.FormAiBootstrap"),
             BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { single, projectId, 0 }, null);
+        form.Show();
         Get<TextBox>(form, "txtName").Text = "Smiths";
         Get<TextBox>(form, "txtPrompt").Text = "father John, mother Mary, sisters Anna and Bella";
         Call(form, "btnGenerate_Click", null, EventArgs.Empty);
         Assert.Contains("Bella", Get<TextBox>(form, "txtPreview").Text);
+        Assert.True(Get<TextBox>(form, "txtPreview").Bottom <= Get<Button>(form, "btnGenerate").Top);
 
         // The success message box is closed as soon as it shows.
         var t = new Timer { Interval = 300 };

@@ -293,7 +293,9 @@ namespace BraroVan.Tests
                 .Single(i => i.Text == BraroVan.Document.Properties.Strings.Editor_BelmeTra_NewMenu).PerformClick();
             TreeNode album = Child(folder, "Summer");
             Assert.Same(album, DocNodeData.CurrentNode);
-            Assert.Equal(((DocNodeData)folder.Tag).Id, Convert.ToInt32(Db.GetDataTable("select FolderId from T_File where FileId=@id", ("id", ((DocNodeData)album.Tag).Id)).Rows[0][0]));
+            DataRow row = Db.GetDataTable("select FolderId, FilePath from T_File where FileId=@id", ("id", ((DocNodeData)album.Tag).Id)).Rows[0];
+            Assert.Equal(((DocNodeData)folder.Tag).Id, Convert.ToInt32(row["FolderId"]));
+            Assert.Equal("Summer.ol", row["FilePath"]);
             var shown = Assert.IsType<BelmeTraAlbumControl>(Field<ViewerInfo>(_form, "m_viewer").TheClass.EditControl);
             Assert.True(shown.Visible);
             Assert.True(Pump(() => shown.DocumentLoaded), shown.StatusText);

@@ -1,4 +1,5 @@
 using System.Data;
+using System.Globalization;
 using System.Reflection;
 using System.Text;
 using BelmeTra.Common.Settings;
@@ -91,7 +92,13 @@ public class SyncTests : IClassFixture<StandInServerFixture>, IDisposable
         await dav.UploadAsync("/Work/a b.txt", new MemoryStream(Encoding.UTF8.GetBytes("hi")), "h");
         Assert.True((await dav.TestConnectionAsync()).ok);
         Assert.Equal("/Work", Assert.Single(await dav.ListAsync("/")).Path);
-        var file = Assert.Single(await dav.ListAsync("/Work"));
+        // The server's English dates are read under any culture.
+        CultureInfo culture = CultureInfo.CurrentCulture, fallback = CultureInfo.DefaultThreadCurrentCulture;
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+        RemoteFileInfo file;
+        try { file = Assert.Single(await dav.ListAsync("/Work")); }
+        finally { CultureInfo.CurrentCulture = culture; CultureInfo.DefaultThreadCurrentCulture = fallback; }
+        Assert.True(file.LastModifiedUtc > DateTime.UtcNow.AddHours(-1));
         Assert.Equal("/Work/a b.txt", file.Path);
         Assert.Equal(file.ETag, await dav.GetEtagAsync("/Work/a b.txt"));
         Assert.Null(await dav.DownloadAsync("/Work/none.txt"));
@@ -185,6 +192,9 @@ public class SyncTests : IClassFixture<StandInServerFixture>, IDisposable
     {
         UseProvider("s3", "", "", credMode: "managed");
         int id = AddFile("keep.txt", "kept");
+        // A row whose file is gone from disk holds back neither the snapshot nor the rest.
+        AddFile("gone.txt", "gone");
+        File.Delete(Path.Combine(_root, "Work", "gone.txt"));
         SyncWorker.Start().Kick();
         Until(() => Convert.ToString(Row(id)["SyncStatus"]) == "synced");
         Until(() => SyncWorker.GetActiveProvider().GetEtagAsync(SyncWorker.DbSnapshotRemotePath).Result != null);

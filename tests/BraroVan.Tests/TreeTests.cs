@@ -179,6 +179,18 @@ namespace BraroVan.Tests
                 Answering(() => Click(p.Form, "menuRemoveFromDb_Click"), Press(DialogResult.Yes));
                 Assert.Equal(0L, System.Convert.ToInt64(Scalar("SELECT COUNT(*) FROM T_File WHERE FileId=@id", ("id", id))));
                 Assert.True(File.Exists(Path.Combine(p.Docs, "c.txt")));
+
+                // After a chart folder was shown, a file whose type is no longer registered (its
+                // plugin gone) gets the plain question, not the chart's.
+                TreeNode chart = BusinessDbClass.GengerateOneTreeNode(0, "Family", 0, "", "", "chart");
+                p.Tree.Nodes[0].Nodes.Add(chart);
+                Call(p.Form, "DisplayDocumentContent", chart);
+                TreeNode a = p.Node(p.Imported, "a.txt");
+                ((FileDocNodeData)a.Tag).ImageKey = "gone";
+                p.Select(a);
+                string asked = null;
+                Answering(() => Click(p.Form, "menuRemoveFromDb_Click"), f => { asked = f.Text; Press(DialogResult.Yes)(f); });
+                Assert.Equal(BraroVan.Document.Properties.Strings.SaveFile_PromptModified_Title, asked);
             }
         }
 
@@ -205,6 +217,16 @@ namespace BraroVan.Tests
                     ((Button)Get(f, "_btnSave")).PerformClick();
                 });
                 Assert.Equal("CSV table", Scalar("SELECT DisplayName FROM T_FileType WHERE Extension='.csv'"));
+                // A save whose first insert fails leaves the saved types as they were.
+                long types = System.Convert.ToInt64(Scalar("SELECT COUNT(*) FROM T_FileType"));
+                Db.Update("CREATE TRIGGER refuse BEFORE INSERT ON T_FileType WHEN NEW.Extension = '.bad' BEGIN SELECT RAISE(ABORT, 'refused'); END");
+                Answering(() => Click(p.Form, "FileTypes_Click"), f =>
+                {
+                    ((DataGridView)Get(f, "_grid")).Rows.Insert(0, ".bad", "Bad", "Bad", "text", "", "1", true, false, null);
+                    // Saved after this step, so the failure's message box is answered by the next.
+                    f.BeginInvoke(new System.Action(() => { ((Button)Get(f, "_btnSave")).PerformClick(); f.Close(); }));
+                });
+                Assert.Equal(types, System.Convert.ToInt64(Scalar("SELECT COUNT(*) FROM T_FileType")));
             }
         }
 
@@ -299,6 +321,9 @@ namespace BraroVan.Tests
                 Click(p.Form, "menuSortByType_Click");
                 Click(p.Form, "menuSortByDate_Click");
                 Assert.Equal(4, folder.Nodes.Count);
+                // Back to names after another method: sorted again, not the date order reversed.
+                Click(p.Form, "toolStripMenuFileName_Click");
+                Assert.Equal(new[] { "apple", "b.png", "d.docx", "sub" }, folder.Nodes.Cast<TreeNode>().Select(n => n.Text));
             }
         }
 
@@ -444,7 +469,13 @@ namespace BraroVan.Tests
                 TreeNode folder = p.Import();
                 Directory.CreateDirectory(Path.Combine(p.Docs, "later"));
                 File.WriteAllText(Path.Combine(p.Docs, "later", "new.txt"), "new");
-                p.Select(folder);
+                // The folder's menu is opened over it while the project root stays selected.
+                p.Select(p.Tree.Nodes[0]);
+                folder.EnsureVisible();
+                Cursor.Position = p.Tree.PointToScreen(new System.Drawing.Point(folder.Bounds.X + 2, folder.Bounds.Y + 2));
+                var menu = (ContextMenuStrip)Get(p.Form, "contextMenuStrip2");
+                menu.Show(p.Tree, System.Drawing.Point.Empty);
+                menu.Close();
                 Answering(() => Click(p.Form, "ReconcileFolder_Click"), f =>
                 {
                     var apply = All(f).OfType<Button>().First(b => b.DialogResult == DialogResult.None);
@@ -452,6 +483,20 @@ namespace BraroVan.Tests
                     apply.PerformClick();
                 }, Press(DialogResult.OK));
                 Assert.Single(p.Node(folder, "later").Nodes.Cast<TreeNode>(), n => n.Text == "new.txt");
+            }
+        }
+
+        [Fact]
+        public void SharingAFolderGivesEachFileATokenAndUnsharingTakesThemAway()
+        {
+            using (var p = new Program())
+            {
+                int folder = ((DocNodeData)p.Import().Tag).Id;
+                const string tokens = "SELECT COUNT(DISTINCT ShareToken) FROM T_File WHERE FolderId=@id AND ShareToken <> ''";
+                Assert.Equal(4, BusinessDbClass.SetFolderFilesShareGroup(folder, BusinessDbClass.DefaultShareGroup));
+                Assert.Equal(4L, System.Convert.ToInt64(Scalar(tokens, ("id", folder))));
+                BusinessDbClass.SetFolderFilesShareGroup(folder, null);
+                Assert.Equal(0L, System.Convert.ToInt64(Scalar(tokens, ("id", folder))));
             }
         }
 
