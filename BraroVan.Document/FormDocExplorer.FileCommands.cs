@@ -607,15 +607,8 @@ namespace BraroVan.Document
 
                 int m_id = 0;
 
-                // URL entries store their address as FilePath, other files their path.
-                if (m_imageKey == "url")
-                {
-                    m_id = SaveNewFileToDatabase(m_fileInfo.FilePath, Path.GetExtension(m_fileInfo.FilePath), m_fileInfo.FileName, m_fileInfo.Description, m_imageKey);
-                }
-                else
-                {
-                    m_id = SaveNewFileToDatabase(m_fileInfo.FilePath, Path.GetExtension(m_fileInfo.FilePath), m_fileInfo.FileName, m_fileInfo.Description, m_imageKey);
-                }
+                // FilePath holds a URL entry's address or another file's path.
+                m_id = SaveNewFileToDatabase(m_fileInfo.FilePath, Path.GetExtension(m_fileInfo.FilePath), m_fileInfo.FileName, m_fileInfo.Description, m_imageKey);
                 m_fileInfo.FileExt = Path.GetExtension(m_fileInfo.FilePath);
                 m_fileInfo.ImageKey = m_imageKey;
                 m_doc.Id = m_id;

@@ -287,8 +287,7 @@ namespace BraroVan.Document.Services
             if (vramGb >= 8)
             {
                 info.LocalViable = true;
-                // Whenever the first branch is taken this is always true.
-                info.LocalRecommended = vramGb >= 8 || info.OllamaRunning;
+                info.LocalRecommended = true;
                 info.RecommendedModel = "qwen2.5:7b";
                 info.RecommendedVisionModel = "qwen2.5vl:7b";
             }
